@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Framework.Managers
+{
+	public class CoroutineManager : ComponentSingleton<CoroutineManager>
+	{
+
+	}
+}

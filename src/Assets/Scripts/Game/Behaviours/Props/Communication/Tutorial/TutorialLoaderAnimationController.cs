@@ -1,0 +1,54 @@
+using UnityEngine;
+
+public class TutorialLoaderAnimationController : PropAnimationController<TutorialLoader> {
+	[SerializeField]
+	private tk2dSpriteAnimation animationLib;
+
+	[SerializeField, ClipChooser("animationLib")]
+	private string startAnimation;
+
+	[SerializeField, ClipChooser("animationLib")]
+	private string stopAnimation;
+
+	[SerializeField, ClipChooser("animationLib")]
+	private string interableAnimation;
+
+	[SerializeField, ClipChooser("animationLib")]
+	private string activeAnimation;
+
+	protected override void OnAwake() {
+		base.OnAwake();
+
+		DefaultAnimationLibrary = animationLib;
+		EventHandler.RegisterEndEvent(startAnimation, () => {
+			Play(activeAnimation, null, loop: false, skipQueue: true);
+		});
+		EventHandler.RegisterEndEvent(stopAnimation, () => {
+			Animator.Renderer.enabled = false;
+		});
+	}
+	private void Start() {
+		Animator.Renderer.enabled = this.Behaviour.IsActive;
+	}
+
+	public void PlayStart() {
+		Animator.Renderer.enabled = true;
+		Play(startAnimation, null, loop: false, skipQueue: true);
+	}
+
+	public void PlayStop() {
+		Play(stopAnimation, null, loop: false, skipQueue: true);
+	}
+
+	public void MouseEnter() {
+		if (Behaviour.IsActive) {
+			Play(interableAnimation, null, loop: false, skipQueue: true);
+		}
+	}
+
+	public void MouseExit() {
+		if (Behaviour.IsActive) {
+			Play(activeAnimation, null, loop: false, skipQueue: true);
+		}
+	}
+}

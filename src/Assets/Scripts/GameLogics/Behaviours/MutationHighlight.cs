@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class MutationHighlight : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

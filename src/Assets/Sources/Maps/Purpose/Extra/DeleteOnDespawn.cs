@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityModule;
+
+public class DeleteOnDespawn : BaseComponent
+{
+    private void OnDespawned ()
+    {
+        if (ShowDebug)
+        {
+            Debug.Log("DeleteOnDespawn :: Delete gameobject " + gameObject.name);
+        }
+        Destroy(gameObject);
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityModule;
+
+[RequireComponent(typeof(Camera))]
+public class CameraSizeShaderBinder : BaseComponent
+{
+    Camera camera;
+
+    protected override void OnCreate()
+    {
+        camera = GetComponent<Camera>();
+    }
+
+    void Update()
+    {
+        Shader.SetGlobalFloat("_CamOrthoSize", camera.orthographicSize);
+    }
+}

@@ -1,0 +1,5 @@
+public struct LoadingParameters  {
+	public bool ShowLoading;
+	public bool PlayMusic;
+	public bool StopTime;
+}

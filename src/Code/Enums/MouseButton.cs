@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Flags]
+public enum MouseButton
+{
+    Left = 0,
+    Right,
+    Middle
+}

@@ -1,0 +1,7 @@
+public enum MoveSpeed
+{
+    None = 0,
+    Walk,
+    Run,
+    Sprint,
+}

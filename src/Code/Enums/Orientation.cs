@@ -1,0 +1,7 @@
+public enum Orientation
+{
+ 	Left,
+	Right,
+    Up,
+    Down
+}

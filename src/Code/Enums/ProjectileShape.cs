@@ -1,0 +1,5 @@
+public enum ProjectileShape {
+	Line,
+	Sphere,
+	Capsule
+}

@@ -1,0 +1,7 @@
+public enum SelectionType
+{
+    Zombie,
+    Human,
+    Target,
+    Exit
+}

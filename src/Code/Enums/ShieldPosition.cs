@@ -1,0 +1,5 @@
+public enum ShieldPosition
+{
+	Left,
+	Right,
+}

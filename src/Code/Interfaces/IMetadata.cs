@@ -1,0 +1,6 @@
+public interface IMetadata
+{
+    ulong Id { get; set; }
+
+    LocalizableString Title { get; set; }
+}

@@ -1,0 +1,4 @@
+public interface IMutationReset {
+    void Save(CharacterBehaviour behaviour);
+    void Reset(CharacterBehaviour behaviour);
+}

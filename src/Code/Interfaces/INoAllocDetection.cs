@@ -1,0 +1,4 @@
+public interface INoAllocDetection
+{
+    bool IsDetecting();
+}

@@ -1,0 +1,6 @@
+public interface INoAllocEffect
+{
+    void StartEffect();
+    void Activate(bool activated);
+    void StopEffect();
+}

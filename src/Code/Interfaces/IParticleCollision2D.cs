@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IParticleCollision2D
+{
+    void OnParticleCollision(GameObject other);
+}

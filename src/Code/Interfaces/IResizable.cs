@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IResizable
+{
+    void OnResize(Bounds colliderBounds);
+}

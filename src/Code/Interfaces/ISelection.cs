@@ -1,0 +1,6 @@
+public interface ISelection
+{
+    void Select();
+
+    void DeSelect();
+}

@@ -1,0 +1,3 @@
+public interface ISpawnable {
+    void OnSpawn(Parameters param = null);
+}

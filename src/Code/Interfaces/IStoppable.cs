@@ -1,0 +1,4 @@
+public interface IStoppable
+{
+    void StopCurrentAction();
+}

@@ -1,0 +1,4 @@
+public interface ITimelineSettings
+{
+    void OpenEditor();
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+[RequireComponent(typeof(RectTransform))][ExecuteInEditMode]
+public class RectSizeChangeEvent : MonoBehaviour {
+
+    [SerializeField]
+    private UnityEvent onRectSizeChange;
+
+    public void OnRectTransformDimensionsChange() {
+        onRectSizeChange.Invoke();
+    }
+
+}

@@ -1,0 +1,13 @@
+using System;
+
+[AttributeUsage(AttributeTargets.Method)]
+public class SignalReceiverAttribute : Attribute
+{
+    public string Name { get; private set; }
+    public bool DevOnly { get; private set; }
+    public SignalReceiverAttribute(string name = null, bool devOnly = false)
+    {
+        Name = name;
+        DevOnly = devOnly;
+    }
+}

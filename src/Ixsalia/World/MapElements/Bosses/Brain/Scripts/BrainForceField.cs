@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// Encapsulates the force field behaviour
+/// </summary>
+public class BrainForceField : MonoBehaviour
+{
+    [SerializeField]
+    private BrainBehaviour brain;
+
+    [SerializeField]
+    private ShieldPosition position;
+
+    private bool alreadyHit;
+
+    public void OnCollisionEnter2D(Collision2D collision)
+    {
+        alreadyHit = brain.OnShieldHit(collision, position, alreadyHit);
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[DisallowMultipleComponent]
+public class CharacterHealth : Health
+{
+    public Character Character;
+}

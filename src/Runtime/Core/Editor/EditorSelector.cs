@@ -1,0 +1,9 @@
+using Framework.Gizmos;
+using UnityEngine;
+
+[DisallowMultipleComponent]
+[RequireComponent(typeof (BoxCollider))]
+public class EditorSelector : BaseComponent
+{
+    public GameObject Target;
+}

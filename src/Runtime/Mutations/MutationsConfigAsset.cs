@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class MutationsConfigAsset : CustomAsset, IInitializable
+{
+    public MutationsConfig MutationConfig;
+
+    public void Initialize()
+    {
+        MutationConfig.Initialize();
+    }
+}

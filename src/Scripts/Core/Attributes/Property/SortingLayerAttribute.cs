@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+public class SortingLayerAttribute : PropertyAttribute
+{
+    public SortingLayerAttribute() { }
+}

@@ -1,0 +1,7 @@
+using System;
+
+[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+public class SoundChooserAttribute : UnityEngine.PropertyAttribute
+{
+    public SoundChooserAttribute() { }
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class AssetElementDictionary : UnityDictionary<string, AssetElement>
+{
+    protected override void OnDeserialize() 
+    { }
+}

@@ -1,0 +1,5 @@
+public enum LoopMode
+{
+    Yoyo,
+    Loop
+}

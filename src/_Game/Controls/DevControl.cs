@@ -1,0 +1,7 @@
+public class DevControl : BaseComponent
+{
+    protected override void OnAwake()
+    {
+        gameObject.SetActive(UserManager.IsUserDev);
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class RetryGui : BaseComponent
+{
+	public void ReloadScene()
+	{
+	}
+
+	public void ReturnToEditor()
+	{
+	}
+}
