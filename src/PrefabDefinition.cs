@@ -31,6 +31,11 @@ public struct Visibility
         get { return devOnly; }
     }
 
+    public static Visibility Visible
+    {
+        get { return new Visibility(true); }
+    }
+
     public Visibility(bool visible)
     {
         this = new Visibility();

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using C5;
-using UI;
 using UnityEngine;
-using Assets.Code;
 
 /// <summary>
 /// Helper for displaying fields in GUI.Layout.

@@ -193,7 +193,7 @@ public static class Utils
 		return cache;
 	}
 	
-	public static T ConvertTo<T>(object convertValue) where T : IConvertible
+	public static T ConvertTo<T>(this object convertValue) where T : IConvertible
 	{
 		return (T)Convert.ChangeType(convertValue, typeof(T));
 	}

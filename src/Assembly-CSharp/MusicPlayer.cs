@@ -1,6 +1,5 @@
 using DG.Tweening;
 using FMOD.Studio;
-using Timer = ModTools.Timer;
 
 
 public class MusicPlayer : ComponentSingleton<MusicPlayer> {

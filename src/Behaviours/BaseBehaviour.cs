@@ -42,7 +42,7 @@ public abstract class BaseBehaviour : BaseComponent, IStoppable
     /// Called when freezing the game.
     /// </summary>
     /// <param name="state">Freeze state of the <see cref="BaseBehaviour"/>.</param>
-    public void Freeze(bool state)
+    public void Freeze(bool state = true)
     {
         Frozen = state;
     }

@@ -6,7 +6,7 @@ using RotorzTileSystem = Rotorz.Tile.TileSystem;
 using TileIndex = Rotorz.Tile.TileIndex;
 using Random = System.Random;
 using Rotorz.Tile;
-using SOLVAZO.LevelEditor.Toolbox;
+using PaintShape = SOLVAZO.LevelEditor.Toolbox.PaintShape;
 using System.Linq;
 
 public abstract class LevelLoaderManager : BaseManager

@@ -58,7 +58,7 @@ public class AnimationEventHandler
         }
         EventInt = frame.eventInt;
         EventFloat = frame.eventFloat;
-        EventSound = frame.soundAsset;
+        EventSound = frame.soundAsset as FMODAsset;
         if (triggerEvents.ContainsKey(eventInfo))
         {
             triggerEvents[eventInfo]?.Invoke();

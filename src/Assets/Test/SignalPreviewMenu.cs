@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Vectrosity;
 using SOLVAZO.LevelEditor;
+using Framework.Events;
 
 public class SignalPreviewMenu : UIBehaviour, IDragHandler
 {

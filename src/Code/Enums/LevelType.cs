@@ -1,6 +1,7 @@
 public enum LevelType
 {
 	Normal,
+	Main = Normal,
 	Tutorial,
 	Cutscene,
 }

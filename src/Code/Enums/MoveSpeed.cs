@@ -4,4 +4,7 @@ public enum MoveSpeed
     Walk,
     Run,
     Sprint,
+    Crouch,
+    Undefined = -1,
+    Defined = Undefined,
 }

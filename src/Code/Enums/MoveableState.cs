@@ -14,4 +14,6 @@ public enum MoveableState
 	JumpLedge = 11,
 	//Custom state, don't use in state
 	None = 12,
+	Running = 13,
+	Sprinting = 14,
 }

@@ -4,6 +4,9 @@
 [System.Flags]
 public enum MutationType
 {
+    None = 0,
+    Default = None,
+    ZombieForm = None,
     /// <summary>
     /// The mutation will change the character race. Used to kill overlord elimination objectif
     /// </summary>

@@ -1,4 +1,3 @@
-using Gameplay.GameControllers.Cameras;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 

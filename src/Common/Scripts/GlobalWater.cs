@@ -1,5 +1,4 @@
 using System;
-using Gameplay.GameControllers.Cameras;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 

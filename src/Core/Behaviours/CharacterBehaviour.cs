@@ -17,7 +17,11 @@ public enum BehaviourState
     Screamed,
     Jumping,
     Spitting,
-    Mutating
+    Mutating,
+    Alerted,
+    StartAlert,
+    Charging,
+    Fleeing
 }
 
 [Serializable]
@@ -330,7 +334,7 @@ public abstract class CharacterBehaviour : BaseBehaviour, ICharacter, ISelection
         this.SensesEnabled = state;
     }
 
-    public virtual void IgnoreSenses(bool ignored)
+    public virtual void IgnoreSenses(bool ignored = true)
     {
         this.SensesIgnored = ignored;
         

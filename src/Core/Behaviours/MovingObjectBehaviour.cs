@@ -1,5 +1,4 @@
 using C5;
-using Frontiers;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Frontiers;
 using UnityEngine;
 
 /// <summary>

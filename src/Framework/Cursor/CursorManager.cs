@@ -19,7 +19,7 @@ public static class CursorManager
         return !LevelSettings.HasInstance() || LevelSettings.Instance.LevelType != LevelType.Cutscene;
     }
 
-    public static void SetCursor(Texture2D icon, Vector2 hotspot = new Vector2(), CursorMode cursorMode = CursorMode.Auto)
+    public static void SetCursor(Texture2D icon = null, Vector2 hotspot = new Vector2(), CursorMode cursorMode = CursorMode.Auto)
     {
         if (currentIcon != icon)
         {

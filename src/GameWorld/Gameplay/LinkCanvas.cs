@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Framework.Events;
 using SOLVAZO.LevelEditor;
-using SOLVAZO.LevelEditor.Orientation;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Instantiate.EditorGadgets;
 using Framework.Events;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Instantiate.EditorGadgets;
 using UnityEngine;
 
 public class ConvertLevel : MonoBehaviour

@@ -132,7 +132,7 @@ public class ObjectSettings : BaseComponent
 	protected override bool OverrideExecutionMode(out Execution.Mode mode)
 	{
 		mode = Execution.Mode.Edition;
-		EditorVisibility = BaseComponent.Visibility.Visible;
+		EditorVisibility = Visibility.Visible;
 		return true;
 	}
 
@@ -333,7 +333,7 @@ public class ObjectSettings : BaseComponent
 			go = tileData.gameObject;
 			tileData.gameObject = null;
 			tileSystem.EraseTile(tileIndex);
-			levelManager.PaintTile(tileSystem, element, newTileIndex, SOLVAZO.LevelEditor.Toolbox.PaintShape.Square);
+			levelManager.PaintTile(tileSystem, element, newTileIndex, SOLVAZO.LevelEditor.Toolbox.PaintShape.Square, 1u);
 			
 			var newTileData = tileSystem.GetTileOrNull(newTileIndex);
 			if(newTileData != null)
@@ -389,7 +389,7 @@ public class ObjectSettings : BaseComponent
 				return;
 			}
 
-			levelManager.PaintTile(tileSystem, element, ti, SOLVAZO.LevelEditor.Toolbox.PaintShape.Square);
+			levelManager.PaintTile(tileSystem, element, ti, SOLVAZO.LevelEditor.Toolbox.PaintShape.Square, 1u);
 			gameObject.CopyTo(tileData.gameObject);
 			go = tileData.gameObject;
 		}
@@ -400,7 +400,7 @@ public class ObjectSettings : BaseComponent
 			go.gameObject.CleanName();
 			
 			gameObject.CopyTo(go.gameObject);
-			DecorSystem.AddDecor(go, decorGuid, DecorSystem.GetNextSortingOrder());
+			DecorSystem.AddDecor(go, decorGuid, DecorSystem.GetNextSortingOrder(), Decor.HFlip, Decor.VFlip);
 		}
 
 		if(OnCopy != null)

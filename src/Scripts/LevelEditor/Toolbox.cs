@@ -19,7 +19,8 @@ namespace SOLVAZO.LevelEditor
         public enum ToolMode
         {
             Tiles,
-            Decors
+            Decors,
+            Any
         }
 
         public enum PaintMode

@@ -124,7 +124,7 @@ public class BlockerMutation : CharacterMutation
 
     public void Block(BlockerBehaviour behaviour, BlockerEffect.Direction direction)
     {
-        behaviour.transform.SnapVerticalPosition();
+        behaviour.Mover.SnapVerticalPosition();
 
         this.BlockerEffect = ComponentSingleton<GamePoolManager>.Instance.Spawn(this.BlockerPrefab.transform, behaviour.transform, BlockerPosition).GetComponent<BlockerEffect>();
 

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Framework.Inputs;
 using SOLVAZO.LevelEditor;
-using SOLVAZO.LevelEditor.Toolbox;
-using Framework.Gizmos;
-using Framework.Tools;
+using PaintShape = SOLVAZO.LevelEditor.Toolbox.PaintShape;
 using UnityEngine;
 using Rotorz.Tile;
 using UnityEngine.Events;
@@ -47,9 +45,9 @@ public class LevelEditorManager : LevelLoaderManager
 
     private static string defaultInputContext;
 
-    public static void EnableInputs(bool state)
+    public static void EnableInputs(bool enabled)
     {
-        if (!state)
+        if (!enabled)
         {
             var context = InputManager.Instance.CurrentContext;
             defaultInputContext = context == null ? null : context.Name;
@@ -120,7 +118,7 @@ public class LevelEditorManager : LevelLoaderManager
 
     public void ReloadLevel()
     {
-        SceneLoader.Instance.LoadNextScene("EditorMainScene", parameters: Parameters.Set(new object[] { "level", CurrentLevel }));
+        SceneLoader.Instance.LoadNextScene("EditorMainScene", nextSceneParams: Parameters.Set(new object[] { "level", CurrentLevel }));
     }
 
     public void CreateLevel(string levelName)
@@ -332,7 +330,7 @@ public class LevelEditorManager : LevelLoaderManager
 
         if (go != null && system != null && element != null && tile != null)
         {
-            go.AddTags(Framework.Tools.Tag.Tile);
+            go.AddTags(Tag.Tile);
 
             if (element.Size.x > 1 || element.Size.y > 1)
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TK2DROOT.TK2DEditor.Tools.GPUParticles2D;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Object = UnityEngine.Object;
@@ -115,7 +114,7 @@ public class CorpseBehaviour : BaseAnimationController
 	{
 		base.Initialize();
 		EffectAnimator.SetDefaultEvents(EffectEventHandler);
-		EventHandler.RegisterTriggerEvent("blood", delegate
+		EventHandler.RegisterTriggerEvent("blood", delegate()
 		{
 			ForcePlay(Animator.CurrentClip.name + "_blood", EffectAnimator);
 		});

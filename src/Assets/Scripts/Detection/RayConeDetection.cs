@@ -7,7 +7,7 @@ using UnityEngine.Serialization;
 public class RayConeDetection : TriggerDetection, INoAllocDetection
 {
     [SerializeField]
-    [Direction] 
+    [Direction(DirectionAxis.X)] 
     private Vector3 generalDirection = new Vector3(1, 0, 0);
 
     [SerializeInEditor]
@@ -160,7 +160,7 @@ public class RayConeDetection : TriggerDetection, INoAllocDetection
         return direction;
     }
 
-    public float GetAngle(Vector3 lookAtPosition, Range angleRange, bool transformDirection)
+    public float GetAngle(Vector3 lookAtPosition, Range angleRange, bool transformDirection = false)
     {
         var lookAtDir = lookAtPosition - transform.position;
         var forwardDir = root.TransformDirection(Vector2.right);

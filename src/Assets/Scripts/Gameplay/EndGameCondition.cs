@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// Provides all conditions to win, complete, lose or challenge.

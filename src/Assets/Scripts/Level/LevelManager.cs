@@ -129,7 +129,11 @@ public static class LevelManager
         CustomLevels = 1,
         WorkshopLevels = 2,
         EditorCustomLevels = 3,
-        Temp
+        Temp,
+        Default = OfficialLevels,
+        EditorCustomLevelsFile = OfficialLevels,
+        EditorLocal = CustomLevels,
+        EditorDownloaded = WorkshopLevels
     }
 
     #endregion
@@ -171,8 +175,8 @@ public static class LevelManager
         {
             if (!IsCustomLevel(mode))
             {
-                LevelIndexes.Add(mode, LevelIndex.Create(mode));
-                ChapterIndexes.Add(mode, ChapterIndex.Create(mode));
+                LevelIndexes[mode] = LevelIndex.Create(mode);
+                ChapterIndexes[mode] = ChapterIndex.Create(mode);
             }
         }
     }

@@ -1,5 +1,4 @@
 using I2.Loc;
-using Rewired.UI.ControlMapper;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 #region
 
 using DG.Tweening;
-using Lean.Touch;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

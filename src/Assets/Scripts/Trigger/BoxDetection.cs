@@ -46,7 +46,7 @@ public sealed class BoxDetection : TilesDetection, INoAllocDetection
 
         FilterColliders(tilesDetected);
 
-        FilterObstacles(tilesDetected, Colliders);
+        FilterObstacles(tilesDetected, Colliders, Hits, false, Vector3.zero);
 
         // return filtered results
         return Detected;

@@ -141,7 +141,7 @@ public class Drawing
 	/// <param name="color">Color.</param>
 	/// <param name="width">Width.</param>
 	/// <param name="antiAlias">If set to <c>true</c> anti alias.</param>
-	public static void DrawLine(Vector2 pointA, Vector2 pointB, Color color, float width, bool antiAlias)
+	public static void DrawLine(Vector2 pointA, Vector2 pointB, Color color, float width = 1f, bool antiAlias = true)
 	{
 		DrawLineGeneric(pointA, pointB, color, width, antiAlias);
 	}

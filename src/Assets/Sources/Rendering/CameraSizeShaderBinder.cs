@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityModule;
 
 [RequireComponent(typeof(Camera))]
 public class CameraSizeShaderBinder : BaseComponent

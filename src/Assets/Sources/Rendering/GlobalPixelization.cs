@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Rendering;
-using UnityModule;
 using UnityStandardAssets.ImageEffects;
 
 [RequireComponent(typeof(Camera))]

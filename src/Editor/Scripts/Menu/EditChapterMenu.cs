@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
-using SOLVAZO.Integration;
 using Object = UnityEngine.Object;
 
 namespace SOLVAZO.LevelEditor

@@ -31,7 +31,7 @@ public sealed class PatrolAim : PatrolAction
 		{
 			Patroller.Character.Behaviour.VisionCone.DeviationAngle = 0f;
 		}
-		Patroller.Animator.EnableAnimationEvents(enable: true);
+		Patroller.Animator.EnableAnimationEvents(true);
 		Patroller.Character.Behaviour.AimToward(Angle, false, SetAngleDuration, PlayStartAim, true, true, new Range(-0.75f, 0.75f), 2f, true, null);
 	}
 

@@ -47,7 +47,7 @@ public sealed class PatrolAnimation : PatrolAction
 	protected override bool OnComplete()
 	{
 		Patroller.Animator.Stop();
-		Patroller.Animator.EnableAnimationEvents(enable: true);
+		Patroller.Animator.EnableAnimationEvents(true);
 		return true;
 	}
 

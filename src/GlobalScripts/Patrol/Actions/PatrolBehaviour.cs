@@ -17,7 +17,7 @@ public sealed class PatrolBehaviour : PatrolAction
 		switch (IgnoreSenses)
 		{
 		case Control.On:
-			Patroller.Character.Behaviour.IgnoreSenses(ignoreSenses: false);
+			Patroller.Character.Behaviour.IgnoreSenses(false);
 			break;
 		case Control.Off:
 			Patroller.Character.Behaviour.IgnoreSenses();

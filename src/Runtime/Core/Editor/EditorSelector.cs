@@ -1,4 +1,3 @@
-using Framework.Gizmos;
 using UnityEngine;
 
 [DisallowMultipleComponent]

@@ -30,7 +30,7 @@ public class CharacterSelectionManager : ComponentSingleton<CharacterSelectionMa
 
     readonly List<CharacterSelection> selections = new List<CharacterSelection>(20);
 
-    readonly HashSet<CharacterSelection> ignored = new HashSet<CharacterSelection>();
+    readonly System.Collections.Generic.HashSet<CharacterSelection> ignored = new System.Collections.Generic.HashSet<CharacterSelection>();
 
     CharacterSelection currentTarget;
     Vector3 currentTargetLastPosition;
@@ -288,7 +288,7 @@ public class CharacterSelectionManager : ComponentSingleton<CharacterSelectionMa
 
             if (closestIndex >= 0)
             {
-                CameraScroll.Instance.LooAt(characters[closestIndex].Root, 0.3f);
+                CameraScroll.Instance.LooAt(characters[closestIndex].Root, 0.3f, false, false);
             }
         }
     }

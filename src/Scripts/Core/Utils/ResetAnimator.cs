@@ -1,4 +1,3 @@
-using Framework.Graphics;
 using UnityEngine;
 
 [RequireComponent(typeof(tk2dSpriteAnimator))]

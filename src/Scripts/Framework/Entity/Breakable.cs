@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using Framework.Events;
 
 /// <summary>
 /// Entity that when crushed triggers IBreakable.Break.

@@ -1,7 +1,4 @@
 using System;
-using Core.Helpers;
-using Modules.Debug;
-using Modules.Pooling.PoolManager;
 using UnityEngine;
 using UnityEngine.Serialization;
 
@@ -160,6 +157,24 @@ public abstract class CharacterAnimationController<TBehaviour, TAsset> : Behavio
 		{
 			this.Behaviour.EnableSenses(true);
 		}, false);
+	}
+
+	protected void InitializeAnimations(CharacterAnimationAsset animationAsset)
+	{
+		AnimationSettings stand = animationAsset[Animations.Stand];
+		this.SharedAnimIndex = (stand != null && stand.HasClips()) ? UnityEngine.Random.Range(0, stand.Clips.Length) : 0;
+		this.Empty = base.GetAnimationClip("empty");
+		this.Spawn = base.GetAnimationClip("spawn");
+		this.Stand = (stand != null && stand.HasClips()) ? base.GetAnimationClipAt(stand, this.SharedAnimIndex) : base.GetAnimationClip("stand");
+		this.Walk = base.GetAnimationClip("walk");
+		this.Run = base.GetAnimationClip("run");
+		this.Sprint = base.GetAnimationClip("sprint");
+		this.Stepover = base.GetAnimationClip("stepover");
+		this.StepoverSprint = base.GetAnimationClip("stepover_sprint");
+		this.FallAnimation = base.GetAnimationClip("fall");
+		this.FallLandingHigh = base.GetAnimationClip("fall_landing_high");
+		this.FallLandingLow = base.GetAnimationClip("fall_landing_low");
+		this.FallLandingSprint = base.GetAnimationClip("fall_landing_sprint");
 	}
 
 	protected virtual void AnimationChanged(tk2dSpriteAnimator animator, tk2dSpriteAnimationClip clip)

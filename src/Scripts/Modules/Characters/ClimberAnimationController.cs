@@ -1,5 +1,4 @@
 using System;
-using Modules.Debug;
 
 public sealed class ClimberAnimationController : CharacterAnimationController<ClimberBehaviour, ZombieAsset>
 {

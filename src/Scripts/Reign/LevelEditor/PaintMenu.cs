@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-using SOLVAZO.LevelEditor.Actions;
 
 namespace SOLVAZO.LevelEditor
 {

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
-using SOLVAZO.Callbacks;
 
 namespace SOLVAZO.LevelEditor
 {

@@ -5,6 +5,9 @@ using UnityEngine;
 
 public static class ReflectionHelper
 {
+    public const BindingFlags InstanceLookup = BindingFlags.Public | BindingFlags.Instance | BindingFlags.FlattenHierarchy;
+    public const BindingFlags PrivateLookup = BindingFlags.NonPublic | BindingFlags.Instance;
+
     public static List<FieldInfo> GetFields(Type type,
                                             BindingFlags flags = BindingFlags.Public |
                                                                  BindingFlags.NonPublic |

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using Framework.Inputs;
-using Pathfinding;
 using PathologicalGames;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using FMOD;
 using FMODUnity;
-using Framework.Tools;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Serialization;

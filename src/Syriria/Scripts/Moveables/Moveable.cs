@@ -249,7 +249,7 @@ public class Moveable : BaseComponent, ICollision2D
     this.sprintSpeed = sprint;
   }
 
-  public void Freeze(bool freeze)
+  public void Freeze(bool freeze = true)
   {
     this.Stop();
     this.ResetVelocity();

@@ -78,7 +78,7 @@ public class PropMoveable : BaseComponent
     this.currentSpeed = this.Speed;
     this.lastDist = float.NegativeInfinity;
     this.events.OnMove.Invoke();
-    this.OnMove.Send((object) null);
+    this.OnMove.Send(null);
   }
 
   [SignalReceiver((UtilityAttribute[]) null)]
@@ -90,7 +90,7 @@ public class PropMoveable : BaseComponent
     this.currentSpeed = this.Speed;
     this.lastDist = float.NegativeInfinity;
     this.events.OnMove.Invoke();
-    this.OnMove.Send((object) null);
+    this.OnMove.Send(null);
   }
 
   [SignalReceiver((UtilityAttribute[]) null)]
@@ -106,7 +106,7 @@ public class PropMoveable : BaseComponent
     {
       this.currentSpeed = 0.0f;
       this.events.OnStop.Invoke();
-      this.OnStop.Send((object) null);
+      this.OnStop.Send(null);
     }
   }
 
@@ -142,7 +142,7 @@ public class PropMoveable : BaseComponent
     this.currentSpeed = 0.0f;
     yield return Wait.ForEndOfFrame;
     this.events.OnStop.Invoke();
-    this.OnStop.Send((object) null);
+    this.OnStop.Send(null);
   }
 
   private void OnDespawned()

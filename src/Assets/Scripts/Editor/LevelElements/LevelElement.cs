@@ -34,7 +34,7 @@ public class LevelElement : AssetElement
     /// <summary>
     /// Tile painting mode. It's a tile so usually only the first is used.
     /// </summary>
-    public enum PaintMode { OneByOne, AllowStrokes, AllowStrokesWithShapes }
+    public enum PaintMode { OneByOne, AllowStrokes, AllowStrokesWithShapes, Single = OneByOne, Brush = OneByOne }
 
     /// <summary>
     ///   The level element type (brush = tile).
@@ -238,7 +238,7 @@ public class LevelElement : AssetElement
     }
 
 
-    public EditorPreview ShowEditorPreview(GameObject gameObject, bool isPainted)
+    public EditorPreview ShowEditorPreview(GameObject gameObject, bool isPainted = true)
     {
         if (this.ShowEditorIcon)
         {

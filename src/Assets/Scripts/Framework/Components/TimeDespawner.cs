@@ -1,4 +1,3 @@
-using Assets.Scripts.Unity;
 using System.Collections;
 using UnityEngine;
 

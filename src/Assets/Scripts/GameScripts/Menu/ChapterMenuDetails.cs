@@ -34,7 +34,7 @@ public class ChapterMenuDetails : BaseComponent
 
             LevelManager.SetCustomSubFolder(chapterMenuItem.ChapterFolder);
 
-            this.selectedChapter = LevelManager.GetChapterById(chapterMenuItem.ChapterId, shuffleLevel: false);
+            this.selectedChapter = LevelManager.GetChapterById(chapterMenuItem.ChapterId, fromDisk: false);
 
             var filepath = LevelManager.CurrentChaptersPath + "/" + selectedChapter.Name + ".png";
             if (File.Exists(filepath))

@@ -14,7 +14,7 @@ public class CreditMenu : BaseComponent
     [SerializeField] private RectTransform container = null;
     [SerializeField] private CanvasGroup logo;
     [SerializeField] private CanvasGroup textGroup;
-    [SerializeField] private Timer checkTimer = null;
+    [SerializeField] private Timer checkTimer;
 
     [SerializeField, InputContextChooser]
     private string cutsceneInputs;

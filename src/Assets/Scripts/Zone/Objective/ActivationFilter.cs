@@ -1,5 +1,6 @@
 using UnityEngine;
 using C5;
+using Framework.Events;
 
 [SerializeInEditor("Activation Filter", true, true)]
 public sealed class ActivationFilter : BaseComponent, IActivable

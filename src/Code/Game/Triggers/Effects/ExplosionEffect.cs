@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
-using Vexe.Runtime.Extensions;
 
 public class ExplosionEffect : TriggerEffect
 {

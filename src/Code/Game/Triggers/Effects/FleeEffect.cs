@@ -1,5 +1,4 @@
 using UnityEngine;
-using Vexe.Runtime.Extensions;
 
 public class FleeEffect : TriggerEffect
 {

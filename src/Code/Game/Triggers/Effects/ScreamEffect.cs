@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.Events;
-using Vexe.Runtime.Extensions;
 
 public class ScreamEffect : TriggerEffect
 {

@@ -2,8 +2,7 @@ using C5;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using Vexe.Runtime.Extensions;
-using Vexe.Runtime.Types;
+using Framework.Events;
 
 [SerializeInEditor(null, true, true, false)]
 public class SignalEffect : TriggerEffect, INoAllocEffect

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Vexe.Runtime.Extensions;
 
 [SerializeInEditor("Trap")]
 public class TrapEffect : TriggerEffect

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Vexe.Runtime.Extensions;
 
 [RequireComponent(typeof(TrapEffect))]
 [SerializeInEditor("Trap Settings")]

@@ -1,4 +1,3 @@
-using SOLVAZO.LevelEditor.Game;
 
 namespace SOLVAZO.LevelEditor
 {

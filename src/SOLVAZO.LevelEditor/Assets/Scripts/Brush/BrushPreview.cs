@@ -76,8 +76,8 @@ public class BrushPreview : BaseComponent, IBrushContext
             return;
         // Mouse in playable area and Brush paint mode selected.
         if (!MouseHelper.IsMouseUseable(false)
-            || ComponentSingleton<Toolbox>.Instance.CurrentToolType != ToolType.Draw
-            || ComponentSingleton<Toolbox>.Instance.CurrentToolMode != ToolMode.Draw
+            || ComponentSingleton<Toolbox>.Instance.CurrentToolType != Toolbox.ToolType.Paint
+            || ComponentSingleton<Toolbox>.Instance.CurrentToolMode != Toolbox.ToolMode.Tiles
             || ComponentSingleton<Toolbox>.Instance.CurrentPaintMode == Toolbox.PaintMode.Picker)
         {
             ShowObjectPreview(false);

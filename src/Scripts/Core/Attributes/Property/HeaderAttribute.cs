@@ -9,5 +9,12 @@ public class HeaderAttribute : PropertyAttribute
         SubHeader = subHeader;
     }
 
+    public HeaderAttribute(string header)
+    {
+        Header = header;
+    }
+
     public bool SubHeader { get; private set; }
+
+    public string Header { get; private set; }
 }

@@ -1,6 +1,4 @@
-using Framework.EditorScripts;
 using Framework.Events;
-using TileSystem.Runtime;
 using UnityEngine;
 using UnityEngine.Serialization;
 

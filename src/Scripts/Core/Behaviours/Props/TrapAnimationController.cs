@@ -1,8 +1,4 @@
 using System;
-using Framework.EditorScripts;
-using Framework.Graphics;
-using Framework.Managers;
-using TileSystem.Runtime;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Object = UnityEngine.Object;

@@ -64,10 +64,10 @@ public class ZombieBehaviour : CharacterBehaviour
                 {
                     switch (Mutation.StartMutation)
                     {
-                        case StartMutation.None:
+                        case global::StartMutation.None:
                             SetStatic();
                             break;
-                        case StartMutation.Tank:
+                        case global::StartMutation.Tank:
                         {
                             if (mutationBehaviour is TankBehaviour tankBehaviour)
                             {
@@ -77,7 +77,7 @@ public class ZombieBehaviour : CharacterBehaviour
 
                             continue;
                         }
-                        case StartMutation.Climber:
+                        case global::StartMutation.Climber:
                         {
                             if (mutationBehaviour is ClimberBehaviour tankBehaviour && !tankBehaviour.IsStatic)
                             {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using Framework.Events;
-using Gameplay.BossHanaDLC.Animations.Chemist;
 using UnityEngine;
 
 [SerializeInEditor("Boss Chemist Final", true)]

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityModule;
 
 public class DeleteOnDespawn : BaseComponent
 {

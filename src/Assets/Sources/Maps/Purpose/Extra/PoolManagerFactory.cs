@@ -1,7 +1,5 @@
 using Rotorz.Tile;
 using UnityEngine;
-using UnityModule;
-using UnityModules.Manager;
 
 [AddComponentMenu("RTS Extras/PoolManager/Object Factory")]
 public class PoolManagerFactory : BaseComponent, IObjectFactory

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityModule;
-using UnityModules.Manager;
 
 public class PoolRetriever : BaseComponent
 {

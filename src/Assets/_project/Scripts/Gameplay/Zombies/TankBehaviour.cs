@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Extensions;
 using Rotorz.Tile;
 
 [RequireComponent(typeof(TankAnimationController))]
@@ -340,7 +339,7 @@ public class TankBehaviour : ZombieBehaviour {
     }
 
     void OnDespawned() {
-        this.Reset<ResetTankBehaviour, TankBehaviour>();
+        this.Reset<ResetTankBehaviour, TankBehaviour>(this);
     }
 
     public override BaseComponent.IResetComponent<BaseComponent> Save() {

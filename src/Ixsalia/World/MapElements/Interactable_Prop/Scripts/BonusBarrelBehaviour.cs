@@ -1,4 +1,5 @@
 using UnityEngine;
+using Framework.Events;
 
 /// <summary>
 /// Encapsulates the prop behaviour

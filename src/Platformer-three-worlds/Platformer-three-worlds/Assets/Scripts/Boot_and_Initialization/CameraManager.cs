@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using Rotorz.Tile;
-using Rotorz.Tile.Examples;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 

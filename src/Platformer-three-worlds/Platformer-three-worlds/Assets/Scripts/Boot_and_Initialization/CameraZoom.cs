@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using Rotorz.Tile;
-using Rotorz.Tile.Examples;
 using UnityEngine;
 
 public class CameraZoom : ComponentSingleton<CameraZoom>

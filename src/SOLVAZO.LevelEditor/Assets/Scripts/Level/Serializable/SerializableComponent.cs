@@ -90,7 +90,7 @@ public class SerializableComponent
 				foreach (var member in ReflectionHelper.GetMembers(type,
 					BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy
 					| BindingFlags.GetField | BindingFlags.GetProperty,
-					typeof(SerializeInEditorAttribute)))
+					new[] { typeof(SerializeInEditorAttribute) }))
 				{
 					serializableComponent.AddField(member.Name, ReflectionHelper.GetMemberValue(member, component));
 				}

@@ -124,7 +124,7 @@ public class SerializableGameObject
     /// </summary>
     /// <param name="go">Go.</param>
     /// <param name="includeChildren">If set to <c>true</c> include children.</param>
-    public void SetGameObjectValues(GameObject go, bool includeChildren)
+    public void SetGameObjectValues(GameObject go, bool includeChildren = true)
     {
         SetGameObjectValues(go, true, includeChildren, this.IdentifiedObjects);
     }

@@ -150,7 +150,7 @@ public partial class TankMutation : CharacterMutation
 	{
 		base.StartMutation(character);
 		character.StartCoroutine(StartMutationDelayed(character));
-		UpdateSpeeds(character, isReset: false);
+		UpdateSpeeds(character, false);
 	}
 
 	private System.Collections.IEnumerator StartMutationDelayed(Character character)
@@ -175,7 +175,7 @@ public partial class TankMutation : CharacterMutation
 		TankBehaviour tankBehaviour = behaviour as TankBehaviour;
 		tankBehaviour.TankMutation = this;
 		tankBehaviour.Freeze();
-		tankBehaviour.EnableSenses(enabled: false);
+		tankBehaviour.EnableSenses(false);
 		tankBehaviour.Mover.Stop();
 		return tankBehaviour;
 	}
@@ -285,7 +285,7 @@ public partial class TankMutation : CharacterMutation
 	public override void CancelMutation(Character character)
 	{
 		base.CancelMutation(character);
-		UpdateSpeeds(character, isReset: true);
+		UpdateSpeeds(character, true);
 		reseter.Reset(character.Behaviour);
 	}
 }

@@ -1,4 +1,3 @@
-using C5;
 using UnityEngine;
 using UnityEngine.Events;
 using System.Collections.Generic;

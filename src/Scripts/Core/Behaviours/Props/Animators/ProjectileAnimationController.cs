@@ -1,4 +1,3 @@
-using Framework.Managers;
 using UnityEngine;
 
 public class ProjectileAnimationController : BaseComponent

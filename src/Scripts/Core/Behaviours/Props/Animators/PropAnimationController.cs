@@ -1,5 +1,3 @@
-using Framework.Graphics;
-using TileSystem.Runtime;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -1,7 +1,4 @@
-using Framework.EditorScripts;
 using Framework.Events;
-using Framework.Graphics;
-using TileSystem.Runtime;
 using UnityEngine;
 
 public class StairAnimationController : PropAnimationController<StairBehaviour>
@@ -43,11 +40,11 @@ public class StairAnimationController : PropAnimationController<StairBehaviour>
     
     public void MouseEnter()
     {
-        SetSpriteColor(hoveredColor, 0.15f, lerp: true);
+        SetSpriteColor(hoveredColor, 0.15f);
     }
 
     public void MouseExit()
     {
-        SetSpriteColor(defaultColor, 0.15f, lerp: true);
+        SetSpriteColor(defaultColor, 0.15f);
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using DG.Tweening;
-using GameUtils;
-using Pool;
 
 /// <summary>
 /// Inherited from CharacterAnimationController

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using DG.Tweening;
-using GameUtils;
-using Pool;
 using UnityEngine;
 using SOLVAZO.LevelEditor;
 

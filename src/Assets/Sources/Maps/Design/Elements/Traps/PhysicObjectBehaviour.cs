@@ -3,10 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
-using UnityModule;
-using UnityModules.Extension;
-using UnityModules.Helper;
-using UnityModules.Manager;
 using Object = UnityEngine.Object;
 
 [SerializeInEditor("Barrel")]

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using UnityModule;
-using UnityModules.Extension;
 
 [SerializeInEditor("Physic Trap")]
 public class PhysicTrap : BaseComponent,ITrigger2D, IDeserializable

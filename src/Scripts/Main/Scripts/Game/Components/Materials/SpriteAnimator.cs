@@ -219,7 +219,7 @@ public class SpriteAnimator : BaseComponent
 	{
 		if (frame.shaderAnimator != null)
 		{
-			frame.shaderAnimator.Play(this);
+			((ShaderAnimator)frame.shaderAnimator).Play(this);
 		}
 	}
 
@@ -580,7 +580,7 @@ public class SpriteAnimator : BaseComponent
 
 	private void PlayEffect(tk2dSpriteAnimationFrame.AttachedEffect attachedEffect, Transform point)
 	{
-		VisualEffect effect = (attachedEffect.RandomEffect ? attachedEffect.RandomVisualEffects.GetRandom() : attachedEffect.VisualEffect);
+		VisualEffect effect = (VisualEffect)(attachedEffect.RandomEffect ? attachedEffect.RandomVisualEffects.GetRandom() : attachedEffect.VisualEffect);
 		Transform transform = null;
 		if (effect != null)
 		{

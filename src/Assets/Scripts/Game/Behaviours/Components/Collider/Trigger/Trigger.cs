@@ -15,7 +15,7 @@ public class Trigger : BaseComponent, IActivable, IDeserializable {
 	[SerializeField, Range(0.0001f, 60), FormerlySerializedAs("Frequency")]
 	private float frequency = 60;
 
-	[SerializeField, ReadOnly(isReadOnly: true)]
+	[SerializeField, ReadOnly(true)]
 	private TriggerType Type;
 
 	[MinAttribute(0.0f)]
@@ -50,7 +50,7 @@ public class Trigger : BaseComponent, IActivable, IDeserializable {
 	[SerializeField]
 	private bool detectTiles = false;
 
-	[SerializeField, ReadOnly(isReadOnly: false)]
+	[SerializeField, ReadOnly(false)]
 	private TriggerEffect[] effects;
 
 	public TriggerEffect[] Effects {
@@ -240,7 +240,7 @@ public class Trigger : BaseComponent, IActivable, IDeserializable {
 					var effect = effects[i];
 					if (effect.Started) {
 						effect.DetectedGameObjects = detectedObjects;
-						effect.ApplyEffect(detectedObjects, detectedTiles, storeDetectedObjects: false);
+						effect.ApplyEffect(detectedObjects, detectedTiles);
 					}
 				}
 			}
@@ -342,7 +342,7 @@ public class Trigger : BaseComponent, IActivable, IDeserializable {
 
 	private void ApplyEffect(HashedArrayList<GameObject> objects, HashedArrayList<Tile> tiles) {
 		for (int i = 0; i < effects.Length; i++) {
-			effects[i].ApplyEffect(objects, tiles, storeDetectedObjects: false);
+			effects[i].ApplyEffect(objects, tiles);
 		}
 	}
 
@@ -434,6 +434,7 @@ public class Trigger : BaseComponent, IActivable, IDeserializable {
 }
 
 public class EmptyDetection : TriggerDetection {
+	public override HashedArrayList<GameObject> FindGameObjects() { return new HashedArrayList<GameObject>(); }
 }
 
 public class EmptyEffect : TriggerEffect {}

@@ -1,6 +1,5 @@
 using Framework.Events;
 using UnityEngine;
-using UnityEngine.Animations;
 using UnityEngine.SceneManagement;
 
 [DisallowMultipleComponent]

@@ -21,7 +21,7 @@ public class TutorialLoaderAnimationController : PropAnimationController<Tutoria
 
 		DefaultAnimationLibrary = animationLib;
 		EventHandler.RegisterEndEvent(startAnimation, () => {
-			Play(activeAnimation, null, loop: false, skipQueue: true);
+			Play(activeAnimation, null, false, true);
 		});
 		EventHandler.RegisterEndEvent(stopAnimation, () => {
 			Animator.Renderer.enabled = false;
@@ -33,22 +33,22 @@ public class TutorialLoaderAnimationController : PropAnimationController<Tutoria
 
 	public void PlayStart() {
 		Animator.Renderer.enabled = true;
-		Play(startAnimation, null, loop: false, skipQueue: true);
+		Play(startAnimation, null, false, true);
 	}
 
 	public void PlayStop() {
-		Play(stopAnimation, null, loop: false, skipQueue: true);
+		Play(stopAnimation, null, false, true);
 	}
 
 	public void MouseEnter() {
 		if (Behaviour.IsActive) {
-			Play(interableAnimation, null, loop: false, skipQueue: true);
+			Play(interableAnimation, null, false, true);
 		}
 	}
 
 	public void MouseExit() {
 		if (Behaviour.IsActive) {
-			Play(activeAnimation, null, loop: false, skipQueue: true);
+			Play(activeAnimation, null, false, true);
 		}
 	}
 }

@@ -1,8 +1,6 @@
 using System;
 using DG.Tweening;
 using Framework.Events;
-using Framework.Util;
-using Gameplay.Components.Interactables;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;

@@ -1,5 +1,4 @@
 using System.Collections;
-using Framework.Util;
 using UnityEngine;
 
 [SerializeInEditor("Mine")]

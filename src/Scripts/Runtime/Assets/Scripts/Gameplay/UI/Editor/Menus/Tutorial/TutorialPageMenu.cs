@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static SOLVAZO.LevelEditor.TutorialSettings;
+using static TutorialSettings;
 
 namespace SOLVAZO.LevelEditor
 {

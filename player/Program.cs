@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The start: a console host that does Unity's part. It loads the first scene (Init) with its real objects and runs the
+/// engine stand-in's player loop, printing what the game logs, until Application.Quit() is called or the frame count
+/// given as the first argument (default 600, ten seconds of game time) runs out.
+/// </summary>
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
+        InitScene.Load();
+        int ran = EngineLoop.Run(frames);
+        Console.WriteLine("Player: stopped after " + ran + " frames in scene '" + SceneManager.GetActiveScene().name + "'.");
+        return 0;
+    }
+}

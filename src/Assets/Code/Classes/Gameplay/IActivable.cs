@@ -1,0 +1,11 @@
+/// <summary>
+/// Object that can be activated and deactivated.
+/// </summary>
+public interface IActivable
+{
+    bool IsActive { get; }
+
+    void SetActive();
+
+    void SetActive(bool state);
+}

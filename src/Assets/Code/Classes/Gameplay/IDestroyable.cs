@@ -1,0 +1,7 @@
+/// <summary>
+/// Object that can be destroyed.
+/// </summary>
+public interface IDestroyable
+{
+    void Destroy();
+}

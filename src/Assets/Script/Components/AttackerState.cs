@@ -1,0 +1,10 @@
+public enum AttackerState
+{
+    Idle,
+    StartAiming,
+    Aiming,
+    Attacking,
+    FinishAttack,
+    Busy,
+    Depleted
+}

@@ -1,0 +1,5 @@
+public enum StairPosition
+{
+    Bottom,
+    Top
+}

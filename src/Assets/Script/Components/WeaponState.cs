@@ -1,0 +1,7 @@
+public enum WeaponState
+{
+    Idle,
+    Firing,
+    Reloading,
+    Empty
+}

@@ -1,0 +1,6 @@
+public enum DirectionAxis
+{
+    X,
+    Y,
+    Z
+}

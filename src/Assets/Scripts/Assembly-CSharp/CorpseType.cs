@@ -1,0 +1,5 @@
+public enum CorpseType
+{
+    Zombie,
+    Human
+}

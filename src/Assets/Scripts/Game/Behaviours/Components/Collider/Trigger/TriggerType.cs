@@ -1,0 +1,7 @@
+public enum TriggerType
+{
+    ManualActivation,
+    DelayedActivation,
+    Repeat,
+    DelayedRepeat
+}

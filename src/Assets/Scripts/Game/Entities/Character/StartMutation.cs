@@ -1,0 +1,6 @@
+public enum StartMutation
+{
+    None,
+    Climber,
+    Tank
+}

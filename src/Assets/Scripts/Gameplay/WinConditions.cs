@@ -1,0 +1,5 @@
+public enum WinConditions
+{
+    AnyCompleted,
+    BothCompleted,
+}

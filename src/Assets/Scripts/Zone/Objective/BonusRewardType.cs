@@ -1,0 +1,6 @@
+public enum BonusRewardType
+{
+    Dna,
+    Mutation,
+    Both
+}

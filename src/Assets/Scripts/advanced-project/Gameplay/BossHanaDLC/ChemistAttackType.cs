@@ -1,0 +1,5 @@
+public enum ChemistAttackType
+{
+    LongSweep,
+    Inhale
+}

@@ -1,0 +1,8 @@
+public enum ChemistCollider
+{
+    Eye,
+    PoppedEye,
+    Teeth,
+    Heart,
+    HeartShell
+}

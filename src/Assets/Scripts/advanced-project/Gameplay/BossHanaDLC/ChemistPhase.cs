@@ -1,0 +1,6 @@
+public enum ChemistPhase
+{
+    Limbo,
+    Phase1,
+    Phase2
+}

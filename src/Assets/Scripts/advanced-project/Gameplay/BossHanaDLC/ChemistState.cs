@@ -1,0 +1,9 @@
+public enum ChemistState
+{
+    Inactive,
+    Idle,
+    Attacking,
+    Inhale,
+    PhaseChange,
+    Dead
+}

@@ -1,0 +1,7 @@
+public enum DoorState
+{
+    Close,
+    Opening,
+    Open,
+    Closing
+}

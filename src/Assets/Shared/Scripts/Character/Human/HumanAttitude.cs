@@ -1,0 +1,6 @@
+public enum HumanAttitude
+{
+    Neutral,
+    Combative,
+    Fearfull
+}

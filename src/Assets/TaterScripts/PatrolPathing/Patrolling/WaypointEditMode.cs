@@ -1,0 +1,8 @@
+public enum WaypointEditMode
+{
+    Default,
+    Placing,
+    Inserting,
+    Moving,
+    End,
+}

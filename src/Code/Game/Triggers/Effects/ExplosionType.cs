@@ -1,0 +1,7 @@
+public enum ExplosionType
+{
+    Single,
+    Frags,
+    Fragmentation,
+    Continuous
+}

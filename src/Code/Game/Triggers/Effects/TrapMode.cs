@@ -1,0 +1,5 @@
+public enum TrapMode
+{
+    Kill,
+    DamageOverTime
+}

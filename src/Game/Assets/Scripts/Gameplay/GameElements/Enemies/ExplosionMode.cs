@@ -1,0 +1,5 @@
+public enum ExplosionMode
+{
+    Impact,
+    Mine
+}

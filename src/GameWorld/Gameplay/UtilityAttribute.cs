@@ -1,0 +1,6 @@
+/// <summary>
+/// Extra utilities a <see cref="SignalReceiverAttribute"/> method can declare.
+/// </summary>
+public enum UtilityAttribute
+{
+}

@@ -1,0 +1,12 @@
+public enum BrainAttackType
+{
+    LeftSweep,
+    RightSweep,
+    FullLeftSweep,
+    FullRightSweep,
+    AttackLeftTop,
+    AttackRightTop,
+    AttackLeftCannon,
+    AttackRightCannon,
+    CircularAttack
+}

@@ -1,0 +1,7 @@
+public enum BrainCollider
+{
+    LeftLobe,
+    RightLobe,
+    LeftShield,
+    RightShield
+}

@@ -1,0 +1,7 @@
+public enum BrainPhase
+{
+    Cutscene,
+    Phase1,
+    Phase2,
+    Phase3
+}

@@ -1,0 +1,7 @@
+public enum BrainState
+{
+    Inactive,
+    Idle,
+    Attacking,
+    Dead
+}

@@ -1,0 +1,7 @@
+public enum TrapRenderMode
+{
+    None,
+    Tiled,
+    Sliced,
+    SlicedAndTiled
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Entity that can be broken.
+/// </summary>
+public interface IBreakable
+{
+    void Break();
+}

@@ -1,0 +1,26 @@
+/// <summary>
+/// The stats of an ended level shown by the end screens and carried to the next level.
+/// </summary>
+public struct EndGameParam
+{
+    public EndLevelState EndLevelState;
+
+    public Chapter CurrentLevelChapter;
+    public Level CurrentLevel;
+
+    public Chapter NextLevelChapter;
+    public Level NextLevel;
+
+    public LocalizableString Title;
+    public LocalizableString Challenge;
+    public bool ChallengeComplete;
+
+    public string HumanKilled;
+    public string TotalHuman;
+    public string RemainingZombie;
+    public string TotalZombie;
+    public string Time;
+
+    public bool Unlock;
+    public float LoadDelay;
+}

@@ -1,0 +1,7 @@
+public enum EndLevelState
+{
+    None,
+    Won,
+    Completed,
+    Lost,
+}

@@ -1,0 +1,11 @@
+// Stand-in for Rotorz Tile System: IBrushContext, where a brush is about to paint (used for previews).
+namespace Rotorz.Tile
+{
+    public interface IBrushContext
+    {
+        TileSystem TileSystem { get; }
+        Brush Brush { get; }
+        int Row { get; }
+        int Column { get; }
+    }
+}

@@ -1,0 +1,120 @@
+// Stand-in for the Unity engine: Graphic and MaskableGraphic, the base of UI visuals; they keep colour and state and draw nothing.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] private Material m_Material;
+
+        [SerializeField] private Color m_Color = Color.white;
+
+        [SerializeField] private bool m_RaycastTarget = true;
+
+        private CanvasRenderer m_CanvasRenderer;
+
+        public virtual Color color
+        {
+            get => m_Color;
+            set
+            {
+                if (m_Color == value)
+                {
+                    return;
+                }
+                m_Color = value;
+                SetVerticesDirty();
+            }
+        }
+
+        public virtual bool raycastTarget
+        {
+            get => m_RaycastTarget;
+            set => m_RaycastTarget = value;
+        }
+
+        public virtual Material material
+        {
+            get => m_Material;
+            set => m_Material = value;
+        }
+
+        public RectTransform rectTransform => transform as RectTransform;
+
+        public Canvas canvas => GetComponentInParent<Canvas>();
+
+        public CanvasRenderer canvasRenderer
+        {
+            get
+            {
+                if (m_CanvasRenderer == null)
+                {
+                    m_CanvasRenderer = GetComponent<CanvasRenderer>();
+                    if (m_CanvasRenderer == null)
+                    {
+                        m_CanvasRenderer = gameObject.AddComponent<CanvasRenderer>();
+                    }
+                }
+                return m_CanvasRenderer;
+            }
+        }
+
+        public virtual void SetAllDirty()
+        {
+            SetLayoutDirty();
+            SetVerticesDirty();
+            SetMaterialDirty();
+        }
+
+        public virtual void SetLayoutDirty()
+        {
+        }
+
+        public virtual void SetVerticesDirty()
+        {
+        }
+
+        public virtual void SetMaterialDirty()
+        {
+        }
+
+        public virtual void SetNativeSize()
+        {
+        }
+
+        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
+        {
+            CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);
+        }
+
+        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha, bool useRGB)
+        {
+            if (!useRGB && !useAlpha)
+            {
+                return;
+            }
+            var current = canvasRenderer.GetColor();
+            canvasRenderer.SetColor(new Color(
+                useRGB ? targetColor.r : current.r,
+                useRGB ? targetColor.g : current.g,
+                useRGB ? targetColor.b : current.b,
+                useAlpha ? targetColor.a : current.a));
+        }
+
+        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
+        {
+            CrossFadeColor(new Color(1f, 1f, 1f, alpha), duration, ignoreTimeScale, true, false);
+        }
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+        [SerializeField] private bool m_Maskable = true;
+
+        public bool maskable
+        {
+            get => m_Maskable;
+            set => m_Maskable = value;
+        }
+    }
+}

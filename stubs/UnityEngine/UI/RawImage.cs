@@ -1,0 +1,30 @@
+// Stand-in for the Unity engine: the UI RawImage graphic; it keeps its texture and UV rectangle and draws nothing.
+namespace UnityEngine.UI
+{
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] private Texture m_Texture;
+
+        [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
+
+        public Texture texture
+        {
+            get => m_Texture;
+            set
+            {
+                if (m_Texture == value)
+                {
+                    return;
+                }
+                m_Texture = value;
+                SetAllDirty();
+            }
+        }
+
+        public Rect uvRect
+        {
+            get => m_UVRect;
+            set => m_UVRect = value;
+        }
+    }
+}

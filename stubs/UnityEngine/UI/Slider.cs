@@ -1,0 +1,160 @@
+// Stand-in for the Unity engine: the UI Slider; value is clamped to [minValue, maxValue], rounded when wholeNumbers, and reported through onValueChanged.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
+    {
+        public enum Direction
+        {
+            LeftToRight = 0,
+            RightToLeft = 1,
+            BottomToTop = 2,
+            TopToBottom = 3
+        }
+
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        [SerializeField] private RectTransform m_FillRect;
+
+        [SerializeField] private RectTransform m_HandleRect;
+
+        [SerializeField] private Direction m_Direction = Direction.LeftToRight;
+
+        [SerializeField] private float m_MinValue;
+
+        [SerializeField] private float m_MaxValue = 1f;
+
+        [SerializeField] private bool m_WholeNumbers;
+
+        [SerializeField] protected float m_Value;
+
+        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public RectTransform fillRect
+        {
+            get => m_FillRect;
+            set => m_FillRect = value;
+        }
+
+        public RectTransform handleRect
+        {
+            get => m_HandleRect;
+            set => m_HandleRect = value;
+        }
+
+        public Direction direction
+        {
+            get => m_Direction;
+            set => m_Direction = value;
+        }
+
+        public float minValue
+        {
+            get => m_MinValue;
+            set
+            {
+                if (m_MinValue == value)
+                {
+                    return;
+                }
+                m_MinValue = value;
+                Set(m_Value, true);
+            }
+        }
+
+        public float maxValue
+        {
+            get => m_MaxValue;
+            set
+            {
+                if (m_MaxValue == value)
+                {
+                    return;
+                }
+                m_MaxValue = value;
+                Set(m_Value, true);
+            }
+        }
+
+        public bool wholeNumbers
+        {
+            get => m_WholeNumbers;
+            set
+            {
+                if (m_WholeNumbers == value)
+                {
+                    return;
+                }
+                m_WholeNumbers = value;
+                Set(m_Value, true);
+            }
+        }
+
+        public virtual float value
+        {
+            get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
+            set => Set(value, true);
+        }
+
+        public float normalizedValue
+        {
+            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
+            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
+        }
+
+        public SliderEvent onValueChanged
+        {
+            get => m_OnValueChanged;
+            set => m_OnValueChanged = value;
+        }
+
+        public virtual void SetValueWithoutNotify(float input)
+        {
+            Set(input, false);
+        }
+
+        protected virtual void Set(float input, bool sendCallback = true)
+        {
+            var newValue = ClampValue(input);
+            if (m_Value == newValue)
+            {
+                return;
+            }
+            m_Value = newValue;
+            if (sendCallback)
+            {
+                m_OnValueChanged.Invoke(newValue);
+            }
+        }
+
+        private float ClampValue(float input)
+        {
+            var newValue = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
+            if (m_WholeNumbers)
+            {
+                newValue = Mathf.Round(newValue);
+            }
+            return newValue;
+        }
+
+        public void SetDirection(Direction direction, bool includeRectLayouts)
+        {
+            m_Direction = direction;
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnInitializePotentialDrag(PointerEventData eventData)
+        {
+            eventData.useDragThreshold = false;
+        }
+    }
+}

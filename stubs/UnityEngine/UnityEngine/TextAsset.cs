@@ -1,0 +1,29 @@
+// Stand-in for the Unity engine: TextAsset, a text or binary resource.
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        private readonly byte[] m_Bytes;
+
+        public TextAsset() : this("")
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            m_Bytes = Encoding.UTF8.GetBytes(text ?? "");
+        }
+
+        internal TextAsset(byte[] bytes)
+        {
+            m_Bytes = bytes ?? new byte[0];
+        }
+
+        public string text => Encoding.UTF8.GetString(m_Bytes);
+        public byte[] bytes => (byte[])m_Bytes.Clone();
+
+        public override string ToString() => text;
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for the Unity engine: UnityException, the exception the engine throws for misuse.
+using System;
+
+namespace UnityEngine
+{
+    public class UnityException : Exception
+    {
+        public UnityException()
+        {
+        }
+
+        public UnityException(string message) : base(message)
+        {
+        }
+
+        public UnityException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for Vectrosity: how line segments are joined and laid out.
+namespace Vectrosity
+{
+    public enum Joins
+    {
+        Fill,
+        Weld,
+        None
+    }
+
+    public enum LineType
+    {
+        Continuous,
+        Discrete,
+        Points
+    }
+}
