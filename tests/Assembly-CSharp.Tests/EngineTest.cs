@@ -5,21 +5,24 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each test starts from an empty engine whose data folder is a new temporary folder.</summary>
+/// <summary>
+/// Each test starts from an empty engine and an empty data folder. The folder is the same for the whole run, since the
+/// game keeps the paths it builds under it in static fields.
+/// </summary>
 public abstract class EngineTest : IDisposable
 {
-    protected readonly string DataRoot = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+    protected static readonly string DataRoot = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 
     protected EngineTest()
     {
         EngineLoop.Reset();
+        if (Directory.Exists(DataRoot))
+            Directory.Delete(DataRoot, true);
         Application.SetDataRoot(DataRoot);
     }
 
     public void Dispose()
     {
         EngineLoop.Reset();
-        if (Directory.Exists(DataRoot))
-            Directory.Delete(DataRoot, true);
     }
 }

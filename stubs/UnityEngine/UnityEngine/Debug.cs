@@ -33,7 +33,7 @@ namespace UnityEngine
 
         public static void LogErrorFormat(Object context, string format, params object[] args) => LogErrorFormat(format, args);
 
-        public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + (exception == null ? "Null" : exception.GetType().FullName + ": " + exception.Message));
+        public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + (exception == null ? "Null" : exception.GetType().FullName + ": " + exception.Message + "\n" + exception.StackTrace));
 
         public static void LogException(Exception exception, Object context) => LogException(exception);
     }

@@ -35,6 +35,7 @@ namespace UnityEngine
             Coroutine.ResumeAll(Coroutine.WaitKind.EndOfFrame);
             EngineState.ProcessDestroys();
             SceneManager.ProcessOperations();
+            Input.NextFrame();
             Time.Advance();
         }
 
@@ -59,6 +60,7 @@ namespace UnityEngine
             QualitySettings.ResetState();
             PlayerPrefs.ResetState();
             Resources.ResetState();
+            Input.ResetInputAxes();
         }
     }
 }

@@ -213,9 +213,7 @@ public abstract class UnityDictionary<TKey, TValue> : DrawableDictionary, IDicti
     {
         if (dict == null)
             dict = new Dictionary<TKey, TValue>();
-        dict.GetType().GetField("comparer", 
-                                BindingFlags.DeclaredOnly | BindingFlags.NonPublic | BindingFlags.Instance)
-                                .SetValue(dict, comparer);
+        dict = new Dictionary<TKey, TValue>(dict, comparer);
     }
 
     void ISerializationCallbackReceiver.OnBeforeSerialize()
