@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Rotorz.Tile;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class EditorTests : EngineTest, IDisposable
+{
+    private readonly Execution.Mode sceneMode = Execution.SceneMode;
+    private readonly Brush groundBrush;
+    private readonly LevelElement ground;
+
+    public EditorTests()
+    {
+        UseThisDataRootForLevels();
+        SteamManager.OnInitFailed = () => { }; // as InitManager does: Steam refuses, and the program goes on without it
+        groundBrush = ScriptableObject.CreateInstance<Brush>();
+        groundBrush.name = "ground";
+        ground = ScriptableObject.CreateInstance<LevelElement>();
+        ground.name = "Ground";
+        ground.Brush = groundBrush;
+        ground.AllowedTileSystems = TileSystemLayer.LayerType.Gameplay;
+        var index = ScriptableObject.CreateInstance<LevelElementIndex>();
+        Hand(index, typeof(AssetElementIndex), "elements", new AssetElementDictionary());
+        index.AddAssetElement(ground);
+        LevelElementIndex.Index = index;
+        Resources.Register("Assets/InputSettings", EditorInputs());
+    }
+
+    void IDisposable.Dispose()
+    {
+        Execution.SceneMode = sceneMode;
+        Dispose();
+    }
+
+    [Fact]
+    public void NewLevelPaintedAndSavedLoadsBackWithItsTiles()
+    {
+        LevelEditorManager editor = OpenEditor("new_level", new LevelLoaderManager.NewLevelParams("Meadow", 10, 20, Vector3.one));
+        Assert.True(LevelManager.LevelExists("Meadow"));
+
+        editor.PaintTile(Gameplay(editor), ground, new TileIndex(3, 4), SOLVAZO.LevelEditor.Toolbox.PaintShape.Square, 1);
+        editor.PaintTile(Gameplay(editor), ground, new TileIndex(5, 6), SOLVAZO.LevelEditor.Toolbox.PaintShape.Square, 1);
+        editor.SaveLevel();
+
+        LevelEditorManager reopened = OpenEditor("level", LevelManager.GetLevelByName("Meadow"));
+        TileSystem tiles = Gameplay(reopened);
+        Assert.Equal(20, tiles.ColumnCount);
+        Assert.Same(groundBrush, tiles.GetTileOrNull(3, 4)?.brush);
+        Assert.Same(groundBrush, tiles.GetTileOrNull(5, 6)?.brush);
+        Assert.Null(tiles.GetTileOrNull(4, 4));
+    }
+
+    [Fact]
+    public void ErasingATileRemovesIt()
+    {
+        LevelEditorManager editor = OpenEditor("new_level", new LevelLoaderManager.NewLevelParams("Quarry", 10, 10, Vector3.one));
+        TileSystem tiles = Gameplay(editor);
+        editor.PaintTile(tiles, ground, new TileIndex(2, 2), SOLVAZO.LevelEditor.Toolbox.PaintShape.Square, 1);
+        editor.PaintTile(tiles, ground, new TileIndex(2, 3), SOLVAZO.LevelEditor.Toolbox.PaintShape.Square, 1);
+
+        editor.EraseTile(tiles, new TileIndex(2, 2), SOLVAZO.LevelEditor.Toolbox.PaintShape.Square, 1);
+
+        Assert.Null(tiles.GetTileOrNull(2, 2));
+        Assert.NotNull(tiles.GetTileOrNull(2, 3));
+    }
+
+    [Fact]
+    public void AChapterWithAMissingLevelFailsValidation()
+    {
+        Level level = LevelManager.CreateLevel("Harbour");
+        Chapter chapter = LevelManager.CreateChapter("Coast");
+        chapter.Title = new LocalizableString { Localize = false, Content = "Coast" };
+        AddLevel(chapter, level.Id);
+        Assert.True(ChapterValidator.Validate(chapter, false, out List<string> errors, out _), string.Join("; ", errors));
+
+        AddLevel(chapter, level.Id + 1);
+
+        Assert.False(ChapterValidator.Validate(chapter, false, out errors, out _));
+        Assert.Equal("Level 2 has at least one invalid level assigned", Assert.Single(errors));
+    }
+
+    [Fact]
+    public void PublishingAChapterLocallyWritesItAndItsLevelsThere()
+    {
+        OpenEditor("new_level", new LevelLoaderManager.NewLevelParams("Meadow", 10, 20, Vector3.one));
+        Chapter chapter = LevelManager.CreateChapter("Spring");
+        AddLevel(chapter, LevelManager.GetLevelByName("Meadow").Id);
+        LevelManager.SaveChapter(chapter);
+
+        SOLVAZO.LevelEditor.PublishManager.PublishLocalChapter(chapter);
+        for (int i = 0; i < 200 && UnityEngine.Object.FindObjectOfType<ThreadUpdater>() != null; i++)
+        {
+            System.Threading.Thread.Sleep(10);
+            EngineLoop.Frame();
+        }
+
+        string published = Path.Combine(LevelManager.GetChaptersPath(LevelManager.SourceMode.CustomLevels, true), UserManager.UserId + "." + chapter.Id);
+        Assert.Equal(chapter.Id, Serializer.DeserializeObjectFromFile<Chapter>(Path.Combine(published, "Spring.chp")).Id);
+        Assert.True(File.Exists(Path.Combine(published, "Spring.chpm")));
+        Assert.NotEmpty(Serializer.DeserializeObjectFromFile<SerializableLevel>(Path.Combine(published, "Levels", "Meadow.lvl")).TileSystems);
+    }
+
+    private static void AddLevel(Chapter chapter, ulong levelId)
+    {
+        ChapterLevelContainer container = chapter.AddLevelContainer();
+        container.Title = container.Objective = container.ChallengeTitle = container.Challenge = new LocalizableString { Localize = false, Content = "text" };
+        chapter.AddLevelToContainer(container, new ChapterLevel(levelId));
+    }
+
+    private static TileSystem Gameplay(LevelLoaderManager editor)
+    {
+        return editor.TileSystems[TileSystemLayer.LayerType.Gameplay];
+    }
+
+    /// <summary>Loads the editor scene as the editor menus do (SceneLoader with its parameters), then creates its objects.</summary>
+    private LevelEditorManager OpenEditor(string key, object value)
+    {
+        SceneLoader.Instance.LoadNextScene("EditorMainScene", new LoadingParameters(), Parameters.Set(key, value));
+        SceneLoader.Instance.ReadyToLoad();
+        for (int i = 0; i < 20 && SceneManager.GetActiveScene().name != "EditorMainScene"; i++)
+        {
+            EngineLoop.Frame();
+        }
+        Assert.Equal("EditorMainScene", SceneManager.GetActiveScene().name);
+
+        new GameObject("PlayModeChooser").AddComponent<PlayModeChooser>().CurrentMode = Execution.Mode.Edition;
+        Execution.SceneMode = Execution.Mode.Edition;
+
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        var tileSystems = new GameObject("TileSystems");
+        tileSystems.transform.SetParent(prefabs.transform, false);
+        var gameplay = new GameObject("Gameplay");
+        gameplay.transform.SetParent(tileSystems.transform, false);
+        gameplay.AddComponent<TileSystem>();
+        Hand(gameplay.AddComponent<TileSystemLayer>(), "layer", TileSystemLayer.LayerType.Gameplay);
+        Hand(gameplay.AddComponent<RenamedObject>(), "formerNames", new string[0]);
+        var decorSystems = new GameObject("DecorSystems");
+        decorSystems.transform.SetParent(prefabs.transform, false);
+
+        var inputs = new GameObject("InputContextChooser");
+        inputs.SetActive(false);
+        var chooser = inputs.AddComponent<InputContextChooser>();
+        Hand(chooser, "context", "Editor");
+        Hand(chooser, "setContext", Enum.ToObject(Field(typeof(InputContextChooser), "setContext").FieldType, 1));
+        inputs.SetActive(true);
+
+        var camera = new GameObject("CameraManager");
+        camera.SetActive(false);
+        var cameraManager = camera.AddComponent<CameraManager>();
+        Hand(cameraManager, "bloom", camera.AddComponent<UnityStandardAssets.ImageEffects.Bloom>());
+        Hand(cameraManager, "noise", camera.AddComponent<UnityStandardAssets.ImageEffects.NoiseAndScratches>());
+        Hand(cameraManager, "scroll", camera.AddComponent<CameraScroll>());
+        var zoom = camera.AddComponent<CameraZoom>();
+        Hand(cameraManager, "zoom", zoom);
+        Hand(cameraManager, "mainCamera", camera.AddComponent<Camera>());
+        zoom.Cameras = new List<Camera> { cameraManager.MainCamera };
+        var sky = new GameObject("SkyCamera");
+        sky.transform.SetParent(camera.transform, false);
+        Hand(cameraManager, "skyCamera", sky.AddComponent<Camera>());
+        camera.SetActive(true);
+
+        var objects = new GameObject("GameObjects");
+        var settingsObject = new GameObject("LevelSettings");
+        settingsObject.transform.SetParent(objects.transform, false);
+        settingsObject.SetActive(false);
+        var settings = settingsObject.AddComponent<LevelSettings>();
+        settings.CameraZoom = cameraManager.Zoom;
+        settings.CameraScroll = cameraManager.Scroll;
+        settings.CameraContainer = camera.transform;
+        settingsObject.SetActive(true);
+
+        var managerObject = new GameObject("LevelEditorManager");
+        managerObject.SetActive(false);
+        var editor = managerObject.AddComponent<LevelEditorManager>();
+        Hand(editor, typeof(LevelLoaderManager), "Container", new GameObject("Level").transform);
+        Hand(editor, typeof(LevelLoaderManager), "TileSystemsPrefab", tileSystems.transform);
+        Hand(editor, typeof(LevelLoaderManager), "DecorSystemsPrefab", decorSystems.transform);
+        Hand(editor, typeof(LevelLoaderManager), "GameObjectsContainer", objects.transform);
+        editor.MoverPreview = new GameObject("MoverPreview").AddComponent<tk2dSprite>();
+        managerObject.SetActive(true);
+
+        EngineLoop.Run(3);
+        Assert.True(editor.IsLevelLoaded);
+        return editor;
+    }
+
+    /// <summary>LevelManager keeps the folders of the first data root it saw; point them at this test's one.</summary>
+    private static void UseThisDataRootForLevels()
+    {
+        var levels = (Dictionary<LevelManager.SourceMode, string>)typeof(LevelManager).GetField("LevelsPaths", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        var chapters = (Dictionary<LevelManager.SourceMode, string>)typeof(LevelManager).GetField("ChaptersPaths", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        string save = FileHelper.SaveDataPath, streaming = Application.streamingAssetsPath;
+        levels[LevelManager.SourceMode.OfficialLevels] = Path.Combine(streaming, "Levels/Play");
+        levels[LevelManager.SourceMode.CustomLevels] = Path.Combine(save, "Custom Levels/Play");
+        levels[LevelManager.SourceMode.EditorCustomLevels] = Path.Combine(save, "Custom Levels/Editor");
+        levels[LevelManager.SourceMode.Temp] = Path.Combine(save, "Custom Levels/Temp");
+        chapters[LevelManager.SourceMode.OfficialLevels] = Path.Combine(streaming, "Levels/Play/Chapters");
+        chapters[LevelManager.SourceMode.CustomLevels] = Path.Combine(save, "Custom Levels/Play");
+        chapters[LevelManager.SourceMode.EditorCustomLevels] = Path.Combine(save, "Custom Levels/Editor/Chapters");
+        chapters[LevelManager.SourceMode.Temp] = Path.Combine(save, "Custom Levels/Temp");
+        LevelManager.RebuildIndexes();
+        LevelManager.Mode = LevelManager.SourceMode.EditorCustomLevels;
+    }
+
+    /// <summary>The input settings asset with the editor context and the one action the editor scene reads on creation.</summary>
+    private static InputAsset EditorInputs()
+    {
+        var action = new Framework.Inputs.UserAction();
+        Hand(action, "name", "Drag Camera");
+        var context = new Framework.Inputs.Context();
+        Hand(context, "name", "Editor");
+        object actions = Field(typeof(Framework.Inputs.Context), "actions").GetValue(context);
+        actions.GetType().GetMethod("Add", new[] { typeof(string), typeof(Framework.Inputs.UserAction) }).Invoke(actions, new object[] { "Drag Camera", action });
+        var asset = ScriptableObject.CreateInstance<InputAsset>();
+        object configs = Field(typeof(InputAsset), "configs").GetValue(asset);
+        Type contextsType = configs.GetType().BaseType.GetGenericArguments()[1];
+        object contexts = Activator.CreateInstance(contextsType, true);
+        contextsType.GetMethod("Add", new[] { typeof(string), typeof(Framework.Inputs.Context) }).Invoke(contexts, new object[] { "Editor", context });
+        configs.GetType().GetMethod("Add", new[] { typeof(string), contextsType }).Invoke(configs, new object[] { Framework.Inputs.InputManager.DefaultConfigName, contexts });
+        return asset;
+    }
+
+    private static FieldInfo Field(Type type, string name)
+    {
+        for (; type != null; type = type.BaseType)
+        {
+            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            if (field != null)
+                return field;
+        }
+        throw new MissingFieldException(name);
+    }
+
+    private static void Hand(object target, string field, object value) => Hand(target, target.GetType(), field, value);
+
+    private static void Hand(object target, Type type, string field, object value)
+    {
+        Field(type, field).SetValue(target, value);
+    }
+}
