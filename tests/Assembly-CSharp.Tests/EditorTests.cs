@@ -33,6 +33,9 @@ public class EditorTests : EngineTest, IDisposable
     void IDisposable.Dispose()
     {
         Execution.SceneMode = sceneMode;
+        LevelLoaderManager.OnLevelLoaded = null; // the engine's reset sends no OnDestroy: drop this scene's listeners
+        CameraManager.OnInitialize = null;
+        GameManager.OnChangePause = null;
         Dispose();
     }
 

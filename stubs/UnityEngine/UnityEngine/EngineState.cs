@@ -760,6 +760,17 @@ namespace UnityEngine
 
         internal static void ResetAll()
         {
+            foreach (GameObject go in s_GameObjects.ToArray())
+            {
+                try
+                {
+                    DestroyNow(go);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
             foreach (Coroutine c in Coroutine.s_All.ToArray())
             {
                 c.m_Done = true;
