@@ -15,7 +15,8 @@ public class EditorTests : EngineTest, IDisposable
 
     public EditorTests()
     {
-        UseThisDataRootForLevels();
+        LevelManager.RebuildIndexes();
+        LevelManager.Mode = LevelManager.SourceMode.EditorCustomLevels;
         SteamManager.OnInitFailed = () => { }; // as InitManager does: Steam refuses, and the program goes on without it
         groundBrush = ScriptableObject.CreateInstance<Brush>();
         groundBrush.name = "ground";
@@ -122,13 +123,17 @@ public class EditorTests : EngineTest, IDisposable
     /// <summary>Loads the editor scene as the editor menus do (SceneLoader with its parameters), then creates its objects.</summary>
     private LevelEditorManager OpenEditor(string key, object value)
     {
+        bool loaded = false;
+        Action<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded |= scene.name == "EditorMainScene";
+        SceneManager.sceneLoaded += onLoaded;
         SceneLoader.Instance.LoadNextScene("EditorMainScene", new LoadingParameters(), Parameters.Set(key, value));
         SceneLoader.Instance.ReadyToLoad();
-        for (int i = 0; i < 20 && SceneManager.GetActiveScene().name != "EditorMainScene"; i++)
+        for (int i = 0; i < 20 && !loaded; i++)
         {
             EngineLoop.Frame();
         }
-        Assert.Equal("EditorMainScene", SceneManager.GetActiveScene().name);
+        SceneManager.sceneLoaded -= onLoaded;
+        Assert.True(loaded);
 
         new GameObject("PlayModeChooser").AddComponent<PlayModeChooser>().CurrentMode = Execution.Mode.Edition;
         Execution.SceneMode = Execution.Mode.Edition;
@@ -190,24 +195,6 @@ public class EditorTests : EngineTest, IDisposable
         EngineLoop.Run(3);
         Assert.True(editor.IsLevelLoaded);
         return editor;
-    }
-
-    /// <summary>LevelManager keeps the folders of the first data root it saw; point them at this test's one.</summary>
-    private static void UseThisDataRootForLevels()
-    {
-        var levels = (Dictionary<LevelManager.SourceMode, string>)typeof(LevelManager).GetField("LevelsPaths", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        var chapters = (Dictionary<LevelManager.SourceMode, string>)typeof(LevelManager).GetField("ChaptersPaths", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        string save = FileHelper.SaveDataPath, streaming = Application.streamingAssetsPath;
-        levels[LevelManager.SourceMode.OfficialLevels] = Path.Combine(streaming, "Levels/Play");
-        levels[LevelManager.SourceMode.CustomLevels] = Path.Combine(save, "Custom Levels/Play");
-        levels[LevelManager.SourceMode.EditorCustomLevels] = Path.Combine(save, "Custom Levels/Editor");
-        levels[LevelManager.SourceMode.Temp] = Path.Combine(save, "Custom Levels/Temp");
-        chapters[LevelManager.SourceMode.OfficialLevels] = Path.Combine(streaming, "Levels/Play/Chapters");
-        chapters[LevelManager.SourceMode.CustomLevels] = Path.Combine(save, "Custom Levels/Play");
-        chapters[LevelManager.SourceMode.EditorCustomLevels] = Path.Combine(save, "Custom Levels/Editor/Chapters");
-        chapters[LevelManager.SourceMode.Temp] = Path.Combine(save, "Custom Levels/Temp");
-        LevelManager.RebuildIndexes();
-        LevelManager.Mode = LevelManager.SourceMode.EditorCustomLevels;
     }
 
     /// <summary>The input settings asset with the editor context and the one action the editor scene reads on creation.</summary>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,9 @@ public abstract class EngineTest : IDisposable
         if (Directory.Exists(DataRoot))
             Directory.Delete(DataRoot, true);
         Application.SetDataRoot(DataRoot);
+        // The game's statics outlive an engine reset: clear those that a new start finds unset.
+        SteamManager.OnInitFailed = null;
+        typeof(BaseComponent).GetField("ApplicationClosing", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
     }
 
     public void Dispose()

@@ -9,27 +9,17 @@ public class LevelFilesTests : EngineTest
 {
     public LevelFilesTests()
     {
-        RestartLevelManager();
-        typeof(PlayerProgression).TypeInitializer.Invoke(null, null);
+        LevelManager.RebuildIndexes();
+        LoadProgressionAsAtAStart();
         LevelManager.Mode = LevelManager.SourceMode.Default;
     }
 
-    /// <summary>LevelManager reads its folders once, in its static constructor: move them into this test's data folder and rebuild, as a new start would.</summary>
-    private static void RestartLevelManager()
+    /// <summary>Loads Save.sav as the game does at a start (PlayerProgression's static constructor, which runs only once here).</summary>
+    private static void LoadProgressionAsAtAStart()
     {
-        foreach (string field in new[] { "LevelsPaths", "ChaptersPaths" })
-        {
-            var paths = (System.Collections.Generic.Dictionary<LevelManager.SourceMode, string>)typeof(LevelManager).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            foreach (LevelManager.SourceMode mode in paths.Keys.ToList().Where(mode => paths[mode] != null))
-            {
-                string path = paths[mode].Replace('\\', '/');
-                int persistent = path.IndexOf("/persistent/"), streaming = path.IndexOf("/Data/StreamingAssets/");
-                paths[mode] = persistent >= 0
-                    ? Path.Combine(FileHelper.SaveDataPath, path.Substring(persistent + "/persistent/".Length))
-                    : Path.Combine(Application.streamingAssetsPath, path.Substring(streaming + "/Data/StreamingAssets/".Length));
-            }
-        }
-        LevelManager.RebuildIndexes();
+        var arguments = new object[] { new SettingsFile(FileHelper.SaveDataPath, "Save.sav"), null };
+        typeof(PlayerProgression).GetMethod("Load", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, arguments);
+        typeof(PlayerProgression).GetField("defaultProgression", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, arguments[1]);
     }
 
     private static void WriteLevel(string folder, string name, ulong id)
@@ -162,7 +152,7 @@ public class LevelFilesTests : EngineTest
         WriteLevel(LevelManager.CurrentLevelsPath, "Alley", 22);
         CreateChapterWithLevels("First steps", 22, 11);
 
-        RestartLevelManager();
+        LevelManager.RebuildIndexes();
 
         Assert.Equal(new[] { "Alley", "Bridge" }, LevelManager.GetLevels().Select(level => level.Name));
         Assert.Equal("Bridge", LevelManager.GetLevelById(11).Name);
@@ -180,7 +170,7 @@ public class LevelFilesTests : EngineTest
         PlayerProgression.RegisterLevelCompletion(chapter, first, true);
         PlayerProgression.UnlockLevel(chapter, second);
 
-        typeof(PlayerProgression).TypeInitializer.Invoke(null, null);
+        LoadProgressionAsAtAStart();
 
         Assert.True(File.Exists(Path.Combine(FileHelper.SaveDataPath, "Save.sav")));
         Assert.True(PlayerProgression.IsLevelFinished(chapter, first));

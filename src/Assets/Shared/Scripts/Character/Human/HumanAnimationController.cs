@@ -39,6 +39,8 @@ public class HumanAnimationController : CharacterAnimationController<HumanBehavi
         InitializeAnimations(CurrentAnimationAsset);
         IconAnimator.Library = AnimationLibrary;
         IconAnimator.Renderer.enabled = false;
+        EventHandler.RegisterEndEvent("alert", Behaviour.HandleAlert, false);
+        EventHandler.RegisterTriggerEvent("attack_hit", Behaviour.OnAttackHit, false);
     }
 
     public override void OnSacrificeStart()
@@ -202,6 +204,8 @@ public class HumanAnimationController : CharacterAnimationController<HumanBehavi
 
     public override void OnAlert(GameObject alert, Vector3 position, float radius)
     {
+        if (Behaviour.State == BehaviourState.StartAlert)
+            ForcePlay("alert", null, false, false, true);
         PlayIcon("alert");
     }
 
