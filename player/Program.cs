@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -15,6 +16,9 @@ public static class Program
         InitScene.Load();
         int ran = EngineLoop.Run(frames);
         Console.WriteLine("Player: stopped after " + ran + " frames in scene '" + SceneManager.GetActiveScene().name + "'.");
+        // Nothing is drawn here: name the canvases that the screen would show.
+        var shown = UnityEngine.Object.FindObjectsOfType<Canvas>().Select(canvas => canvas.name);
+        Console.WriteLine("Player: canvases shown: " + string.Join(", ", shown) + ".");
         return 0;
     }
 }
