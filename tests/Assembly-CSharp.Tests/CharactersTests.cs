@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static SceneParts;
 
 public class CharactersTests : EngineTest
 {
@@ -77,7 +78,7 @@ static class CharacterPrefab
 
         var configs = Serialized(new MutationsConfig());
         configs.ResetInfos();
-        var baseConfigs = (MutationConfigDictionary)typeof(MutationsConfig).GetField("baseConfigs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(configs);
+        var baseConfigs = Get<MutationConfigDictionary>(configs, "baseConfigs");
         baseConfigs[MutationType.None].AllowedMutations = type;
         var config = Serialized(ScriptableObject.CreateInstance<MutationsConfigAsset>());
         config.MutationConfig = configs;
@@ -227,7 +228,7 @@ static class CharacterPrefab
         return character;
     }
 
-    static SpriteAnimator Animator(GameObject root, string name)
+    internal static SpriteAnimator Animator(GameObject root, string name)
     {
         var go = Child(root, name);
         go.AddComponent<MeshRenderer>();
@@ -238,52 +239,10 @@ static class CharacterPrefab
         return animator;
     }
 
-    static GameObject Child(GameObject root, string name)
+    internal static GameObject Child(GameObject root, string name)
     {
         var go = new GameObject(name);
         go.transform.SetParent(root.transform, false);
         return go;
-    }
-
-    /// <summary>Gives null serialized fields the values Unity's serializer gives them (new instances, empty arrays and strings).</summary>
-    public static T Serialized<T>(T target, int depth = 0)
-    {
-        for (var type = target.GetType(); type != null && type.Assembly != typeof(MonoBehaviour).Assembly; type = type.BaseType)
-        {
-            foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (field.GetValue(target) != null || field.IsDefined(typeof(NonSerializedAttribute), false) || field.IsInitOnly ||
-                    !(field.IsPublic || field.IsDefined(typeof(SerializeField), false)))
-                    continue;
-                var fieldType = field.FieldType;
-                object value = null;
-                if (fieldType == typeof(string))
-                    value = "";
-                else if (fieldType.IsArray)
-                    value = Array.CreateInstance(fieldType.GetElementType(), 0);
-                else if (fieldType.IsClass && !fieldType.IsAbstract && !typeof(UnityEngine.Object).IsAssignableFrom(fieldType) &&
-                         !typeof(Delegate).IsAssignableFrom(fieldType) && depth < 6 &&
-                         (fieldType.IsDefined(typeof(SerializableAttribute), false) || fieldType == typeof(AnimationCurve) || (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))) &&
-                         fieldType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-                    value = Serialized(Activator.CreateInstance(fieldType, true), depth + 1);
-                if (value != null)
-                    field.SetValue(target, value);
-            }
-        }
-        return target;
-    }
-
-    public static void Set(object target, string name, object value)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                field.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
     }
 }

@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static SceneParts;
 
 public class EditorLinkTests : IDisposable
 {
@@ -29,10 +30,6 @@ public class EditorLinkTests : IDisposable
     void IDisposable.Dispose()
     {
         SceneManager.sceneLoaded -= CreateLinkCanvas;
-        if (LinkCanvas.HasInstance())
-            LinkCanvas.Instance.OnDestroy(); // the engine's reset sends no OnDestroy: drop the canvas's static listeners
-        if (EditorPoolManager.HasInstance())
-            EditorPoolManager.Instance.OnDestroy();
         ((IDisposable)scene).Dispose();
     }
 
@@ -48,7 +45,7 @@ public class EditorLinkTests : IDisposable
         filterPrefab.GetComponent<ActivationFilter>().OnFiltered = new SignalSender();
         LevelElement counterElement = Element("Counter", counterPrefab), filterElement = Element("Filter", filterPrefab);
 
-        LevelEditorManager editor = Open("new_level", new LevelLoaderManager.NewLevelParams("Relay", 10, 10, Vector3.one));
+        LevelEditorManager editor = scene.OpenEditor("new_level", new LevelLoaderManager.NewLevelParams("Relay", 10, 10, Vector3.one));
         CreateLinkCanvas(SceneManager.GetActiveScene(), LoadSceneMode.Single);
         TileSystem tiles = editor.TileSystems[TileSystemLayer.LayerType.Gameplay];
         editor.PaintTile(tiles, counterElement, new TileIndex(2, 2), Toolbox.PaintShape.Square, 1);
@@ -66,7 +63,7 @@ public class EditorLinkTests : IDisposable
         EngineLoop.Run(2);
         SceneManager.sceneLoaded += CreateLinkCanvas; // the reopened scene has its canvas before the loaded linkers start
 
-        LevelEditorManager reopened = Open("level", LevelManager.GetLevelByName("Relay"));
+        LevelEditorManager reopened = scene.OpenEditor("level", LevelManager.GetLevelByName("Relay"));
         tiles = reopened.TileSystems[TileSystemLayer.LayerType.Gameplay];
         sender = tiles.GetTileOrNull(2, 2).gameObject;
         receiver = tiles.GetTileOrNull(2, 6).gameObject;
@@ -76,12 +73,6 @@ public class EditorLinkTests : IDisposable
 
         sender.GetComponent<Counter>().Increment();
         Assert.True(receiver.GetComponent<ActivationFilter>().IsActive);
-    }
-
-    private LevelEditorManager Open(string key, object value)
-    {
-        MethodInfo open = typeof(EditorTests).GetMethod("OpenEditor", BindingFlags.Instance | BindingFlags.NonPublic);
-        return (LevelEditorManager)open.Invoke(scene, BindingFlags.DoNotWrapExceptions, null, new[] { key, value }, null);
     }
 
     private static GameObject Prefab(string name, params Type[] components)
@@ -94,10 +85,7 @@ public class EditorLinkTests : IDisposable
         foreach (Type type in components)
             prefab.AddComponent(type);
         foreach (var linker in prefab.GetComponents<BaseComponent>())
-        {
-            Set(linker, "ExcludedComponents", new List<BaseComponent>(), optional: true);
-            Set(linker, "ExcludedGameObjects", new List<GameObject>(), optional: true);
-        }
+            Serialized(linker);
         return prefab;
     }
 
@@ -144,19 +132,4 @@ public class EditorLinkTests : IDisposable
         child.transform.SetParent(parent.transform, false);
         return child.AddComponent<T>();
     }
-
-    private static void Set(object target, string name, object value, bool optional = false)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                field.SetValue(target, value);
-                return;
-            }
-        }
-        Assert.True(optional, "no field " + name);
-    }
 }
-

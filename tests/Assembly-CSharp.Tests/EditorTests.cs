@@ -6,6 +6,7 @@ using Rotorz.Tile;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static SceneParts;
 
 public class EditorTests : EngineTest, IDisposable
 {
@@ -25,16 +26,16 @@ public class EditorTests : EngineTest, IDisposable
         ground.Brush = groundBrush;
         ground.AllowedTileSystems = TileSystemLayer.LayerType.Gameplay;
         var index = ScriptableObject.CreateInstance<LevelElementIndex>();
-        Hand(index, typeof(AssetElementIndex), "elements", new AssetElementDictionary());
+        Set(index, "elements", new AssetElementDictionary());
         index.AddAssetElement(ground);
         LevelElementIndex.Index = index;
-        Resources.Register("Assets/InputSettings", EditorInputs());
+        Resources.Register("Assets/InputSettings", InputSettings("Editor", "Drag Camera", false));
     }
 
     void IDisposable.Dispose()
     {
         Execution.SceneMode = sceneMode;
-        LevelLoaderManager.OnLevelLoaded = null; // the engine's reset sends no OnDestroy: drop this scene's listeners
+        LevelLoaderManager.OnLevelLoaded = null; // not every listener leaves these static events when destroyed
         CameraManager.OnInitialize = null;
         GameManager.OnChangePause = null;
         Dispose();
@@ -121,7 +122,7 @@ public class EditorTests : EngineTest, IDisposable
     }
 
     /// <summary>Loads the editor scene as the editor menus do (SceneLoader with its parameters), then creates its objects.</summary>
-    private LevelEditorManager OpenEditor(string key, object value)
+    internal LevelEditorManager OpenEditor(string key, object value)
     {
         bool loaded = false;
         Action<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded |= scene.name == "EditorMainScene";
@@ -145,31 +146,31 @@ public class EditorTests : EngineTest, IDisposable
         var gameplay = new GameObject("Gameplay");
         gameplay.transform.SetParent(tileSystems.transform, false);
         gameplay.AddComponent<TileSystem>();
-        Hand(gameplay.AddComponent<TileSystemLayer>(), "layer", TileSystemLayer.LayerType.Gameplay);
-        Hand(gameplay.AddComponent<RenamedObject>(), "formerNames", new string[0]);
+        Set(gameplay.AddComponent<TileSystemLayer>(), "layer", TileSystemLayer.LayerType.Gameplay);
+        Set(gameplay.AddComponent<RenamedObject>(), "formerNames", new string[0]);
         var decorSystems = new GameObject("DecorSystems");
         decorSystems.transform.SetParent(prefabs.transform, false);
 
         var inputs = new GameObject("InputContextChooser");
         inputs.SetActive(false);
         var chooser = inputs.AddComponent<InputContextChooser>();
-        Hand(chooser, "context", "Editor");
-        Hand(chooser, "setContext", Enum.ToObject(Field(typeof(InputContextChooser), "setContext").FieldType, 1));
+        Set(chooser, "context", "Editor");
+        Set(chooser, "setContext", Enum.ToObject(Field(typeof(InputContextChooser), "setContext").FieldType, 1));
         inputs.SetActive(true);
 
         var camera = new GameObject("CameraManager");
         camera.SetActive(false);
         var cameraManager = camera.AddComponent<CameraManager>();
-        Hand(cameraManager, "bloom", camera.AddComponent<UnityStandardAssets.ImageEffects.Bloom>());
-        Hand(cameraManager, "noise", camera.AddComponent<UnityStandardAssets.ImageEffects.NoiseAndScratches>());
-        Hand(cameraManager, "scroll", camera.AddComponent<CameraScroll>());
+        Set(cameraManager, "bloom", camera.AddComponent<UnityStandardAssets.ImageEffects.Bloom>());
+        Set(cameraManager, "noise", camera.AddComponent<UnityStandardAssets.ImageEffects.NoiseAndScratches>());
+        Set(cameraManager, "scroll", camera.AddComponent<CameraScroll>());
         var zoom = camera.AddComponent<CameraZoom>();
-        Hand(cameraManager, "zoom", zoom);
-        Hand(cameraManager, "mainCamera", camera.AddComponent<Camera>());
+        Set(cameraManager, "zoom", zoom);
+        Set(cameraManager, "mainCamera", camera.AddComponent<Camera>());
         zoom.Cameras = new List<Camera> { cameraManager.MainCamera };
         var sky = new GameObject("SkyCamera");
         sky.transform.SetParent(camera.transform, false);
-        Hand(cameraManager, "skyCamera", sky.AddComponent<Camera>());
+        Set(cameraManager, "skyCamera", sky.AddComponent<Camera>());
         camera.SetActive(true);
 
         var objects = new GameObject("GameObjects");
@@ -185,51 +186,15 @@ public class EditorTests : EngineTest, IDisposable
         var managerObject = new GameObject("LevelEditorManager");
         managerObject.SetActive(false);
         var editor = managerObject.AddComponent<LevelEditorManager>();
-        Hand(editor, typeof(LevelLoaderManager), "Container", new GameObject("Level").transform);
-        Hand(editor, typeof(LevelLoaderManager), "TileSystemsPrefab", tileSystems.transform);
-        Hand(editor, typeof(LevelLoaderManager), "DecorSystemsPrefab", decorSystems.transform);
-        Hand(editor, typeof(LevelLoaderManager), "GameObjectsContainer", objects.transform);
+        Set(editor, "Container", new GameObject("Level").transform);
+        Set(editor, "TileSystemsPrefab", tileSystems.transform);
+        Set(editor, "DecorSystemsPrefab", decorSystems.transform);
+        Set(editor, "GameObjectsContainer", objects.transform);
         editor.MoverPreview = new GameObject("MoverPreview").AddComponent<tk2dSprite>();
         managerObject.SetActive(true);
 
         EngineLoop.Run(3);
         Assert.True(editor.IsLevelLoaded);
         return editor;
-    }
-
-    /// <summary>The input settings asset with the editor context and the one action the editor scene reads on creation.</summary>
-    private static InputAsset EditorInputs()
-    {
-        var action = new Framework.Inputs.UserAction();
-        Hand(action, "name", "Drag Camera");
-        var context = new Framework.Inputs.Context();
-        Hand(context, "name", "Editor");
-        object actions = Field(typeof(Framework.Inputs.Context), "actions").GetValue(context);
-        actions.GetType().GetMethod("Add", new[] { typeof(string), typeof(Framework.Inputs.UserAction) }).Invoke(actions, new object[] { "Drag Camera", action });
-        var asset = ScriptableObject.CreateInstance<InputAsset>();
-        object configs = Field(typeof(InputAsset), "configs").GetValue(asset);
-        Type contextsType = configs.GetType().BaseType.GetGenericArguments()[1];
-        object contexts = Activator.CreateInstance(contextsType, true);
-        contextsType.GetMethod("Add", new[] { typeof(string), typeof(Framework.Inputs.Context) }).Invoke(contexts, new object[] { "Editor", context });
-        configs.GetType().GetMethod("Add", new[] { typeof(string), contextsType }).Invoke(configs, new object[] { Framework.Inputs.InputManager.DefaultConfigName, contexts });
-        return asset;
-    }
-
-    private static FieldInfo Field(Type type, string name)
-    {
-        for (; type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (field != null)
-                return field;
-        }
-        throw new MissingFieldException(name);
-    }
-
-    private static void Hand(object target, string field, object value) => Hand(target, target.GetType(), field, value);
-
-    private static void Hand(object target, Type type, string field, object value)
-    {
-        Field(type, field).SetValue(target, value);
     }
 }

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 using static CharacterPrefab;
+using static SceneParts;
 
 public class HumanAttackTests : EngineTest
 {
@@ -144,27 +145,24 @@ static class HumanPrefab
     static void Wire(Character human)
     {
         var c = human.Components;
-        var attackerEvents = Serialized(Field(c.Attacker, "events"));
+        var attackerEvents = Serialized(Get<object>(c.Attacker, "events"));
         Event(attackerEvents, "OnTargetAcquired").AddListener(human.OnTargetAcquired);
         Event(attackerEvents, "OnTargetLost").AddListener(human.OnTargetLost);
         Event(attackerEvents, "OnStartAttack").AddListener(human.OnAttackStart);
         Event(attackerEvents, "OnAttack").AddListener(c.Weapon.Fire);
         Event(attackerEvents, "OnStopAiming").AddListener(human.OnStopAiming);
-        var weaponEvents = Serialized(Field(c.Weapon, "events"));
+        var weaponEvents = Serialized(Get<object>(c.Weapon, "events"));
         Event(weaponEvents, "OnFire").AddListener(human.OnAttack);
         Event(weaponEvents, "OnEmptyMag").AddListener(human.OnMagazineEmpty);
         Event(weaponEvents, "OnReloaded").AddListener(human.OnReloaded);
-        var signalEvents = Serialized(Field(c.Vision.GetComponent<SignalEffect>(), "events"));
-        ((GameObjectEvent)Field(signalEvents, "OnDetected")).AddListener(human.OnVision);
-        ((GameObjectEvent)Field(signalEvents, "OnDetectedExit")).AddListener(human.OnVisionLost);
+        var signalEvents = Serialized(Get<object>(c.Vision.GetComponent<SignalEffect>(), "events"));
+        Get<GameObjectEvent>(signalEvents, "OnDetected").AddListener(human.OnVision);
+        Get<GameObjectEvent>(signalEvents, "OnDetectedExit").AddListener(human.OnVisionLost);
         c.Health.OnDamage.AddListener(p => human.OnDamage(p));
         c.Health.OnDie.AddListener(p => human.OnDie(p));
     }
 
-    static object Field(object target, string name) =>
-        target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
-
-    static UnityEngine.Events.UnityEvent Event(object events, string name) => (UnityEngine.Events.UnityEvent)Field(events, name);
+    static UnityEngine.Events.UnityEvent Event(object events, string name) => Get<UnityEngine.Events.UnityEvent>(events, name);
 
     static tk2dSpriteAnimationClip Clip(string name, string hitEvent)
     {
@@ -184,22 +182,5 @@ static class HumanPrefab
         var trigger = Child(root, name).AddComponent<Trigger>();
         trigger.Detection = (TriggerDetection)trigger.gameObject.AddComponent(detection);
         return trigger;
-    }
-
-    static SpriteAnimator Animator(GameObject root, string name)
-    {
-        var go = Child(root, name);
-        go.AddComponent<MeshRenderer>();
-        go.AddComponent<tk2dSprite>();
-        var animator = go.AddComponent<SpriteAnimator>();
-        Set(animator, "animator", go.AddComponent<tk2dSpriteAnimator>());
-        return animator;
-    }
-
-    static GameObject Child(GameObject root, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(root.transform, false);
-        return go;
     }
 }

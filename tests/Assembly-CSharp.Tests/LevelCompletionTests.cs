@@ -6,6 +6,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static SceneParts;
 
 public class LevelCompletionTests : EngineTest, IDisposable
 {
@@ -13,7 +14,7 @@ public class LevelCompletionTests : EngineTest, IDisposable
 
     public LevelCompletionTests()
     {
-        // Static events outlive the objects of earlier tests (the engine reset sends no OnDestroy).
+        // Static events outlive the objects of earlier tests: not every listener leaves them when destroyed.
         EndGameCondition.OnWinLevel = EndGameCondition.OnLoseLevel = EndGameCondition.OnCompleteLevel = null;
         LoadingScreen.OnFadeOver = LoadingScreen.OnFadeStart = null;
         SteamManager.OnInitFailed = () => { }; // as InitManager does: Steam refuses, and the program goes on without it
@@ -25,25 +26,7 @@ public class LevelCompletionTests : EngineTest, IDisposable
         decor.ElementType = LevelElement.Type.Decor;
         index.AddAssetElement(decor);
         LevelElementIndex.Index = index;
-        Resources.Register("Assets/InputSettings", GeneralInputs());
-    }
-
-    /// <summary>The input settings asset with the one context and action the game scene reads on this path (EscapeManager's).</summary>
-    private static InputAsset GeneralInputs()
-    {
-        var action = new Framework.Inputs.UserAction();
-        Set(action, "name", "Escape");
-        var context = new Framework.Inputs.Context();
-        Set(context, "name", "General");
-        object actions = Field(typeof(Framework.Inputs.Context), "actions").GetValue(context);
-        actions.GetType().GetMethod("Add", new[] { typeof(string), typeof(Framework.Inputs.UserAction) }).Invoke(actions, new object[] { "Escape", action });
-        var asset = ScriptableObject.CreateInstance<InputAsset>();
-        object configs = Field(typeof(InputAsset), "configs").GetValue(asset);
-        Type contextsType = configs.GetType().BaseType.GetGenericArguments()[1];
-        object contexts = Activator.CreateInstance(contextsType, true);
-        contextsType.GetMethod("Add", new[] { typeof(string), typeof(Framework.Inputs.Context) }).Invoke(contexts, new object[] { "General", context });
-        configs.GetType().GetMethod("Add", new[] { typeof(string), contextsType }).Invoke(configs, new object[] { Framework.Inputs.InputManager.DefaultConfigName, contexts });
-        return asset;
+        Resources.Register("Assets/InputSettings", InputSettings("General", "Escape", false)); // what EscapeManager reads on this path
     }
 
     void IDisposable.Dispose()
@@ -55,16 +38,6 @@ public class LevelCompletionTests : EngineTest, IDisposable
         GameManager.OnChangePause = null;
         Dispose();
     }
-
-    private static FieldInfo Field(Type type, string name)
-    {
-        FieldInfo field = null;
-        for (; field == null && type != null; type = type.BaseType)
-            field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-        return field;
-    }
-
-    private static void Set(object target, string name, object value) => Field(target.GetType(), name).SetValue(target, value);
 
     private static Transform GameplayTileSystems()
     {
@@ -103,13 +76,7 @@ public class LevelCompletionTests : EngineTest, IDisposable
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Execution.SceneMode = Execution.Mode.Play;
 
-        var contamination = ScriptableObject.CreateInstance<ContaminationMutation>();
-        contamination.Type = MutationType.Contamination;
-        var config = ScriptableObject.CreateInstance<MutationsConfigAsset>();
-        config.MutationConfig = new MutationsConfig();
-        foreach (string field in new[] { "baseConfigs", "blockerConfigs", "tankConfigs", "climberConfigs" })
-            Set(config.MutationConfig, field, new MutationConfigDictionary());
-        Create<MutationSelector>("MutationSelector", null, ("Mutations", new List<CharacterMutation> { contamination }), ("MutationsConfig", config));
+        WinLoseTests.CreateMutationSelector();
         Create<TimeManager>("TimeManager", null, ("timescaleRange", new Range(0, 3)));
 
         var objects = new GameObject("GameObjects").transform;
@@ -126,18 +93,6 @@ public class LevelCompletionTests : EngineTest, IDisposable
             ("DecorSystemsPrefab", new GameObject("DecorSystems").transform), ("GameObjectsContainer", objects),
             ("CharacterSelection", selection.AddComponent<CharacterSelectionManager>()));
         return (game, condition);
-    }
-
-    private static T Create<T>(string name, Transform parent, params (string, object)[] fields) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.SetActive(false);
-        T component = go.AddComponent<T>();
-        foreach ((string field, object value) in fields)
-            Set(component, field, value);
-        go.SetActive(true);
-        return component;
     }
 
     [Fact]

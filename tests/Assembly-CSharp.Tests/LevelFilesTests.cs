@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static SceneParts;
 
 public class LevelFilesTests : EngineTest
 {
@@ -44,19 +45,6 @@ public class LevelFilesTests : EngineTest
         public void Load(Level level) => LoadLevel(level);
     }
 
-    private static void Set(object target, string field, object value)
-    {
-        for (System.Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null)
-            {
-                info.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
 
     private static Transform SystemPrefab<TLayer>(string layerField, object layer) where TLayer : Component
     {
@@ -141,7 +129,7 @@ public class LevelFilesTests : EngineTest
         Assert.Equal(2, Enumerable.Range(0, 30).Count(cell => loadedTiles.GetTileOrNull(cell / 6, cell % 6) != null));
         Decor decor = Assert.Single(game.DecorSystems[DecorSystemLayer.LayerType.Gameplay].Decors.Values);
         Assert.Equal((plant.AssetId, new Vector3(2, -3, 0), 5, true), (decor.Guid, decor.Position, decor.SortingOrder, decor.HFlip));
-        Assert.Equal(4, typeof(ProgressionUnlocker).GetField("progressionValue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(unlocker.GetComponent<ProgressionUnlocker>()));
+        Assert.Equal(4, Get<int>(unlocker.GetComponent<ProgressionUnlocker>(), "progressionValue"));
     }
 
     [Fact]

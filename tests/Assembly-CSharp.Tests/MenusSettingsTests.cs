@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static SceneParts;
 
 public class MenusSettingsTests : EngineTest
 {
@@ -32,7 +33,7 @@ public class MenusSettingsTests : EngineTest
     [Fact]
     public void InputBindingsSavedByInputJsonSerializerLoadBackTheSame()
     {
-        Resources.Register("Assets/InputSettings", CreateInputAsset("Game", "Rotate", Key(KeyCode.R)));
+        Resources.Register("Assets/InputSettings", InputSettings("Game", "Rotate", true, Key(KeyCode.R)));
         UserAction rotate = InputManager.Instance.GetContext("Game").GetAction("Rotate");
         rotate.SetInput(Key(KeyCode.T, KeyCode.LeftControl), 0);
         rotate.SetInput(Key(KeyCode.Y), 1);
@@ -81,7 +82,7 @@ public class MenusSettingsTests : EngineTest
 
         var menuObject = new GameObject("MainMenu");
         menuObject.SetActive(false);
-        Hand(menuObject.AddComponent<MainMenu>(), "chapterButtons", buttons);
+        Set(menuObject.AddComponent<MainMenu>(), "chapterButtons", buttons);
         menuObject.SetActive(true);
         EngineLoop.Frame();
 
@@ -105,10 +106,10 @@ public class MenusSettingsTests : EngineTest
         var go = new GameObject("ChapterButton");
         go.SetActive(false);
         var chapterButton = go.AddComponent<ChapterButton>();
-        Hand(chapterButton, "button", go.AddComponent<Button>());
-        Hand(chapterButton, "buttonImage", go.AddComponent<Image>());
-        Hand(chapterButton, "spotImage", new GameObject("Spot").AddComponent<Image>());
-        Hand(chapterButton, "spotlight", new GameObject("Spotlight").AddComponent<Light>());
+        Set(chapterButton, "button", go.AddComponent<Button>());
+        Set(chapterButton, "buttonImage", go.AddComponent<Image>());
+        Set(chapterButton, "spotImage", new GameObject("Spot").AddComponent<Image>());
+        Set(chapterButton, "spotlight", new GameObject("Spotlight").AddComponent<Light>());
         go.SetActive(true);
         return chapterButton;
     }
@@ -119,40 +120,4 @@ public class MenusSettingsTests : EngineTest
         input.Setup(modifiers, key, ButtonInput.InputMode.Down, 1f);
         return input;
     }
-
-    private static InputAsset CreateInputAsset(string contextName, string actionName, BaseInput input)
-    {
-        var action = new UserAction();
-        Hand(action, "name", actionName);
-        Hand(action, "rebindable", true);
-        action.Inputs.Add(input);
-        var context = new Context();
-        Hand(context, "name", contextName);
-        Call(Get<object>(context, "actions"), "Add", actionName, action);
-
-        var asset = ScriptableObject.CreateInstance<InputAsset>();
-        object configs = Get<object>(asset, "configs");
-        Type contextsType = configs.GetType().BaseType.GetGenericArguments()[1];
-        object contexts = Activator.CreateInstance(contextsType, true);
-        Call(contexts, "Add", contextName, context);
-        Call(configs, "Add", InputManager.DefaultConfigName, contexts);
-        return asset;
-    }
-
-    private static FieldInfo Field(Type type, string name)
-    {
-        for (; type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (field != null)
-                return field;
-        }
-        throw new MissingFieldException(name);
-    }
-
-    private static void Hand(object target, string name, object value) => Field(target.GetType(), name).SetValue(target, value);
-
-    private static T Get<T>(object target, string name) => (T)Field(target.GetType(), name).GetValue(target);
-
-    private static void Call(object target, string method, params object[] args) => target.GetType().GetMethod(method).Invoke(target, args);
 }

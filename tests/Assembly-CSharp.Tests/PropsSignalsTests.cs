@@ -5,6 +5,7 @@ using System.Reflection;
 using Framework.Events;
 using UnityEngine;
 using Xunit;
+using static SceneParts;
 
 public class PropsSignalsTests : EngineTest, IDisposable
 {
@@ -218,62 +219,7 @@ public class PropsSignalsTests : EngineTest, IDisposable
     /// <summary>Adds a component whose serializable fields hold instances, as Unity's serializer leaves them.</summary>
     private static T Add<T>(GameObject go) where T : Component
     {
-        var component = go.AddComponent<T>();
-        Fill(component, 0);
-        return component;
-    }
-
-    private static void Fill(object target, int depth)
-    {
-        if (depth > 4)
-            return;
-        for (var type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
-        {
-            foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (field.IsDefined(typeof(NonSerializedAttribute), false) || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)) || field.GetValue(target) != null)
-                    continue;
-                var fieldType = field.FieldType;
-                object value = null;
-                if (fieldType.IsArray)
-                    value = Array.CreateInstance(fieldType.GetElementType(), 0);
-                else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
-                    value = Activator.CreateInstance(fieldType);
-                else if (fieldType.IsClass && !fieldType.IsAbstract && fieldType != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(fieldType)
-                         && fieldType.IsDefined(typeof(SerializableAttribute), false))
-                {
-                    value = Activator.CreateInstance(fieldType, true);
-                    Fill(value, depth + 1);
-                }
-                if (value != null)
-                    field.SetValue(target, value);
-            }
-        }
-    }
-
-    private static void Set(object target, string name, object value)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                field.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
-    }
-
-    private static object Get(object target, string name)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-                return field.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
+        return Serialized(go.AddComponent<T>());
     }
 
     /// <summary>Links a sender to a method of a component on another object, as the signal editor stores it.</summary>
@@ -283,6 +229,6 @@ public class PropsSignalsTests : EngineTest, IDisposable
         Set(receiver, "targetObject", target);
         Set(receiver, "componentName", component);
         Set(receiver, "methodName", method);
-        ((IList)Get(sender, "Receivers")).Add(receiver);
+        Get<IList>(sender, "Receivers").Add(receiver);
     }
 }

@@ -4,39 +4,19 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static SceneParts;
 
 public class WinLoseTests : EngineTest
 {
     public WinLoseTests()
     {
-        // Static events outlive the objects of earlier tests (the engine reset sends no OnDestroy).
+        // Static events outlive the objects of earlier tests: not every listener leaves them when destroyed.
         EndGameCondition.OnWinLevel = EndGameCondition.OnLoseLevel = EndGameCondition.OnCompleteLevel = null;
         LoadingScreen.OnFadeOver = null;
         LoadingScreen.OnFadeStart = null;
     }
 
-    private static void Set(object target, string name, object value)
-    {
-        Type type = target.GetType();
-        FieldInfo field = null;
-        for (; field == null && type != null; type = type.BaseType)
-            field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-        field.SetValue(target, value);
-    }
-
-    private static T Create<T>(string name, params (string, object)[] fields) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        T component = go.AddComponent<T>();
-        foreach ((string field, object value) in fields)
-            Set(component, field, value);
-        go.SetActive(true);
-        return component;
-    }
-
-    // The game scene's level settings (loaded, its camera wiring left out: Start is not run) and a mutation selector with nothing left.
-    private static LevelSettings CreateLevel(Action<LevelSettings> configure)
+    internal static void CreateMutationSelector()
     {
         var contamination = ScriptableObject.CreateInstance<ContaminationMutation>();
         contamination.Type = MutationType.Contamination;
@@ -44,8 +24,13 @@ public class WinLoseTests : EngineTest
         config.MutationConfig = new MutationsConfig();
         foreach (string field in new[] { "baseConfigs", "blockerConfigs", "tankConfigs", "climberConfigs" })
             Set(config.MutationConfig, field, new MutationConfigDictionary());
-        Create<MutationSelector>("MutationSelector", ("Mutations", new List<CharacterMutation> { contamination }), ("MutationsConfig", config));
+        Create<MutationSelector>("MutationSelector", null, ("Mutations", new List<CharacterMutation> { contamination }), ("MutationsConfig", config));
+    }
 
+    // The game scene's level settings (loaded, its camera wiring left out: Start is not run) and a mutation selector with nothing left.
+    private static LevelSettings CreateLevel(Action<LevelSettings> configure)
+    {
+        CreateMutationSelector();
         var go = new GameObject("LevelSettings");
         go.SetActive(false);
         LevelSettings settings = go.AddComponent<LevelSettings>();
@@ -60,7 +45,7 @@ public class WinLoseTests : EngineTest
     public void LevelWhoseZombiesAreAllGoneEndsLost()
     {
         CreateLevel(settings => settings.LevelType = LevelType.Normal);
-        EndGameCondition condition = Create<EndGameCondition>("EndGameCondition");
+        EndGameCondition condition = Create<EndGameCondition>("EndGameCondition", null);
         var zombie = new GameObject("Zombie");
         condition.ZombiesRemainingCondition.Add(zombie);
         bool lost = false;
@@ -81,7 +66,7 @@ public class WinLoseTests : EngineTest
     public void LevelWhoseWinConditionIsMetEndsWonThenCompletesWhenItsZombiesAreGone()
     {
         CreateLevel(settings => settings.UseKillTargetConditions = true);
-        EndGameCondition condition = Create<EndGameCondition>("EndGameCondition");
+        EndGameCondition condition = Create<EndGameCondition>("EndGameCondition", null);
         GameObject zombie = new GameObject("Zombie"), target = new GameObject("Target");
         condition.ZombiesRemainingCondition.Add(zombie);
         condition.KillTargetCondition.Add(target);
@@ -121,7 +106,7 @@ public class WinLoseTests : EngineTest
     public void ChallengeRulesOnTheLevelCountsPassWhenKeptAndFailWhenBroken()
     {
         CreateLevel(settings => settings.LevelType = LevelType.Main);
-        EndGameCondition condition = Create<EndGameCondition>("EndGameCondition");
+        EndGameCondition condition = Create<EndGameCondition>("EndGameCondition", null);
         ZombiesRemaining zombies = condition.ZombiesRemainingCondition;
         var zombie = new GameObject("Zombie");
         zombies.Add(zombie);
