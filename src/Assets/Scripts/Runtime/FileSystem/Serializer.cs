@@ -123,7 +123,7 @@ public static class Serializer
         string directory = Path.GetDirectoryName(fileName);
         if (!string.IsNullOrEmpty(directory))
         {
-            Directory.CreateDirectory(directory);
+            FileHelper.CreateDirectoryIfNotExist(directory);
         }
 
         if (!useBinary)

@@ -79,26 +79,7 @@ public class HumanAnimationController : CharacterAnimationController<HumanBehavi
 
     public override void OnDirectionChange()
     {
-        if (Behaviour.Frozen)
-        {
-            return;
-        }
-
-        switch (Behaviour.Mover.CurrentSpeed)
-        {
-            case MoveSpeed.None:
-                PlayStand();
-                break;
-            case MoveSpeed.Walk:
-                Play(Walk, null, false, true);
-                break;
-            case MoveSpeed.Run:
-                Play(Run, null, false, true);
-                break;
-            case MoveSpeed.Sprint:
-                Play(Sprint, null, false, true);
-                break;
-        }
+        OnSpeedChange();
     }
 
     public override void OnSpeedChange()
