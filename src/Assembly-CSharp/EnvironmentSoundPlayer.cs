@@ -47,7 +47,7 @@ public class EnvironmentSoundPlayer : BaseComponent, IDeserializable {
         if (soundNames == null) {
             soundNames = new List<string>();
             soundPaths = new List<string>();
-            foreach (FMODAsset sound in (System.Collections.IEnumerable)FmodAssetIndex.Index.Values) {
+            foreach (FMODAsset sound in FmodAssetIndex.Index.Values) {
                 if (sound.path.StartsWith("event:/Environment/")) {
                     soundPaths.Add(sound.path);
                     soundNames.Add(sound.name);

@@ -23,7 +23,7 @@ public class FmodAssetIndex : AssetElementIndex {
             if (pathIndex == null) {
                 pathIndex = new Dictionary<string, FMODAsset>(Index.Values.Count);
 
-                foreach (FMODAsset sound in (System.Collections.IEnumerable)Index.Values) {
+                foreach (FMODAsset sound in Index.Values) {
                     pathIndex.Add(sound.path, sound);
                 }
             }

@@ -1,9 +1,6 @@
 using Framework.Events;
 using UnityEngine;
 
-/// <summary>
-/// Sends the signals of a character's reactions (alerted, scared, screamed) to the objects linked in the level.
-/// </summary>
 [DisallowMultipleComponent]
 [SerializeInEditor]
 public class CharacterSignalProxy : BaseComponent

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Events a character reacts to; the <see cref="Character"/> forwards each one to its behaviour and its animation controller.
-/// </summary>
 public interface ICharacter
 {
     void AfterStepping(bool move);

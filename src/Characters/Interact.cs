@@ -1,8 +1,6 @@
+using Gameplay.Components.Interactables;
 using UnityEngine;
 
-/// <summary>
-/// Lets a character use the <see cref="Interactable"/> props it comes near, with a delay between two uses.
-/// </summary>
 [DisallowMultipleComponent]
 public class Interact : BaseComponent
 {

@@ -1,10 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-/// <summary>
-/// Makes a character enraged after being hit a number of times with a damage type:
-/// the character releases its repulsion explosion. Hits are forgotten over time.
-/// </summary>
 [DisallowMultipleComponent]
 public class Rage : BaseComponent
 {

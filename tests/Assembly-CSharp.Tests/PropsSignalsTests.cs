@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using Framework.Events;
+using Gameplay.Components.Interactables;
 using UnityEngine;
 using Xunit;
 using static SceneParts;

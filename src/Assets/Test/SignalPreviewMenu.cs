@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Vectrosity;
 using SOLVAZO.LevelEditor;
-using Framework.Events;
 
 public class SignalPreviewMenu : UIBehaviour, IDragHandler
 {

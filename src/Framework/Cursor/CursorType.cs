@@ -1,6 +1,3 @@
-/// <summary>
-/// The cursors of <see cref="CursorsAsset"/>.
-/// </summary>
 public enum CursorType
 {
     Default,

@@ -1,6 +1,3 @@
-/// <summary>
-/// Bit operations on integer masks (flags enums are cast to int).
-/// </summary>
 public static class BitMask
 {
     public static bool HasAny(int mask, int value)

@@ -2,9 +2,6 @@ using UnityEngine;
 
 public static class Rigidbody2DExtensions
 {
-    /// <summary>
-    /// Stops the body: no linear nor angular velocity.
-    /// </summary>
     public static void ResetVelocity(this Rigidbody2D body)
     {
         body.velocity = Vector2.zero;

@@ -51,19 +51,13 @@ public class HealthBar : ComponentSingleton<HealthBar>, IUiActivable
     public void Show()
     {
         IsActive = true;
-        if (group != null)
-        {
-            group.alpha = 1f;
-        }
+        group.alpha = 1f;
     }
 
     public void Hide()
     {
         IsActive = false;
-        if (group != null)
-        {
-            group.alpha = 0f;
-        }
+        group.alpha = 0f;
     }
 
     private void OnHealthChanged(float previousHp, float currentHp, DamageType damageType)
@@ -73,7 +67,7 @@ public class HealthBar : ComponentSingleton<HealthBar>, IUiActivable
 
     private void UpdateBar()
     {
-        if (fill == null || healths.Count == 0)
+        if (healths.Count == 0)
         {
             return;
         }

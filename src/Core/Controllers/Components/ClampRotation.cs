@@ -1,21 +1,18 @@
 using UnityEngine;
 
-/// <summary>
-/// Keeps the z rotation of the object between two angles.
-/// </summary>
 public class ClampRotation : BaseComponent
 {
-    public float MinZRotation;
-    public float MaxZRotation;
+	public float MinZRotation;
+	public float MaxZRotation;
 
-    private void LateUpdate()
-    {
-        Vector3 angles = transform.localEulerAngles;
-        float z = Mathf.DeltaAngle(0f, angles.z);
-        float clamped = Mathf.Clamp(z, MinZRotation, MaxZRotation);
-        if (clamped != z)
-        {
-            transform.localEulerAngles = new Vector3(angles.x, angles.y, clamped);
-        }
-    }
+	private void LateUpdate()
+	{
+		Vector3 angles = transform.localEulerAngles;
+		float z = Mathf.DeltaAngle(0f, angles.z);
+		float clamped = Mathf.Clamp(z, MinZRotation, MaxZRotation);
+		if (clamped != z)
+		{
+			transform.localEulerAngles = new Vector3(angles.x, angles.y, clamped);
+		}
+	}
 }

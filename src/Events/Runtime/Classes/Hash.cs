@@ -1,25 +1,22 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// Combines hash codes, starting from a seed: Hash.HashObject(Hash.HashObject(17, a), b).
-/// </summary>
 public static class Hash
 {
-    private const int Multiplier = 31;
+	private const int Multiplier = 31;
 
-    public static int HashObject(int seed, object value)
-    {
-        unchecked
-        {
-            return seed * Multiplier + (value == null ? 0 : value.GetHashCode());
-        }
-    }
+	public static int HashObject(int seed, object value)
+	{
+		unchecked
+		{
+			return seed * Multiplier + (value == null ? 0 : value.GetHashCode());
+		}
+	}
 
-    public static int HashValue<T>(int seed, T value)
-    {
-        unchecked
-        {
-            return seed * Multiplier + EqualityComparer<T>.Default.GetHashCode(value);
-        }
-    }
+	public static int HashValue<T>(int seed, T value)
+	{
+		unchecked
+		{
+			return seed * Multiplier + EqualityComparer<T>.Default.GetHashCode(value);
+		}
+	}
 }

@@ -48,11 +48,6 @@ public static class MathHelper
         return new Vector3(vector.x.FloorTo(nearest.x), vector.y.FloorTo(nearest.y), vector.z.FloorTo(nearest.z));
     }
 
-    public static Vector3 RoundTo(this Vector3 vector, float nearest)
-    {
-        return new Vector3(vector.x.RoundTo(nearest), vector.y.RoundTo(nearest), vector.z.RoundTo(nearest));
-    }
-
     public static float RoundTo(this float number, float nearest)
     {
         float ceil = CeilTo(number, nearest);

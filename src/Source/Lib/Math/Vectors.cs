@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Helpers on vectors.
-/// </summary>
 public static class Vectors
 {
     public static readonly Vector3 Vector3Max = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
@@ -35,10 +32,7 @@ public static class Vectors
             Mathf.Clamp(vector.z, min.z, max.z));
     }
 
-    /// <summary>
-    /// Rounds each component to the nearest multiple of <paramref name="nearest"/>.
-    /// </summary>
-    public static Vector3 RoundTo(Vector3 vector, float nearest)
+    public static Vector3 RoundTo(this Vector3 vector, float nearest)
     {
         if (nearest == 0f)
         {
@@ -51,9 +45,6 @@ public static class Vectors
             Mathf.Round(vector.z / nearest) * nearest);
     }
 
-    /// <summary>
-    /// World position to GUI screen position (origin at the top left).
-    /// </summary>
     public static Vector2 ToScreenSpace(Vector3 worldPosition)
     {
         Vector3 screen = Camera.main.WorldToScreenPoint(worldPosition);

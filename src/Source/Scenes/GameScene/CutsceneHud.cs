@@ -1,9 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-/// <summary>
-/// The cinematic bars shown during cutscenes, in place of the game HUD.
-/// </summary>
 public class CutsceneHud : ComponentSingleton<CutsceneHud>
 {
     [SerializeField]
@@ -19,10 +16,9 @@ public class CutsceneHud : ComponentSingleton<CutsceneHud>
     {
         GameHud.Instance.HideHud();
 
-        if (bars != null)
-            bars.SetActive(true);
+        bars.SetActive(true);
 
-        if (animateHud && animator != null)
+        if (animateHud)
         {
             animator.Play("Show");
             yield return new WaitForSecondsRealtime(animationDuration);
@@ -31,11 +27,11 @@ public class CutsceneHud : ComponentSingleton<CutsceneHud>
 
     public void StopCutscene(bool animateHud)
     {
-        if (animateHud && animator != null)
+        if (animateHud)
         {
             animator.Play("Hide");
         }
-        else if (bars != null)
+        else
         {
             bars.SetActive(false);
         }

@@ -1,9 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 
-/// <summary>
-/// The screen faded in over the level before the credits scene is loaded.
-/// </summary>
 public class EndCredits : ComponentSingleton<EndCredits>
 {
     [SerializeField]
@@ -15,12 +12,8 @@ public class EndCredits : ComponentSingleton<EndCredits>
     public void Show()
     {
         gameObject.SetActive(true);
-
-        if (group != null)
-        {
-            group.alpha = 0;
-            group.blocksRaycasts = true;
-            group.DOFade(1, fadeDuration).SetUpdate(true);
-        }
+        group.alpha = 0;
+        group.blocksRaycasts = true;
+        group.DOFade(1, fadeDuration).SetUpdate(true);
     }
 }

@@ -1,6 +1,3 @@
-/// <summary>
-/// The stats of an ended level shown by the end screens and carried to the next level.
-/// </summary>
 public struct EndGameParam
 {
     public EndLevelState EndLevelState;

@@ -4,8 +4,4 @@
 public interface IActivable
 {
     bool IsActive { get; }
-
-    void SetActive();
-
-    void SetActive(bool state);
 }

@@ -1,8 +1,5 @@
 namespace Framework.Inputs
 {
-	/// <summary>
-	/// Saves and loads the player's input bindings, one input per context, action and index.
-	/// </summary>
 	public interface IInputSerializer
 	{
 		void Initialize();

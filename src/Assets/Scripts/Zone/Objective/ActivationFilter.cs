@@ -1,6 +1,5 @@
 using UnityEngine;
 using C5;
-using Framework.Events;
 
 [SerializeInEditor("Activation Filter", true, true)]
 public sealed class ActivationFilter : BaseComponent, IActivable

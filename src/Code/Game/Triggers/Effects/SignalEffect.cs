@@ -2,7 +2,6 @@ using C5;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using Framework.Events;
 
 [SerializeInEditor(null, true, true, false)]
 public class SignalEffect : TriggerEffect, INoAllocEffect

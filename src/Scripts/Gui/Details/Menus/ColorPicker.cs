@@ -3,9 +3,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-/// <summary>
-/// Picks a color with a red, a green and a blue slider; tells the color on each change.
-/// </summary>
 public class ColorPicker : BaseComponent
 {
     [Serializable]

@@ -5,10 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Controls settings panel: shows the inputs bound to the actions of a context and rebinds them.
-/// Pressing a binding's button waits for the next key, mouse button or axis and saves it.
-/// </summary>
 public class InputBinderUi : BaseComponent
 {
     [Serializable]
@@ -42,9 +38,6 @@ public class InputBinderUi : BaseComponent
         ResetUi();
     }
 
-    /// <summary>
-    /// Stops a pending rebinding and shows the inputs currently bound.
-    /// </summary>
     public void ResetUi()
     {
         if (scanning != null)

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Prop with <see cref="Health"/> that shows its hits and breaks when its health runs out.
-/// </summary>
 [DisallowMultipleComponent]
 [SerializeInEditor]
 public class BreakableProp : PropBehaviour

@@ -1,96 +1,69 @@
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// A bag of named values handed to a scene, a signal or a spawned object.
-/// Two bags are equal when they have the same id (the scene they belong to).
-/// </summary>
-public class Parameters
-{
+public class Parameters {
     private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
     public string Id;
 
-    public Parameters()
-    {
+    public Parameters() {
     }
 
-    public Parameters(string id)
-    {
+    public Parameters(string id) {
         Id = id;
     }
 
-    public static Parameters Empty
-    {
+    public static Parameters Empty {
         get { return new Parameters(); }
     }
 
-    public bool IsEmpty
-    {
+    public bool IsEmpty {
         get { return values.Count == 0; }
     }
 
-    /// <summary>
-    /// Creates a bag from key/value pairs: Set("level", level, "mode", mode).
-    /// </summary>
-    public static Parameters Set(params object[] keyValues)
-    {
+    public static Parameters Set(params object[] keyValues) {
         return new Parameters().Update(keyValues);
     }
 
-    /// <summary>
-    /// Sets the given key/value pairs, replacing the values already there.
-    /// </summary>
-    public Parameters Update(params object[] keyValues)
-    {
-        if (keyValues.Length % 2 != 0)
-        {
+    public Parameters Update(params object[] keyValues) {
+        if (keyValues.Length % 2 != 0) {
             throw new ArgumentException("Parameters expects key/value pairs.");
         }
-        for (int i = 0; i < keyValues.Length; i += 2)
-        {
+        for (int i = 0; i < keyValues.Length; i += 2) {
             Add((string)keyValues[i], keyValues[i + 1]);
         }
         return this;
     }
 
-    public void Add(string key, object value)
-    {
+    public void Add(string key, object value) {
         values[key] = value;
     }
 
-    public bool ContainsKey(string key)
-    {
+    public bool ContainsKey(string key) {
         return values.ContainsKey(key);
     }
 
-    public T GetValue<T>(string key)
-    {
+    public T GetValue<T>(string key) {
         object value;
-        if (!values.TryGetValue(key, out value) || value == null)
-        {
+        if (!values.TryGetValue(key, out value) || value == null) {
             return default(T);
         }
-        if (value is T)
-        {
+        if (value is T) {
             return (T)value;
         }
         Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-        if (type.IsEnum)
-        {
+        if (type.IsEnum) {
             return (T)Enum.ToObject(type, value);
         }
         return (T)Convert.ChangeType(value, type);
     }
 
-    public override bool Equals(object obj)
-    {
+    public override bool Equals(object obj) {
         Parameters other = obj as Parameters;
         return other != null && other.Id == Id;
     }
 
-    public override int GetHashCode()
-    {
+    public override int GetHashCode() {
         return Id == null ? 0 : Id.GetHashCode();
     }
 }

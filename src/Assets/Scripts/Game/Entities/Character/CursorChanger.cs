@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Changes the mouse cursor while the pointer is over a selectable object, and restores it afterwards.
-/// </summary>
 public class CursorChanger : BaseComponent
 {
     [SerializeField]

@@ -2,10 +2,6 @@ using System.Collections;
 using TMPro;
 using UnityEngine;
 
-/// <summary>
-/// A text shown in the level above an object: the DNA a mutation costs or gives while it is previewed,
-/// and the rewards unlocked, which rise and disappear.
-/// </summary>
 public class IngameText : BaseComponent
 {
     private const string PrefabPath = "Prefabs/IngameText";
@@ -27,19 +23,12 @@ public class IngameText : BaseComponent
             prefab = Resources.Load<IngameText>(PrefabPath);
         }
 
-        IngameText ingameText = prefab != null ? Instantiate(prefab) : new GameObject("IngameText").AddComponent<IngameText>();
-        if (ingameText.label == null)
-        {
-            ingameText.label = ingameText.gameObject.AddComponent<TextMeshProUGUI>();
-        }
+        IngameText ingameText = Instantiate(prefab);
         ingameText.target = target;
         ingameText.transform.position = target.position + (Vector3)offset;
         return ingameText;
     }
 
-    /// <summary>
-    /// Shows the DNA a mutation gives (positive) or costs (negative) above the target, until hidden.
-    /// </summary>
     public static IngameText ShowMutationText(int dna, Transform target)
     {
         IngameText ingameText = Create(target, Vector2.zero);
@@ -55,9 +44,6 @@ public class IngameText : BaseComponent
         }
     }
 
-    /// <summary>
-    /// After the delay, shows the text (a format given the quantity) above the target; it rises and disappears.
-    /// </summary>
     public static IngameText ShowUnlockText(string text, float delay, Transform target, Vector2 offset, int quantity = 0)
     {
         IngameText ingameText = Create(target, offset);

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Animation controller of a computer: a static character that reacts to nothing.
-/// </summary>
 public class ComputerAnimationController : CharacterAnimationController<ComputerBehaviour, CharacterAsset>
 {
     public override void OnSacrificeStart()

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Framework.Events;
 
 /// <summary>
 /// Encapsulates the prop behaviour

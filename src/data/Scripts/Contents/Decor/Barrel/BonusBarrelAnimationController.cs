@@ -48,7 +48,7 @@ public class BonusBarrelAnimationController : BaseAnimationController
 
     public void UpdateIcon()
     {
-        if ((Behaviour.BonusReward.RewardType == BonusBarrelReward.Type.Dna))
+        if ((Behaviour.BonusReward.RewardType == BonusRewardType.Dna))
         {
             this.iconSprite.SetSprite("icon_bonus_dna");
             return;

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-/// <summary>
-/// Shows a tooltip while the pointer is over the object, if the player allows tooltips.
-/// </summary>
 public class TooltipReceiver : BaseComponent, IPointerEnterHandler, IPointerExitHandler
 {
     [SerializeField]
@@ -24,17 +21,11 @@ public class TooltipReceiver : BaseComponent, IPointerEnterHandler, IPointerExit
 
     public void ShowTooltip()
     {
-        if (tooltip != null)
-        {
-            tooltip.SetActive(true);
-        }
+        tooltip.SetActive(true);
     }
 
     public void HideTooltip()
     {
-        if (tooltip != null)
-        {
-            tooltip.SetActive(false);
-        }
+        tooltip.SetActive(false);
     }
 }

@@ -1,11 +1,7 @@
 using System;
 
-/// <summary>
-/// Tags a game object can hold (see <see cref="Tags"/>), combined as flags.
-/// </summary>
 [Flags]
-public enum Tag
-{
+public enum Tag {
     Untagged = 0,
     Character = 1 << 0,
     Zombie = 1 << 1,

@@ -2,57 +2,50 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The content of a tutorial screen, edited in the level editor: a title, a default image and pages of text.
-/// </summary>
 [DisallowMultipleComponent]
 [SerializeInEditor("Tutorial")]
-public class TutorialSettings : BaseComponent
-{
-    public enum Image
-    {
-        None,
-        Zombie,
-        Human,
-        Overlord,
-        Explode,
-        Crawler,
-        Run,
-        Scream,
-        Tank,
-        Contamination,
-        Sacrifice,
-        Jump,
-        Spit,
-    }
+public class TutorialSettings : BaseComponent {
+	public enum Image {
+		None,
+		Zombie,
+		Human,
+		Overlord,
+		Explode,
+		Crawler,
+		Run,
+		Scream,
+		Tank,
+		Contamination,
+		Sacrifice,
+		Jump,
+		Spit,
+	}
 
-    [Serializable]
-    public class Page
-    {
-        public LocalizableString Title = new LocalizableString();
-        public LocalizableString Text = new LocalizableString();
-        public bool OverrideTitle;
-        public bool OverrideImage;
-        public Image Image;
-    }
+	[Serializable]
+	public class Page {
+		public LocalizableString Title = new LocalizableString();
+		public LocalizableString Text = new LocalizableString();
+		public bool OverrideTitle;
+		public bool OverrideImage;
+		public Image Image;
+	}
 
-    [SerializeInEditor]
-    public LocalizableString Title = new LocalizableString();
+	[SerializeInEditor]
+	public LocalizableString Title = new LocalizableString();
 
-    [SerializeInEditor("Image")]
-    public Image DefaultImage;
+	[SerializeInEditor("Image")]
+	public Image DefaultImage;
 
-    [SerializeInEditor]
-    public bool ShowBreakingNews = true;
+	[SerializeInEditor]
+	public bool ShowBreakingNews = true;
 
-    [SerializeInEditor("Show HUD On Close")]
-    public bool ShowHudOnClose = true;
+	[SerializeInEditor("Show HUD On Close")]
+	public bool ShowHudOnClose = true;
 
-    [SerializeInEditor]
-    public List<Page> Pages = new List<Page>();
+	[SerializeInEditor]
+	public List<Page> Pages = new List<Page>();
 
-    public bool HasPages
-    {
-        get { return Pages != null && Pages.Count > 0; }
-    }
+	public bool HasPages {
+		get { return Pages != null && Pages.Count > 0; }
+	}
 }

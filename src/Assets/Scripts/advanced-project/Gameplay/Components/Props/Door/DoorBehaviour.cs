@@ -1,6 +1,7 @@
 using System;
 using DG.Tweening;
 using Framework.Events;
+using Gameplay.Components.Interactables;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;

@@ -1,14 +1,14 @@
 using UnityEngine;
 
-/// <summary>
-/// Makes a prop usable by characters: holds the behaviour to use and its current state.
-/// </summary>
-[DisallowMultipleComponent]
-public class Interactable : BaseComponent
+namespace Gameplay.Components.Interactables
 {
-    [HideInInspector]
-    public BaseBehaviour Behaviour;
+    [DisallowMultipleComponent]
+    public class Interactable : BaseComponent
+    {
+        [HideInInspector]
+        public BaseBehaviour Behaviour;
 
-    [HideInInspector]
-    public InteractableState State;
+        [HideInInspector]
+        public InteractableState State;
+    }
 }

@@ -1,11 +1,10 @@
+// Stand-in for the Water2D Tool asset's water: a body of water that tells what enters or leaves its trigger (the
+// EnterWater and ExitWater messages, sent upwards); no waves are simulated.
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace Water2DTool
 {
-    /// <summary>
-    /// A body of water: moveables whose collider enters its trigger are told they are in water until they leave it.
-    /// </summary>
     public class Water2D_Simulation : MonoBehaviour
     {
         private readonly List<Collider2D> bodiesInWater = new List<Collider2D>();
@@ -14,25 +13,14 @@ namespace Water2DTool
         {
             if (bodiesInWater.Contains(other))
                 return;
-
-            var moveable = other.GetComponentInParent<Moveable>();
-            if (moveable == null)
-                return;
-
             bodiesInWater.Add(other);
-            moveable.EnterWater(this);
+            other.SendMessageUpwards("EnterWater", this, SendMessageOptions.DontRequireReceiver);
         }
 
         private void OnTriggerExit2D(Collider2D other)
         {
-            if (!bodiesInWater.Contains(other))
-                return;
-
-            var moveable = other.GetComponentInParent<Moveable>();
-            if (moveable != null)
-                moveable.ExitWater();
-            else
-                ExitWater(other);
+            if (bodiesInWater.Remove(other))
+                other.SendMessageUpwards("ExitWater", SendMessageOptions.DontRequireReceiver);
         }
 
         public void ExitWater(Collider2D body)
