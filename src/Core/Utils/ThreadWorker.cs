@@ -64,7 +64,7 @@ public sealed class ThreadWorker
 
     public void Abort()
     {
-        thread.Abort();
+        thread.Interrupt(); // .NET has no Thread.Abort: the job ends its thread by leaving Run, another caller wakes it out of its waits
         Aborted = true;
     }
 
