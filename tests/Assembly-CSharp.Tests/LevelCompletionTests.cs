@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static SceneParts;
 
-public class LevelCompletionTests : EngineTest, IDisposable
+public partial class LevelCompletionTests : EngineTest, IDisposable
 {
     private readonly Execution.Mode sceneMode = Execution.SceneMode;
 

@@ -23,8 +23,27 @@ public class GameHud : ComponentSingleton<GameHud>
     [SerializeField]
     private TextMeshProUGUI infoText;
 
+    [SerializeField]
+    private PauseMenu pauseMenu;
+
     private bool hidden;
     private bool levelEnding;
+
+    protected override void OnCreate()
+    {
+        GameManager.OnChangePause += OnPause;
+    }
+
+    private void OnDestroy()
+    {
+        if (!ApplicationClosing)
+            GameManager.OnChangePause -= OnPause;
+    }
+
+    private void OnPause(bool paused)
+    {
+        pauseMenu.ShowPause(paused);
+    }
 
     public void ShowHud()
     {

@@ -1,0 +1,44 @@
+using System.Reflection;
+using Framework.Inputs;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static SceneParts;
+
+/// <summary>The pause of a level, played in the game scene that LevelCompletionTests builds.</summary>
+public partial class LevelCompletionTests
+{
+    [Fact]
+    public void EscapeInALevelShowsThePauseMenuAndEscapeAgainHidesIt()
+    {
+        var escape = ScriptableObject.CreateInstance<KeyboardInput>();
+        escape.Setup(new KeyCode[0], KeyCode.Escape, ButtonInput.InputMode.Down, 1f);
+        InputAsset inputs = InputSettings("General", "Escape", false, escape);
+        Set(inputs.GetContext("General"), "isPersistant", true); // the General context is updated in every scene
+        Resources.Register("Assets/InputSettings", inputs);
+        Chapter chapter = ChapterWithOneLevel(7);
+        (GameManager game, _) = PlayLevel(LevelManager.GetLevelById(7), chapter, settings => settings.HideObjective = true);
+        Create<CameraManager>("CameraManager", null, ("bloom", new GameObject().AddComponent<UnityStandardAssets.ImageEffects.Bloom>()),
+            ("noise", new GameObject().AddComponent<UnityStandardAssets.ImageEffects.NoiseAndScratches>()), ("mainBlur", new GameObject().AddComponent<UnityStandardAssets.ImageEffects.Blur>()));
+        var menuObject = new GameObject("PauseMenu");
+        menuObject.SetActive(false);
+        var menu = menuObject.AddComponent<PauseMenu>();
+        foreach (FieldInfo field in typeof(PauseMenu).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            Set(menu, field.Name, field.FieldType == typeof(GameObject) ? new GameObject(field.Name) : new GameObject(field.Name).AddComponent(field.FieldType));
+        menuObject.SetActive(true);
+        GameHud hud = Create<GameHud>("GameHud", null, ("DialoguesCanvas", new GameObject("Dialogues").AddComponent<Canvas>()), ("pauseMenu", menu));
+        EngineLoop.Run(3);
+
+        (bool, bool, bool, bool) PressEscape()
+        {
+            Input.SetKey(KeyCode.Escape, true);
+            EngineLoop.Frame();
+            Input.SetKey(KeyCode.Escape, false);
+            return (game.Paused, Get<Button>(menu, "continueButton").interactable, hud.DialoguesCanvas.enabled,
+                Get<Animator>(menu, "animation").GetCurrentAnimatorStateInfo(0).IsName("Show"));
+        }
+
+        Assert.Equal((true, true, false, true), PressEscape());
+        Assert.Equal((false, false, true, false), PressEscape());
+    }
+}
