@@ -35,40 +35,17 @@ namespace Steamworks
         }
     }
 
-    public sealed class CallResult<T> : IDisposable
+    public sealed class CallResult<T>
     {
         public delegate void APIDispatchDelegate(T param, bool bIOFailure);
 
-        private APIDispatchDelegate func;
-
-        public CallResult(APIDispatchDelegate func = null)
+        public static CallResult<T> Create()
         {
-            this.func = func;
+            return new CallResult<T>();
         }
 
-        public static CallResult<T> Create(APIDispatchDelegate func = null)
+        public void Set(SteamAPICall_t hAPICall, APIDispatchDelegate func)
         {
-            return new CallResult<T>(func);
-        }
-
-        public void Set(SteamAPICall_t hAPICall, APIDispatchDelegate func = null)
-        {
-            if (func != null)
-                this.func = func;
-        }
-
-        public bool IsActive()
-        {
-            return false;
-        }
-
-        public void Cancel()
-        {
-        }
-
-        public void Dispose()
-        {
-            Cancel();
         }
     }
 
@@ -103,14 +80,12 @@ namespace Steamworks
     {
         public EResult m_eResult;
         public PublishedFileId_t m_nPublishedFileId;
-        public bool m_bUserNeedsToAcceptWorkshopLegalAgreement;
     }
 
     public struct SubmitItemUpdateResult_t
     {
         public EResult m_eResult;
         public bool m_bUserNeedsToAcceptWorkshopLegalAgreement;
-        public PublishedFileId_t m_nPublishedFileId;
     }
 
     public struct SteamUGCQueryCompleted_t
@@ -118,37 +93,13 @@ namespace Steamworks
         public UGCQueryHandle_t m_handle;
         public EResult m_eResult;
         public uint m_unNumResultsReturned;
-        public uint m_unTotalMatchingResults;
-        public bool m_bCachedData;
     }
 
     public struct SteamUGCDetails_t
     {
         public PublishedFileId_t m_nPublishedFileId;
-        public EResult m_eResult;
-        public EWorkshopFileType m_eFileType;
-        public AppId_t m_nCreatorAppID;
         public string m_rgchTitle;
         public string m_rgchDescription;
-        public ulong m_ulSteamIDOwner;
-        public uint m_rtimeCreated;
-        public uint m_rtimeUpdated;
         public ERemoteStoragePublishedFileVisibility m_eVisibility;
-        public string m_rgchTags;
-        public string m_pchFileName;
-        public int m_nFileSize;
-        public int m_nPreviewFileSize;
-    }
-
-    public struct RemoteStoragePublishedFileSubscribed_t
-    {
-        public PublishedFileId_t m_nPublishedFileId;
-        public AppId_t m_nAppID;
-    }
-
-    public struct RemoteStoragePublishedFileUnsubscribed_t
-    {
-        public PublishedFileId_t m_nPublishedFileId;
-        public AppId_t m_nAppID;
     }
 }

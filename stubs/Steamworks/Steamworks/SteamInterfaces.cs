@@ -1,7 +1,5 @@
 // Stand-in for Steamworks.NET: the Steam interfaces, answering as a Steam client that is not running
 // (false, empty, nil identifiers, invalid handles).
-using System.Collections.Generic;
-
 namespace Steamworks
 {
     public static class SteamUser
@@ -149,36 +147,9 @@ namespace Steamworks
             return false;
         }
 
-        public static bool SetItemTags(UGCUpdateHandle_t updateHandle, IList<string> pTags)
-        {
-            return false;
-        }
-
-        public static bool SetItemMetadata(UGCUpdateHandle_t handle, string pchMetaData)
-        {
-            return false;
-        }
-
         public static SteamAPICall_t SubmitItemUpdate(UGCUpdateHandle_t handle, string pchChangeNote)
         {
             return SteamAPICall_t.Invalid;
-        }
-
-        public static EItemUpdateStatus GetItemUpdateProgress(UGCUpdateHandle_t handle, out ulong punBytesProcessed, out ulong punBytesTotal)
-        {
-            punBytesProcessed = 0;
-            punBytesTotal = 0;
-            return EItemUpdateStatus.k_EItemUpdateStatusInvalid;
-        }
-
-        public static UGCQueryHandle_t CreateQueryUserUGCRequest(AccountID_t unAccountID, EUserUGCList eListType, EUGCMatchingUGCType eMatchingUGCType, EUserUGCListSortOrder eSortOrder, AppId_t nCreatorAppID, AppId_t nConsumerAppID, uint unPage)
-        {
-            return UGCQueryHandle_t.Invalid;
-        }
-
-        public static UGCQueryHandle_t CreateQueryAllUGCRequest(EUGCQuery eQueryType, EUGCMatchingUGCType eMatchingeMatchingUGCTypeFileType, AppId_t nCreatorAppID, AppId_t nConsumerAppID, uint unPage)
-        {
-            return UGCQueryHandle_t.Invalid;
         }
 
         public static UGCQueryHandle_t CreateQueryUGCDetailsRequest(PublishedFileId_t[] pvecPublishedFileID, uint unNumPublishedFileIDs)
@@ -193,29 +164,13 @@ namespace Steamworks
 
         public static bool GetQueryUGCResult(UGCQueryHandle_t handle, uint index, out SteamUGCDetails_t pDetails)
         {
-            pDetails = new SteamUGCDetails_t { m_eResult = EResult.k_EResultFail };
-            return false;
-        }
-
-        public static bool GetQueryUGCPreviewURL(UGCQueryHandle_t handle, uint index, out string pchURL, uint cchURLSize)
-        {
-            pchURL = string.Empty;
+            pDetails = new SteamUGCDetails_t();
             return false;
         }
 
         public static bool ReleaseQueryUGCRequest(UGCQueryHandle_t handle)
         {
             return false;
-        }
-
-        public static SteamAPICall_t SubscribeItem(PublishedFileId_t nPublishedFileID)
-        {
-            return SteamAPICall_t.Invalid;
-        }
-
-        public static SteamAPICall_t UnsubscribeItem(PublishedFileId_t nPublishedFileID)
-        {
-            return SteamAPICall_t.Invalid;
         }
 
         public static uint GetNumSubscribedItems()
@@ -233,11 +188,6 @@ namespace Steamworks
             punSizeOnDisk = 0;
             pchFolder = string.Empty;
             punTimeStamp = 0;
-            return false;
-        }
-
-        public static bool DownloadItem(PublishedFileId_t nPublishedFileID, bool bHighPriority)
-        {
             return false;
         }
     }
@@ -268,19 +218,5 @@ namespace Steamworks
         {
             return 0;
         }
-    }
-
-    public struct AccountID_t
-    {
-        public uint m_AccountID;
-
-        public AccountID_t(uint value)
-        {
-            m_AccountID = value;
-        }
-
-        public static explicit operator AccountID_t(uint value) { return new AccountID_t(value); }
-        public static explicit operator uint(AccountID_t that) { return that.m_AccountID; }
-        public override string ToString() { return m_AccountID.ToString(); }
     }
 }

@@ -98,7 +98,7 @@ namespace Steamworks
     }
 
     [Serializable]
-    public struct SteamAPICall_t : IEquatable<SteamAPICall_t>
+    public struct SteamAPICall_t
     {
         public static readonly SteamAPICall_t Invalid = new SteamAPICall_t(0);
 
@@ -108,17 +108,10 @@ namespace Steamworks
         {
             m_SteamAPICall = value;
         }
-
-        public static bool operator ==(SteamAPICall_t x, SteamAPICall_t y) { return x.m_SteamAPICall == y.m_SteamAPICall; }
-        public static bool operator !=(SteamAPICall_t x, SteamAPICall_t y) { return !(x == y); }
-        public bool Equals(SteamAPICall_t other) { return m_SteamAPICall == other.m_SteamAPICall; }
-        public override bool Equals(object other) { return other is SteamAPICall_t id && Equals(id); }
-        public override int GetHashCode() { return m_SteamAPICall.GetHashCode(); }
-        public override string ToString() { return m_SteamAPICall.ToString(); }
     }
 
     [Serializable]
-    public struct UGCQueryHandle_t : IEquatable<UGCQueryHandle_t>
+    public struct UGCQueryHandle_t
     {
         public static readonly UGCQueryHandle_t Invalid = new UGCQueryHandle_t(0xffffffffffffffff);
 
@@ -128,17 +121,10 @@ namespace Steamworks
         {
             m_UGCQueryHandle = value;
         }
-
-        public static bool operator ==(UGCQueryHandle_t x, UGCQueryHandle_t y) { return x.m_UGCQueryHandle == y.m_UGCQueryHandle; }
-        public static bool operator !=(UGCQueryHandle_t x, UGCQueryHandle_t y) { return !(x == y); }
-        public bool Equals(UGCQueryHandle_t other) { return m_UGCQueryHandle == other.m_UGCQueryHandle; }
-        public override bool Equals(object other) { return other is UGCQueryHandle_t id && Equals(id); }
-        public override int GetHashCode() { return m_UGCQueryHandle.GetHashCode(); }
-        public override string ToString() { return m_UGCQueryHandle.ToString(); }
     }
 
     [Serializable]
-    public struct UGCUpdateHandle_t : IEquatable<UGCUpdateHandle_t>
+    public struct UGCUpdateHandle_t
     {
         public static readonly UGCUpdateHandle_t Invalid = new UGCUpdateHandle_t(0xffffffffffffffff);
 
@@ -148,12 +134,5 @@ namespace Steamworks
         {
             m_UGCUpdateHandle = value;
         }
-
-        public static bool operator ==(UGCUpdateHandle_t x, UGCUpdateHandle_t y) { return x.m_UGCUpdateHandle == y.m_UGCUpdateHandle; }
-        public static bool operator !=(UGCUpdateHandle_t x, UGCUpdateHandle_t y) { return !(x == y); }
-        public bool Equals(UGCUpdateHandle_t other) { return m_UGCUpdateHandle == other.m_UGCUpdateHandle; }
-        public override bool Equals(object other) { return other is UGCUpdateHandle_t id && Equals(id); }
-        public override int GetHashCode() { return m_UGCUpdateHandle.GetHashCode(); }
-        public override string ToString() { return m_UGCUpdateHandle.ToString(); }
     }
 }

@@ -41,7 +41,7 @@ public class ChapterMenuManager : ComponentSingleton<ChapterMenuManager>
 
     public void ShowWorkshopPage()
     {
-        SteamFriends.ActivateGameOverlayToWebPage("http://steamcommunity.com/workshop/browse/?appid=YOUR_STEAM_APP_ID");
+        SteamFriends.ActivateGameOverlayToWebPage("http://steamcommunity.com/workshop/browse/?appid=416680");
     }
 
     public void ShowLocalChapters(bool show)

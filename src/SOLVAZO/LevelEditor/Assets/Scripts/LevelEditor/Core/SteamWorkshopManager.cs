@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Steamworks;
-using UnityEngine;
 
 /// <summary>
 /// Publishes chapters to the Steam Workshop and lists the installed ones.
 /// Every request goes through Steam: without a signed-in Steam it fails, and the failure is reported
-/// through the same events as an answer, on the main thread.
+/// through the same events as an answer.
 /// </summary>
 public class SteamWorkshopManager : ComponentSingleton<SteamWorkshopManager>
 {
@@ -35,7 +34,9 @@ public class SteamWorkshopManager : ComponentSingleton<SteamWorkshopManager>
     public Action<ItemCreatedEventArgs> ItemCreated;
     public Action<ItemUpdatedEventArgs> ItemUpdated;
 
-    private readonly Queue<Action> pendingEvents = new Queue<Action>();
+    private readonly CallResult<SteamUGCQueryCompleted_t> queryCompletedResult = CallResult<SteamUGCQueryCompleted_t>.Create();
+    private readonly CallResult<CreateItemResult_t> itemCreatedResult = CallResult<CreateItemResult_t>.Create();
+    private readonly CallResult<SubmitItemUpdateResult_t> itemUpdatedResult = CallResult<SubmitItemUpdateResult_t>.Create();
 
     protected override void OnCreate()
     {
@@ -43,40 +44,23 @@ public class SteamWorkshopManager : ComponentSingleton<SteamWorkshopManager>
         DontDestroyOnLoad();
     }
 
-    private void Update()
-    {
-        while (true)
-        {
-            Action pending;
-            lock (pendingEvents)
-            {
-                if (pendingEvents.Count == 0)
-                    return;
-                pending = pendingEvents.Dequeue();
-            }
-            pending();
-        }
-    }
-
     /// <summary>
-    /// Asks Steam for the installed workshop items; QueryCompleted receives the answer.
+    /// Asks Steam for the subscribed workshop items; QueryCompleted receives those installed.
     /// Returns false when the query could not be sent.
     /// </summary>
     public bool QueryInstalledItems()
     {
         if (!SteamManager.Initialized)
         {
-            Debug.LogWarning("SteamWorkshopManager: Steam is not initialized, the workshop cannot be queried.");
+            if (QueryCompleted != null)
+                QueryCompleted(new UgcQueryCompletedEventArgs { Result = new SteamUGCQueryCompleted_t { m_eResult = EResult.k_EResultFail } });
             return false;
         }
 
-        var args = new UgcQueryCompletedEventArgs
-        {
-            Success = false,
-            Result = new SteamUGCQueryCompleted_t { m_eResult = EResult.k_EResultFail }
-        };
-        RaiseOnMainThread(() => { if (QueryCompleted != null) QueryCompleted(args); });
-        return false;
+        var fileIds = new PublishedFileId_t[SteamUGC.GetNumSubscribedItems()];
+        var count = SteamUGC.GetSubscribedItems(fileIds, (uint)fileIds.Length);
+        queryCompletedResult.Set(SteamUGC.SendQueryUGCRequest(SteamUGC.CreateQueryUGCDetailsRequest(fileIds, count)), OnQueryCompleted);
+        return true;
     }
 
     /// <summary>
@@ -86,17 +70,11 @@ public class SteamWorkshopManager : ComponentSingleton<SteamWorkshopManager>
     {
         if (!SteamManager.Initialized)
         {
-            Debug.LogWarning("SteamWorkshopManager: Steam is not initialized, the workshop item cannot be created.");
+            OnItemCreated(item, new CreateItemResult_t { m_eResult = EResult.k_EResultFail }, false);
+            return;
         }
 
-        var created = new ItemCreatedEventArgs
-        {
-            Success = false,
-            Item = item,
-            Result = new CreateItemResult_t { m_eResult = EResult.k_EResultFail }
-        };
-        RaiseOnMainThread(() => { if (ItemCreated != null) ItemCreated(created); });
-        RaiseUpdateFailed(item);
+        itemCreatedResult.Set(SteamUGC.CreateItem(SteamUtils.GetAppID(), EWorkshopFileType.k_EWorkshopFileTypeCommunity), (result, ioFailure) => OnItemCreated(item, result, ioFailure));
     }
 
     /// <summary>
@@ -106,28 +84,54 @@ public class SteamWorkshopManager : ComponentSingleton<SteamWorkshopManager>
     {
         if (!SteamManager.Initialized)
         {
-            Debug.LogWarning("SteamWorkshopManager: Steam is not initialized, the workshop item cannot be updated.");
+            OnItemUpdated(item, new SubmitItemUpdateResult_t { m_eResult = EResult.k_EResultFail }, false);
+            return;
         }
 
-        RaiseUpdateFailed(item);
+        var handle = SteamUGC.StartItemUpdate(SteamUtils.GetAppID(), item.FileId);
+        SteamUGC.SetItemTitle(handle, item.Title);
+        SteamUGC.SetItemDescription(handle, item.Description);
+        SteamUGC.SetItemVisibility(handle, item.Visibility);
+        SteamUGC.SetItemContent(handle, item.UpdateContentPath);
+        if (item.UpdatePreviewPath != null)
+            SteamUGC.SetItemPreview(handle, item.UpdatePreviewPath);
+        itemUpdatedResult.Set(SteamUGC.SubmitItemUpdate(handle, null), (result, ioFailure) => OnItemUpdated(item, result, ioFailure));
     }
 
-    private void RaiseUpdateFailed(SteamWorkshopItem item)
+    private void OnQueryCompleted(SteamUGCQueryCompleted_t result, bool ioFailure)
     {
-        var updated = new ItemUpdatedEventArgs
+        var args = new UgcQueryCompletedEventArgs { Success = !ioFailure && result.m_eResult == EResult.k_EResultOK, Result = result };
+        for (uint i = 0; args.Success && i < result.m_unNumResultsReturned; i++)
         {
-            Success = false,
-            Item = item,
-            Result = new SubmitItemUpdateResult_t { m_eResult = EResult.k_EResultFail }
-        };
-        RaiseOnMainThread(() => { if (ItemUpdated != null) ItemUpdated(updated); });
-    }
-
-    private void RaiseOnMainThread(Action action)
-    {
-        lock (pendingEvents)
-        {
-            pendingEvents.Enqueue(action);
+            SteamUGCDetails_t details;
+            ulong sizeOnDisk;
+            string folder;
+            uint timeStamp;
+            if (SteamUGC.GetQueryUGCResult(result.m_handle, i, out details) && SteamUGC.GetItemInstallInfo(details.m_nPublishedFileId, out sizeOnDisk, out folder, 1024, out timeStamp))
+                args.Items.Add(new SteamWorkshopItem { FileId = details.m_nPublishedFileId, Title = details.m_rgchTitle, Description = details.m_rgchDescription, Visibility = details.m_eVisibility, Path = folder });
         }
+        SteamUGC.ReleaseQueryUGCRequest(result.m_handle);
+
+        if (QueryCompleted != null)
+            QueryCompleted(args);
+    }
+
+    private void OnItemCreated(SteamWorkshopItem item, CreateItemResult_t result, bool ioFailure)
+    {
+        var success = !ioFailure && result.m_eResult == EResult.k_EResultOK;
+        item.FileId = result.m_nPublishedFileId;
+        if (ItemCreated != null)
+            ItemCreated(new ItemCreatedEventArgs { Success = success, Result = result, Item = item });
+
+        if (success)
+            UpdateWorkshopItem(item);
+        else
+            OnItemUpdated(item, new SubmitItemUpdateResult_t { m_eResult = result.m_eResult }, ioFailure);
+    }
+
+    private void OnItemUpdated(SteamWorkshopItem item, SubmitItemUpdateResult_t result, bool ioFailure)
+    {
+        if (ItemUpdated != null)
+            ItemUpdated(new ItemUpdatedEventArgs { Success = !ioFailure && result.m_eResult == EResult.k_EResultOK, Result = result, Item = item });
     }
 }
