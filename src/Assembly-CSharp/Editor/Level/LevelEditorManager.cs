@@ -166,6 +166,7 @@ public class LevelEditorManager : LevelLoaderManager
         CreateDecorSystems(); 
         
         CurrentLevel = LevelManager.CreateLevel(levelParams.LevelName);
+        LevelMetadata.Id = CurrentLevel.Id;
         LevelSettings.Initialize();
         IsLevelLoaded = true;
         if (OnLevelLoaded != null)

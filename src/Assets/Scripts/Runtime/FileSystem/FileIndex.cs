@@ -34,9 +34,9 @@ public abstract class FileIndex<TFile, TMeta>
     {
         Files.Clear();
         FilesById.Clear();
-        CheckMetadata();
 
         CheckFiles();
+        CheckMetadata();
     }
 
     private void CheckFiles()
