@@ -1,7 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using SOLVAZO.LevelEditor;
+using UIWidgets;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using static SceneParts;
 
 public class EditorLevelsTests : EngineTest, IDisposable
 {
@@ -47,5 +54,70 @@ public class EditorLevelsTests : EngineTest, IDisposable
 
         LevelManager.LevelIndex.Refresh();
         Assert.Equal(id, LevelManager.GetLevelByName("Dune").Id);
+    }
+
+    [Fact]
+    public void AChapterMadeInTheChapterEditorIsSavedAmongTheUsersChaptersAndListedForPublishing()
+    {
+        ulong[] ids = new[] { "Meadow", "Bridge", "Finale" }.Select(name => LevelManager.CreateLevel(name).Id).ToArray();
+        I2.Loc.LocalizationManager.SetTermTranslation("Chapters/Title", "English", "Title"); // a term of the category its text menus offer
+        var menu = Menu<EditChapterMenu>();
+        foreach (LocalizableStringMenu text in menu.GetComponentsInChildren<LocalizableStringMenu>(true))
+            Set(text, "category", "Chapters");
+        Get<Dropdown>(menu, "sourceDropdown").AddOptions(new List<string> { "My levels", "Official levels" });
+        menu.gameObject.SetActive(true);
+        EngineLoop.Run(2);
+
+        Get<Button>(menu, "addChapterButton").onClick.Invoke();
+        var chapters = Get<ListView>(menu, "chapterList");
+        chapters.Select(chapters.DataSource.IndexOf("New Chapter"));
+        Get<InputField>(Get<LocalizableStringMenu>(menu, "chapterTitleMenu"), "contentField").text = "Spring";
+        TreeView tree = Get<TreeView>(menu, "levelTree");
+        foreach (string level in new[] { "Meadow", "Bridge" })
+        {
+            tree.DeselectCurrent();
+            Get<Button>(menu, "addLevelButton").onClick.Invoke(); // a new level slot, selected, then the list of levels to put in it
+            tree.Select(tree.Nodes.Last());
+            Get<Button>(menu, "addLevelButton").onClick.Invoke();
+            Get<ListView>(menu, "levelMenu").Select(Get<ListView>(menu, "levelMenu").DataSource.IndexOf(level));
+        }
+        Get<Toggle>(menu, "playEndCutsceneToggle").isOn = true;
+        var cutscene = Get<Dropdown>(menu, "cutsceneDropdown");
+        cutscene.value = cutscene.options.FindIndex(option => option.text == "Finale");
+        Get<Button>(menu, "saveChapterButton").onClick.Invoke();
+
+        string folder = LevelManager.GetChaptersPath(LevelManager.SourceMode.EditorCustomLevels);
+        Chapter saved = Serializer.DeserializeObjectFromFile<Chapter>(Path.Combine(folder, "New Chapter.chp"));
+        Assert.Equal("Spring", saved.Title.Content);
+        Assert.Equal(ids.Take(2), saved.LevelContainers.Select(container => container.GetMainLevel().LevelId));
+        Assert.Equal(ids[2], saved.EndCutscene.LevelId);
+        var publish = Menu<PublishChapterMenu>();
+        publish.gameObject.SetActive(true);
+        EngineLoop.Run(2);
+        Assert.Equal(new[] { "New Chapter" }, Get<ListView>(publish, "chapterList").DataSource);
+    }
+
+    /// <summary>A menu as its scene holds it, inactive until the test activates it: each serialized control, object or sub-menu (built the same way) on a child of its own.</summary>
+    private static T Menu<T>() where T : Component
+    {
+        var root = new GameObject(typeof(T).Name);
+        root.SetActive(false);
+        return (T)Part(typeof(T), root);
+    }
+
+    private static Component Part(Type type, GameObject go)
+    {
+        Component part = go.AddComponent(type);
+        if (type.Assembly != typeof(BaseComponent).Assembly)
+            return part;
+        for (Type t = type; t.Assembly == type.Assembly; t = t.BaseType)
+            foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (field.IsDefined(typeof(SerializeField), false) && (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract))
+                {
+                    var child = new GameObject(field.Name);
+                    child.transform.SetParent(go.transform, false);
+                    field.SetValue(part, field.FieldType == typeof(GameObject) ? child : Part(field.FieldType, child));
+                }
+        return Serialized(part);
     }
 }

@@ -71,7 +71,7 @@ namespace SOLVAZO.LevelEditor
 
         protected override void OnCreate()
         {
-            LevelManager.Mode = LevelManager.SourceMode.OfficialLevels;
+            LevelManager.Mode = LevelManager.SourceMode.EditorCustomLevels;
 
 
             validationButton.gameObject.SetActive(false);
@@ -352,12 +352,12 @@ namespace SOLVAZO.LevelEditor
         private void ChangeChapterSource(int index)
         {
             LevelManager.SourceMode mode = LevelManager.Mode;
-            if (index == (int) LevelManager.SourceMode.OfficialLevels)
+            if (index == 1)
             {
                 LevelManager.Mode = LevelManager.SourceMode.OfficialLevels;
                 SetOfficialMode(true);
             }
-            else if (index == (int) LevelManager.SourceMode.EditorCustomLevels)
+            else if (index == 0)
             {
                 LevelManager.Mode = LevelManager.SourceMode.EditorCustomLevels;
                 SetOfficialMode(false);
