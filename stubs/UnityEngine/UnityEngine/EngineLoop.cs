@@ -21,6 +21,7 @@ namespace UnityEngine
                 {
                     Time.s_InFixedUpdate = false;
                 }
+                Rigidbody2D.ApplyMoves();
                 Coroutine.ResumeAll(Coroutine.WaitKind.FixedUpdate);
                 Time.s_NextFixedTime += Time.fixedDeltaTime;
             }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: Rigidbody2D and its enums. It keeps its state; forces change the velocity, moves set
-// the transform; nothing is simulated.
+// the transform (MovePosition in the physics step after FixedUpdate); nothing is simulated.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -50,6 +51,7 @@ namespace UnityEngine
 
     public sealed class Rigidbody2D : Component
     {
+        private static readonly List<(Rigidbody2D, Vector2)> s_Moves = new List<(Rigidbody2D, Vector2)>();
         private Vector2 m_Velocity;
         private float m_AngularVelocity;
         private float m_Mass = 1f;
@@ -178,7 +180,19 @@ namespace UnityEngine
 
         public void MovePosition(Vector2 position)
         {
-            this.position = position;
+            s_Moves.Add((this, position));
+        }
+
+        internal static void ApplyMoves()
+        {
+            foreach ((Rigidbody2D body, Vector2 position) in s_Moves)
+            {
+                if (body != null)
+                {
+                    body.position = position;
+                }
+            }
+            s_Moves.Clear();
         }
 
         public void MoveRotation(float angle)
