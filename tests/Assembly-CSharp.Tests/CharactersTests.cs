@@ -61,7 +61,8 @@ static class CharacterPrefab
         asset.TankAnimations = Serialized(ScriptableObject.CreateInstance<CharacterAnimationAsset>());
         asset.OverlordAnimations = Serialized(ScriptableObject.CreateInstance<CharacterAnimationAsset>());
         return Build("Zombie", position, asset, MutationTarget.Zombie,
-            typeof(ZombieBehaviour), typeof(ZombieAnimationController), typeof(ClimberBehaviour), typeof(ClimberAnimationController));
+            typeof(ZombieBehaviour), typeof(ZombieAnimationController), typeof(ClimberBehaviour), typeof(ClimberAnimationController),
+            typeof(BlockerBehaviour), typeof(BlockerAnimationController));
     }
 
     /// <summary>The level's MutationSelector with one non-DNA mutation available, as a level file gives it.</summary>

@@ -164,7 +164,7 @@ static class HumanPrefab
 
     static UnityEngine.Events.UnityEvent Event(object events, string name) => Get<UnityEngine.Events.UnityEvent>(events, name);
 
-    static tk2dSpriteAnimationClip Clip(string name, string hitEvent)
+    internal static tk2dSpriteAnimationClip Clip(string name, string hitEvent)
     {
         var frames = new tk2dSpriteAnimationFrame[4];
         for (int i = 0; i < frames.Length; i++)

@@ -72,8 +72,8 @@ namespace PathologicalGames
 
             Transform instance = prefabPool.Take();
             instance.SetParent(parent != null ? parent : group, true);
-            instance.position = pos;
-            instance.rotation = rot;
+            instance.position = parent != null ? parent.TransformPoint(pos) : pos;
+            instance.rotation = parent != null ? parent.rotation * rot : rot;
             instance.gameObject.SetActive(true);
             instance.gameObject.BroadcastMessage("OnSpawned", SendMessageOptions.DontRequireReceiver);
             return instance;

@@ -70,6 +70,7 @@ public class HumanAnimationController : CharacterAnimationController<HumanBehavi
     {
         IconAnimator.Renderer.enabled = false;
         PlayStand();
+        Behaviour.OnScreamEnd();
     }
 
     public override void OnScared()
