@@ -75,7 +75,7 @@ public class EditorLinkTests : IDisposable
         Assert.True(receiver.GetComponent<ActivationFilter>().IsActive);
     }
 
-    private static GameObject Prefab(string name, params Type[] components)
+    internal static GameObject Prefab(string name, params Type[] components)
     {
         var holder = new GameObject(name + " prefab");
         holder.SetActive(false);
@@ -89,7 +89,7 @@ public class EditorLinkTests : IDisposable
         return prefab;
     }
 
-    private static LevelElement Element(string name, GameObject prefab)
+    internal static LevelElement Element(string name, GameObject prefab)
     {
         var brush = ScriptableObject.CreateInstance<OrientedBrush>();
         brush.name = name;

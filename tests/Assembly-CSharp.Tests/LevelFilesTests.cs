@@ -40,7 +40,7 @@ public class LevelFilesTests : EngineTest
         return chapter;
     }
 
-    private class LevelLoader : LevelLoaderManager
+    internal class LevelLoader : LevelLoaderManager
     {
         public void Load(Level level) => LoadLevel(level);
     }
@@ -61,7 +61,7 @@ public class LevelFilesTests : EngineTest
     }
 
     /// <summary>The game scene's level loader as its prefab holds it: tile and decor system prefabs, the objects container, and the level element index.</summary>
-    private static LevelLoader CreateLevelLoader(Transform objects)
+    internal static LevelLoader CreateLevelLoader(Transform objects)
     {
         var go = new GameObject("LevelLoader");
         go.SetActive(false);

@@ -18,7 +18,7 @@ public class SerializeInEditorAttribute : Attribute
 	{
 		Name = name ?? label ?? header;
 		VisibleInEditor = visibleInEditor;
-		InitAfterLoad = initAfterLoad;
+		InitAfterLoad = initAfterLoad || fields;
 		DevOnly = devOnly;
 	}
 }
