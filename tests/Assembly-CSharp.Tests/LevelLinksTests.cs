@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Framework.Events;
 using Rotorz.Tile;
 using SOLVAZO.LevelEditor;
@@ -47,6 +48,43 @@ public class LevelLinksTests : IDisposable
 
         Assert.True(tiles.GetTileOrNull(2, 5).gameObject.GetComponent<ActivationFilter>().IsActive);
         Assert.Equal(1, Get<int>(tiles.GetTileOrNull(2, 8).gameObject.GetComponent<Counter>(), "currentCount"));
+    }
+
+    [Fact]
+    public void APatrolSavedAndLoadedInPlayKeepsItsWaypointsLinkedToTheListsOwn()
+    {
+        GameObject human = EditorLinkTests.Prefab("Human", typeof(Patroller));
+        Set(human.GetComponent<Patroller>(), "root", human);
+        LevelElement humanElement = EditorLinkTests.Element("Human", human);
+        LevelEditorManager editor = scene.OpenEditor("new_level", new LevelLoaderManager.NewLevelParams("Beat", 10, 10, Vector3.one));
+        TileSystem tiles = editor.TileSystems[TileSystemLayer.LayerType.Gameplay];
+        editor.PaintTile(tiles, humanElement, new TileIndex(5, 1), Toolbox.PaintShape.Square, 1);
+        var patroller = tiles.GetTileOrNull(5, 1).gameObject.GetComponent<Patroller>();
+        // as the patrol editor and the timeline make them: placed, inserted, deleted, with actions
+        PatrolWaypoint first = patroller.AddWaypoint(new Vector3(1, -5)), last = patroller.AddWaypoint(new Vector3(7, -5));
+        patroller.InsertWaypointAfter(first, new Vector3(3, -5), out _);
+        patroller.DeleteWaypoint(patroller.InsertWaypointBefore(last, new Vector3(6, -5), out _));
+        patroller.InsertWaypointBefore(last, new Vector3(5, -5), out _);
+        foreach (PatrolAction action in new PatrolAction[] { new PatrolOrientation(), new PatrolActivation() })
+        {
+            action.OnCreate();
+            action.Initiliaze(patroller.Waypoints[2]);
+            patroller.Waypoints[2].AddToTimeline(action);
+        }
+        editor.SaveLevel();
+
+        LevelFilesTests.LevelLoader game = Play();
+        game.Load(LevelManager.GetLevelByName("Beat"));
+
+        var waypoints = game.TileSystems[TileSystemLayer.LayerType.Gameplay].GetTileOrNull(5, 1).gameObject.GetComponent<Patroller>().Waypoints;
+        Assert.Equal(new[] { 1f, 3f, 5f, 7f }, waypoints.Select(waypoint => waypoint.Position.x));
+        for (int i = 0; i < waypoints.Count; i++)
+        {
+            Assert.Same(i > 0 ? waypoints[i - 1] : null, waypoints[i].PreviousWaypoint);
+            Assert.Same(i < waypoints.Count - 1 ? waypoints[i + 1] : null, waypoints[i].NextWaypoint);
+        }
+        Assert.Equal(2, waypoints[2].Actions.Count);
+        Assert.All(waypoints[2].Actions, action => Assert.NotNull(action.Patroller));
     }
 
     /// <summary>Leaves the editor for the game scene, in play, with its level loader.</summary>
