@@ -121,8 +121,8 @@ public class EditorTests : EngineTest, IDisposable
         return editor.TileSystems[TileSystemLayer.LayerType.Gameplay];
     }
 
-    /// <summary>Loads the editor scene as the editor menus do (SceneLoader with its parameters), then creates its objects.</summary>
-    internal LevelEditorManager OpenEditor(string key, object value)
+    /// <summary>Loads the editor scene as the editor menus do (SceneLoader with its parameters), then creates its objects (and the level's other objects a caller hands).</summary>
+    internal LevelEditorManager OpenEditor(string key, object value, Action<Transform> levelObjects = null)
     {
         bool loaded = false;
         Action<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded |= scene.name == "EditorMainScene";
@@ -182,6 +182,7 @@ public class EditorTests : EngineTest, IDisposable
         settings.CameraScroll = cameraManager.Scroll;
         settings.CameraContainer = camera.transform;
         settingsObject.SetActive(true);
+        levelObjects?.Invoke(objects.transform);
 
         var managerObject = new GameObject("LevelEditorManager");
         managerObject.SetActive(false);

@@ -53,7 +53,7 @@ public class LevelCompletionTests : EngineTest, IDisposable
     }
 
     /// <summary>A one-level chapter whose level file holds a 4x4 gameplay tile system.</summary>
-    private static Chapter ChapterWithOneLevel(ulong levelId)
+    internal static Chapter ChapterWithOneLevel(ulong levelId)
     {
         var tiles = GameplayTileSystems().GetComponentInChildren<Rotorz.Tile.TileSystem>();
         tiles.CreateSystem(1, 1, 1, 4, 4, 4, 4);
@@ -67,7 +67,7 @@ public class LevelCompletionTests : EngineTest, IDisposable
     }
 
     /// <summary>Starts the level as the level menu does (SceneLoader with its parameters), then creates the game scene's objects GameManager uses at the end of a level.</summary>
-    private static (GameManager, EndGameCondition) PlayLevel(Level level, Chapter chapter, Action<LevelSettings> configure)
+    internal static (GameManager, EndGameCondition) PlayLevel(Level level, Chapter chapter, Action<LevelSettings> configure)
     {
         SceneLoader.Instance.LoadNextScene("GameScene", new LoadingParameters(), Parameters.Set("level", level, "chapter", chapter, "mode", Execution.Mode.Play));
         SceneLoader.Instance.ReadyToLoad();

@@ -1,4 +1,4 @@
-// Stand-in for UIWidgets: Spinner, an input field holding an integer kept between Min and Max.
+// Stand-in for UIWidgets: Spinner, an input field holding an integer kept between Min and Max; the text typed is read into Value when an edit ends.
 using System;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -18,6 +18,15 @@ namespace UIWidgets
         private int min = int.MinValue;
         private int max = int.MaxValue;
         private int value;
+
+        protected override void Awake()
+        {
+            onEndEdit.AddListener(typed =>
+            {
+                Value = int.TryParse(typed, out int number) ? number : Value;
+                onEndEditInt.Invoke(Value);
+            });
+        }
 
         public int Min
         {

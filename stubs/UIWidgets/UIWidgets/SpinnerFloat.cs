@@ -1,4 +1,4 @@
-// Stand-in for UIWidgets: SpinnerFloat, an input field holding a number kept between Min and Max.
+// Stand-in for UIWidgets: SpinnerFloat, an input field holding a number kept between Min and Max; the text typed is read into Value when an edit ends.
 using System;
 using System.Globalization;
 using UnityEngine.Events;
@@ -19,6 +19,15 @@ namespace UIWidgets
         private float min = float.MinValue;
         private float max = float.MaxValue;
         private float value;
+
+        protected override void Awake()
+        {
+            onEndEdit.AddListener(typed =>
+            {
+                Value = float.TryParse(typed, NumberStyles.Float, CultureInfo.InvariantCulture, out float number) ? number : Value;
+                onEndEditFloat.Invoke(Value);
+            });
+        }
 
         public float Min
         {

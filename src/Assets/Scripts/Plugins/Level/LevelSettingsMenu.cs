@@ -721,6 +721,7 @@ namespace SOLVAZO.LevelEditor
 
         private void RebuildChallengeList()
         {
+            challengeTypes.ClearOptions();
             for (int i = 0; i < rulesNames.Count; i++)
             {
                 var ruleName = rulesNames[i];
