@@ -18,6 +18,7 @@ public partial class LevelCompletionTests
             Chapter chapter = LevelManager.CreateChapter("Chapter 1");
             chapter.AddLevelToContainer(chapter.AddLevelContainer(), new ChapterLevel(9)); // a level of the chapter whose file is gone
             (GameManager game, _) = PlayLevel(new Level { Id = 9, Name = "Nowhere" }, chapter, settings => settings.HideObjective = true);
+            EngineLoop.Frame(); // GameManager.Start starts the preload on its worker
             for (int i = 0; i < 200 && UnityEngine.Object.FindObjectOfType<ThreadUpdater>() != null; i++) // the preload's worker, until its job ends
             {
                 Thread.Sleep(5);
