@@ -92,6 +92,9 @@ public partial class LevelCompletionTests : EngineTest, IDisposable
             ("Container", new GameObject("Level").transform), ("TileSystemsPrefab", GameplayTileSystems()),
             ("DecorSystemsPrefab", new GameObject("DecorSystems").transform), ("GameObjectsContainer", objects),
             ("CharacterSelection", selection.AddComponent<CharacterSelectionManager>()));
+        Create<GameHud>("GameHud", null, ("hudGroup", new GameObject("Hud").AddComponent<CanvasGroup>()), ("infoText", new GameObject("Info").AddComponent<TMPro.TextMeshProUGUI>()),
+            ("ScreenSpaceCanvas", new GameObject("Screen").AddComponent<Canvas>()), ("WorldSpaceCanvas", new GameObject("World").AddComponent<Canvas>()),
+            ("DialoguesCanvas", new GameObject("Dialogues").AddComponent<Canvas>()));
         return (game, condition);
     }
 

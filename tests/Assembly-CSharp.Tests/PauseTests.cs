@@ -26,7 +26,8 @@ public partial class LevelCompletionTests
         foreach (FieldInfo field in typeof(PauseMenu).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             Set(menu, field.Name, field.FieldType == typeof(GameObject) ? new GameObject(field.Name) : new GameObject(field.Name).AddComponent(field.FieldType));
         menuObject.SetActive(true);
-        GameHud hud = Create<GameHud>("GameHud", null, ("DialoguesCanvas", new GameObject("Dialogues").AddComponent<Canvas>()), ("pauseMenu", menu));
+        GameHud hud = GameHud.Instance;
+        Set(hud, "pauseMenu", menu);
         EngineLoop.Run(3);
 
         (bool, bool, bool, bool) PressEscape()

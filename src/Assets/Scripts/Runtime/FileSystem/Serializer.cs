@@ -64,14 +64,10 @@ public static class Serializer
 
     /// <summary>
     /// Writes the object to the file as JSON text. A read-only file is marked read-only on disk;
-    /// an existing file is only replaced with <paramref name="overwrite"/>. Files are not encrypted: the password must be null.
+    /// an existing file is only replaced with <paramref name="overwrite"/>.
     /// </summary>
     public static bool SerializeObjectToFile(string fileName, object obj, string password, bool readOnly, bool overwrite)
     {
-        if (password != null)
-        {
-            throw new NotSupportedException("Serializer: encrypted files are not supported.");
-        }
         if (File.Exists(fileName))
         {
             if (!overwrite)
