@@ -6,7 +6,6 @@ public class tk2dBaseSprite : MonoBehaviour
     [SerializeField] private tk2dSpriteCollectionData collection;
     [SerializeField] private int _spriteId;
     [SerializeField] private Color _color = Color.white;
-    [SerializeField] private Vector3 _scale = Vector3.one;
     [SerializeField] private int sortingOrder;
     [SerializeField] private Vector2 _dimensions = new Vector2(50f, 50f);
 
@@ -30,22 +29,10 @@ public class tk2dBaseSprite : MonoBehaviour
         set { _color = value; }
     }
 
-    public Vector3 scale
-    {
-        get { return _scale; }
-        set { _scale = value; }
-    }
-
     public Vector2 dimensions
     {
         get { return _dimensions; }
         set { _dimensions = value; }
-    }
-
-    public bool FlipX
-    {
-        get { return _scale.x < 0f; }
-        set { _scale.x = value ? -Mathf.Abs(_scale.x) : Mathf.Abs(_scale.x); }
     }
 
     public int SortingOrder
@@ -86,11 +73,6 @@ public class tk2dBaseSprite : MonoBehaviour
         }
     }
 
-    public void SetSprite(int newSpriteId)
-    {
-        _spriteId = newSpriteId;
-    }
-
     public bool SetSprite(string spriteName)
     {
         if (collection == null)
@@ -110,12 +92,6 @@ public class tk2dBaseSprite : MonoBehaviour
     {
         collection = newCollection;
         _spriteId = newSpriteId;
-    }
-
-    public bool SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
-    {
-        collection = newCollection;
-        return SetSprite(spriteName);
     }
 
     public virtual void Build()

@@ -67,17 +67,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         get { return playing; }
     }
 
-    public bool Paused
-    {
-        get { return paused; }
-    }
-
-    public float ClipFps
-    {
-        get { return clipFps; }
-        set { clipFps = value; }
-    }
-
     private void Start()
     {
         if (playAutomatically)
@@ -96,11 +85,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         Play(currentClip ?? DefaultClip);
     }
 
-    public void Play(string name)
-    {
-        Play(GetClipByName(name));
-    }
-
     public void Play(tk2dSpriteAnimationClip clip)
     {
         if (clip != null && clip == currentClip && playing && !paused)
@@ -113,11 +97,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     public void PlayFromFrame(int frame)
     {
         PlayFromFrame(currentClip ?? DefaultClip, frame);
-    }
-
-    public void PlayFromFrame(string name, int frame)
-    {
-        PlayFromFrame(GetClipByName(name), frame);
     }
 
     public void PlayFromFrame(tk2dSpriteAnimationClip clip, int frame)
@@ -160,16 +139,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         Stop();
     }
 
-    public void Pause()
-    {
-        paused = true;
-    }
-
-    public void Resume()
-    {
-        paused = false;
-    }
-
     public bool IsPlaying(string name)
     {
         return playing && currentClip != null && currentClip.name == name;
@@ -183,27 +152,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     public tk2dSpriteAnimationClip GetClipByName(string name)
     {
         return library == null ? null : library.GetClipByName(name);
-    }
-
-    public void SetFrame(int frame)
-    {
-        SetFrame(frame, true);
-    }
-
-    public void SetFrame(int frame, bool triggerEvent)
-    {
-        if (currentClip == null || currentClip.Empty)
-        {
-            return;
-        }
-        frame = Mathf.Clamp(frame, 0, currentClip.frames.Length - 1);
-        clipTime = frame;
-        lastStep = frame;
-        ShowFrame(frame);
-        if (triggerEvent)
-        {
-            TriggerFrameEvent(frame);
-        }
     }
 
     public void UpdateAnimation(float deltaTime)

@@ -9,13 +9,10 @@ public class tk2dSpriteDefinition
     public class AttachPoint
     {
         public string name = "";
-        public Vector3 position = Vector3.zero;
-        public float angle;
     }
 
     public string name = "";
     public Vector2 texelSize = Vector2.one;
     public Vector3[] untrimmedBoundsData = new Vector3[] { Vector3.zero, Vector3.one };
     public AttachPoint[] attachPoints = new AttachPoint[0];
-    public Material material;
 }

@@ -13,11 +13,6 @@ namespace C5
             items = new System.Collections.Generic.HashSet<T>();
         }
 
-        public HashSet(IEqualityComparer<T> itemequalityComparer)
-        {
-            items = new System.Collections.Generic.HashSet<T>(itemequalityComparer);
-        }
-
         public int Count
         {
             get { return items.Count; }

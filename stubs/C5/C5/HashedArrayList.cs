@@ -21,12 +21,6 @@ namespace C5
             counts = new Dictionary<T, int>(EqualityComparer<T>.Default);
         }
 
-        public HashedArrayList(IEqualityComparer<T> itemequalityComparer)
-        {
-            items = new List<T>();
-            counts = new Dictionary<T, int>(itemequalityComparer ?? EqualityComparer<T>.Default);
-        }
-
         public int Count
         {
             get { return items.Count; }
@@ -35,23 +29,6 @@ namespace C5
         public bool IsReadOnly
         {
             get { return false; }
-        }
-
-        public bool IsEmpty
-        {
-            get { return items.Count == 0; }
-        }
-
-        public T First
-        {
-            get
-            {
-                if (items.Count == 0)
-                {
-                    throw new InvalidOperationException("Collection is empty");
-                }
-                return items[0];
-            }
         }
 
         public T Last
@@ -101,14 +78,6 @@ namespace C5
         void ICollection<T>.Add(T item)
         {
             Add(item);
-        }
-
-        public void AddAll(IEnumerable<T> newItems)
-        {
-            foreach (T item in newItems)
-            {
-                Add(item);
-            }
         }
 
         public void Insert(int index, T item)
@@ -204,21 +173,6 @@ namespace C5
             {
                 action(item);
             }
-        }
-
-        public void Sort()
-        {
-            items.Sort();
-        }
-
-        public void Sort(IComparer<T> comparer)
-        {
-            items.Sort(comparer);
-        }
-
-        public T[] ToArray()
-        {
-            return items.ToArray();
         }
 
         public void CopyTo(T[] array, int arrayIndex)

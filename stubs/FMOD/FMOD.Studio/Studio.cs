@@ -69,11 +69,6 @@ namespace FMOD.Studio
         {
             return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
-
-        public RESULT update()
-        {
-            return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
     }
 
     public struct EventInstance
@@ -122,22 +117,6 @@ namespace FMOD.Studio
             return eventState != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
 
-        public RESULT setPaused(bool paused)
-        {
-            var state = State;
-            if (state == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            state.Paused = paused;
-            return RESULT.OK;
-        }
-
-        public RESULT getPaused(out bool paused)
-        {
-            var state = State;
-            paused = state != null && state.Paused;
-            return state != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
         public RESULT setVolume(float volume)
         {
             var state = State;
@@ -166,14 +145,6 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getParameterValue(string name, out float value, out float finalvalue)
-        {
-            var state = State;
-            value = state != null ? state.Parameter(name).Value : 0f;
-            finalvalue = value;
-            return state != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
         public RESULT getParameter(string name, out ParameterInstance instance)
         {
             instance = new ParameterInstance();
@@ -192,39 +163,11 @@ namespace FMOD.Studio
             state.Attributes = attributes;
             return RESULT.OK;
         }
-
-        public RESULT get3DAttributes(out ATTRIBUTES_3D attributes)
-        {
-            var state = State;
-            attributes = state != null ? state.Attributes : new ATTRIBUTES_3D();
-            return state != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
     }
 
     public struct ParameterInstance
     {
         public global::System.IntPtr handle;
-
-        public bool isValid()
-        {
-            return Handles.Get<ParameterState>(handle) != null;
-        }
-
-        public RESULT setValue(float value)
-        {
-            var state = Handles.Get<ParameterState>(handle);
-            if (state == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            state.Value = value;
-            return RESULT.OK;
-        }
-
-        public RESULT getValue(out float value)
-        {
-            var state = Handles.Get<ParameterState>(handle);
-            value = state != null ? state.Value : 0f;
-            return state != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
     }
 
     public struct Bus
@@ -245,13 +188,6 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getPaused(out bool paused)
-        {
-            var state = Handles.Get<BusState>(handle);
-            paused = state != null && state.Paused;
-            return state != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
         public RESULT setVolume(float volume)
         {
             var state = Handles.Get<BusState>(handle);
@@ -259,14 +195,6 @@ namespace FMOD.Studio
                 return RESULT.ERR_INVALID_HANDLE;
             state.Volume = volume;
             return RESULT.OK;
-        }
-
-        public RESULT getVolume(out float volume, out float finalvolume)
-        {
-            var state = Handles.Get<BusState>(handle);
-            volume = state != null ? state.Volume : 0f;
-            finalvolume = volume;
-            return state != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
 
         public RESULT stopAllEvents(STOP_MODE mode)
@@ -326,26 +254,12 @@ namespace FMOD.Studio
     {
         public global::System.IntPtr handle;
 
-        public bool isValid()
-        {
-            return Handles.Get<BankState>(handle) != null;
-        }
-
         public RESULT loadSampleData()
         {
             var state = Handles.Get<BankState>(handle);
             if (state == null)
                 return RESULT.ERR_INVALID_HANDLE;
             state.SampleDataLoaded = true;
-            return RESULT.OK;
-        }
-
-        public RESULT unloadSampleData()
-        {
-            var state = Handles.Get<BankState>(handle);
-            if (state == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            state.SampleDataLoaded = false;
             return RESULT.OK;
         }
     }
@@ -372,7 +286,6 @@ namespace FMOD.Studio
 
         public string Path;
         public PLAYBACK_STATE PlaybackState = PLAYBACK_STATE.STOPPED;
-        public bool Paused;
         public float Volume = 1f;
         public ATTRIBUTES_3D Attributes;
 

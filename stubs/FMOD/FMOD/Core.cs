@@ -22,7 +22,6 @@ namespace FMOD
     public struct ATTRIBUTES_3D
     {
         public VECTOR position;
-        public VECTOR velocity;
         public VECTOR forward;
         public VECTOR up;
     }
@@ -44,35 +43,11 @@ namespace FMOD
             state.Pitch = pitch;
             return RESULT.OK;
         }
-
-        public RESULT getPitch(out float pitch)
-        {
-            var state = Handles.Get<ChannelGroupState>(handle);
-            pitch = state != null ? state.Pitch : 0f;
-            return state != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
-        public RESULT setVolume(float volume)
-        {
-            var state = Handles.Get<ChannelGroupState>(handle);
-            if (state == null)
-                return RESULT.ERR_INVALID_HANDLE;
-            state.Volume = volume;
-            return RESULT.OK;
-        }
-
-        public RESULT getVolume(out float volume)
-        {
-            var state = Handles.Get<ChannelGroupState>(handle);
-            volume = state != null ? state.Volume : 0f;
-            return state != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
     }
 
     internal sealed class ChannelGroupState
     {
         public float Pitch = 1f;
-        public float Volume = 1f;
     }
 
     internal static class Handles
@@ -96,17 +71,6 @@ namespace FMOD
         public static void Remove(IntPtr handle)
         {
             objects.Remove(handle);
-        }
-
-        public static IEnumerable<T> All<T>() where T : class
-        {
-            var result = new List<T>();
-            foreach (var state in objects.Values)
-            {
-                if (state is T typed)
-                    result.Add(typed);
-            }
-            return result;
         }
     }
 }

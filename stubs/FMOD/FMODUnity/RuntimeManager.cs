@@ -31,11 +31,6 @@ namespace FMODUnity
             }
         }
 
-        public static bool IsInitialized
-        {
-            get { return StudioSystem.isValid(); }
-        }
-
         public static EventInstance CreateInstance(string path)
         {
             if (string.IsNullOrEmpty(path))

@@ -1,6 +1,5 @@
 // Stand-in for PoolManager (Path-o-logical Games): the registry of spawn pools by name.
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace PathologicalGames
 {
@@ -11,13 +10,5 @@ namespace PathologicalGames
 
     public class SpawnPoolsDict : Dictionary<string, SpawnPool>
     {
-        public SpawnPool Create(string poolName)
-        {
-            var owner = new GameObject(poolName + "Pool");
-            var pool = owner.AddComponent<SpawnPool>();
-            pool.poolName = poolName;
-            this[poolName] = pool;
-            return pool;
-        }
     }
 }

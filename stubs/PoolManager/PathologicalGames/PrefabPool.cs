@@ -14,18 +14,9 @@ namespace PathologicalGames
         internal readonly List<Transform> spawned = new List<Transform>();
         internal readonly List<Transform> despawned = new List<Transform>();
 
-        public PrefabPool()
-        {
-        }
-
         public PrefabPool(Transform prefab)
         {
             this.prefab = prefab;
-        }
-
-        public List<Transform> Spawned
-        {
-            get { return new List<Transform>(spawned); }
         }
 
         public List<Transform> Despawned

@@ -51,16 +51,6 @@ namespace PathologicalGames
             prefabPool.Preload(group);
         }
 
-        public Transform Spawn(Transform prefab)
-        {
-            return Spawn(prefab, prefab.position, prefab.rotation, null);
-        }
-
-        public Transform Spawn(Transform prefab, Vector3 pos, Quaternion rot)
-        {
-            return Spawn(prefab, pos, rot, null);
-        }
-
         public Transform Spawn(Transform prefab, Vector3 pos, Quaternion rot, Transform parent)
         {
             PrefabPool prefabPool;
@@ -77,11 +67,6 @@ namespace PathologicalGames
             instance.gameObject.SetActive(true);
             instance.gameObject.BroadcastMessage("OnSpawned", SendMessageOptions.DontRequireReceiver);
             return instance;
-        }
-
-        public void Despawn(Transform instance)
-        {
-            Despawn(instance, group);
         }
 
         public void Despawn(Transform instance, Transform parent)

@@ -3,9 +3,5 @@ namespace Rotorz.Tile
 {
     public interface IBrushContext
     {
-        TileSystem TileSystem { get; }
-        Brush Brush { get; }
-        int Row { get; }
-        int Column { get; }
     }
 }

@@ -216,17 +216,6 @@ namespace Rotorz.Tile
             }
         }
 
-        public void RefreshAllTiles()
-        {
-            for (int row = 0; row < rowCount; row++)
-            {
-                for (int column = 0; column < columnCount; column++)
-                {
-                    RefreshTile(new TileIndex(row, column));
-                }
-            }
-        }
-
         public Vector3 LocalPositionFromTileIndex(TileIndex index, bool cellCenter = false)
         {
             var local = new Vector3(index.column * cellSize.x, -index.row * cellSize.y, 0f);

@@ -1,5 +1,5 @@
 // Stand-in for Unity Standard Assets (ImageEffects): the camera effects the game switches and tunes. They keep their settings
-// and pass the image through unchanged.
+// and draw nothing.
 using UnityEngine;
 
 namespace UnityStandardAssets.ImageEffects
@@ -7,19 +7,11 @@ namespace UnityStandardAssets.ImageEffects
     [RequireComponent(typeof(Camera))]
     public class Bloom : MonoBehaviour
     {
-        private void OnRenderImage(RenderTexture source, RenderTexture destination)
-        {
-            Graphics.Blit(source, destination);
-        }
     }
 
     [RequireComponent(typeof(Camera))]
     public class Blur : MonoBehaviour
     {
-        private void OnRenderImage(RenderTexture source, RenderTexture destination)
-        {
-            Graphics.Blit(source, destination);
-        }
     }
 
     [RequireComponent(typeof(Camera))]
@@ -27,19 +19,10 @@ namespace UnityStandardAssets.ImageEffects
     {
         public float brightness = 1.0f;
         public float gammaCorrection = 1.0f;
-
-        private void OnRenderImage(RenderTexture source, RenderTexture destination)
-        {
-            Graphics.Blit(source, destination);
-        }
     }
 
     [RequireComponent(typeof(Camera))]
     public class NoiseAndScratches : MonoBehaviour
     {
-        private void OnRenderImage(RenderTexture source, RenderTexture destination)
-        {
-            Graphics.Blit(source, destination);
-        }
     }
 }

@@ -5,6 +5,5 @@ namespace UIWidgets
 {
     public class ListViewItem : MonoBehaviour
     {
-        public int Index = -1;
     }
 }

@@ -18,11 +18,6 @@ namespace UIWidgets
             items = new List<T>();
         }
 
-        public ObservableList(IEnumerable<T> source)
-        {
-            items = new List<T>(source);
-        }
-
         public int Count
         {
             get { return items.Count; }
@@ -63,12 +58,6 @@ namespace UIWidgets
         public void Add(T item)
         {
             items.Add(item);
-            Changed();
-        }
-
-        public void AddRange(IEnumerable<T> source)
-        {
-            items.AddRange(source);
             Changed();
         }
 

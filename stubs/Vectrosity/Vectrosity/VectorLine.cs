@@ -27,11 +27,6 @@ namespace Vectrosity
         public int drawStart;
         public int drawEnd;
 
-        public VectorLine(string name, List<Vector3> points, float width)
-            : this(name, points, null, width, LineType.Discrete, Joins.None)
-        {
-        }
-
         public VectorLine(string name, List<Vector3> points, float width, LineType lineType, Joins joins)
             : this(name, points, null, width, lineType, joins)
         {
