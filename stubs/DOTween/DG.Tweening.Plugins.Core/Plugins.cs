@@ -145,32 +145,6 @@ namespace DG.Tweening.Plugins.Core
         }
     }
 
-    internal sealed class QuaternionPlugin : TweenPlugin<Quaternion, Vector3, QuaternionOptions>
-    {
-        public static readonly QuaternionPlugin Instance = new QuaternionPlugin();
-
-        public override Vector3 ToStartValue(TweenerCore<Quaternion, Vector3, QuaternionOptions> t, Quaternion value) => value.eulerAngles;
-
-        public override Vector3 ToRelative(TweenerCore<Quaternion, Vector3, QuaternionOptions> t) => t.startValue + t.endValue;
-
-        public override void Prepare(TweenerCore<Quaternion, Vector3, QuaternionOptions> t)
-        {
-            if (t.isRelative)
-                return;
-            t.endValue = new Vector3(
-                t.startValue.x + Mathf.DeltaAngle(t.startValue.x, t.endValue.x),
-                t.startValue.y + Mathf.DeltaAngle(t.startValue.y, t.endValue.y),
-                t.startValue.z + Mathf.DeltaAngle(t.startValue.z, t.endValue.z));
-        }
-
-        public override float Distance(TweenerCore<Quaternion, Vector3, QuaternionOptions> t) => Vector3.Distance(t.startValue, t.endValue);
-
-        public override Quaternion Evaluate(TweenerCore<Quaternion, Vector3, QuaternionOptions> t, float position, float easedPosition)
-        {
-            return Quaternion.Euler(Vector3.LerpUnclamped(t.startValue, t.endValue, easedPosition));
-        }
-    }
-
     internal struct VibrationOptions
     {
         public bool isPunch;

@@ -23,10 +23,3 @@ namespace DG.Tweening.Plugins.Options
         public bool isClosedPath;
     }
 }
-
-namespace DG.Tweening.Plugins.Options
-{
-    public struct QuaternionOptions
-    {
-    }
-}

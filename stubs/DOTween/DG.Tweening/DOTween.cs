@@ -1,4 +1,4 @@
-// Stand-in for DOTween: the entry point that creates tweens and sequences and kills them by target or id.
+// Stand-in for DOTween: the entry point that creates tweens and kills them all.
 using System.Collections.Generic;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Core;
@@ -12,10 +12,6 @@ namespace DG.Tweening
         public static Ease defaultEaseType = Ease.OutQuad;
         public static bool defaultAutoKill = true;
         public static bool defaultAutoPlay = true;
-
-        public static void Init()
-        {
-        }
 
         public static void SetTweensCapacity(int tweenersCapacity, int sequencesCapacity)
         {
@@ -43,26 +39,6 @@ namespace DG.Tweening
             t.startValue = startValue;
             t.hasFixedStart = true;
             return Register(t);
-        }
-
-        public static Sequence Sequence()
-        {
-            return Register(new Sequence());
-        }
-
-        public static int Kill(object targetOrId, bool complete = false)
-        {
-            var killed = 0;
-            foreach (var t in TweenManager.Snapshot())
-            {
-                if (!t.active || targetOrId == null || !(Equals(targetOrId, t.id) || Equals(targetOrId, t.target)))
-                    continue;
-                if (complete)
-                    t.DoComplete();
-                t.DoKill();
-                killed++;
-            }
-            return killed;
         }
 
         public static int KillAll(bool complete = false)

@@ -1,5 +1,4 @@
 // Stand-in for DOTween: a sequence, a timeline of tweens, intervals and callbacks played as one tween.
-using System;
 using System.Collections.Generic;
 
 namespace DG.Tweening
@@ -14,66 +13,8 @@ namespace DG.Tweening
         }
 
         private readonly List<Entry> entries = new List<Entry>();
-        private float lastAppendStart;
         private float previousTime = -1f;
         private int previousLoop;
-
-        internal Sequence()
-        {
-            easeType = DG.Tweening.Ease.Linear;
-        }
-
-        internal Sequence Insert(float atPosition, Tween t)
-        {
-            if (t == null || !t.active || t.sequenceParent != null || t == this)
-                return this;
-            Core.TweenManager.Remove(t);
-            t.sequenceParent = this;
-            t.isPlaying = true;
-            entries.Add(new Entry { At = atPosition, Tween = t });
-            duration = Math.Max(duration, atPosition + t.EndTime);
-            return this;
-        }
-
-        internal Sequence Append(Tween t)
-        {
-            lastAppendStart = duration;
-            return Insert(duration, t);
-        }
-
-        internal Sequence Join(Tween t)
-        {
-            return Insert(lastAppendStart, t);
-        }
-
-        internal Sequence AppendInterval(float interval)
-        {
-            duration += interval;
-            return this;
-        }
-
-        internal Sequence PrependInterval(float interval)
-        {
-            foreach (var entry in entries)
-                entry.At += interval;
-            lastAppendStart += interval;
-            duration += interval;
-            return this;
-        }
-
-        internal Sequence InsertCallback(float atPosition, TweenCallback callback)
-        {
-            if (callback == null)
-                return this;
-            entries.Add(new Entry { At = atPosition, Callback = callback });
-            duration = Math.Max(duration, atPosition);
-            return this;
-        }
-
-        internal Sequence AppendCallback(TweenCallback callback)
-        {
-            return InsertCallback(duration, callback);
-        }
 
         internal override bool Startup()
         {

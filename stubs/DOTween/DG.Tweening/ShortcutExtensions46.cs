@@ -3,22 +3,11 @@ using DG.Tweening.Core;
 using DG.Tweening.Plugins.Core;
 using DG.Tweening.Plugins.Options;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace DG.Tweening
 {
     public static class ShortcutExtensions46
     {
-        public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
-        {
-            return AnchorPos(target, endValue, duration, AxisConstraint.None, snapping);
-        }
-
-        public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorPosX(this RectTransform target, float endValue, float duration, bool snapping = false)
-        {
-            return AnchorPos(target, new Vector2(endValue, 0f), duration, AxisConstraint.X, snapping);
-        }
-
         public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping = false)
         {
             return AnchorPos(target, new Vector2(0f, endValue), duration, AxisConstraint.Y, snapping);
@@ -28,16 +17,6 @@ namespace DG.Tweening
         {
             var t = new TweenerCore<float, float, FloatOptions>(FloatPlugin.Instance, () => target.alpha, x => target.alpha = x, endValue, duration);
             return DOTween.Register(t).SetTarget(target);
-        }
-
-        public static TweenerCore<Color, Color, ColorOptions> DOFade(this Graphic target, float endValue, float duration)
-        {
-            return ShortcutExtensions.ColorTween(target, () => target.color, x => target.color = x, new Color(0f, 0f, 0f, endValue), duration, true);
-        }
-
-        public static TweenerCore<Color, Color, ColorOptions> DOColor(this Graphic target, Color endValue, float duration)
-        {
-            return ShortcutExtensions.ColorTween(target, () => target.color, x => target.color = x, endValue, duration, false);
         }
 
         private static TweenerCore<Vector2, Vector2, VectorOptions> AnchorPos(RectTransform target, Vector2 endValue, float duration, AxisConstraint axis, bool snapping)

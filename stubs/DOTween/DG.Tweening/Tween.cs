@@ -7,7 +7,6 @@ namespace DG.Tweening
 {
     public abstract class Tween
     {
-        internal object id;
         internal object target;
         internal float delay;
         internal float duration;
@@ -179,41 +178,6 @@ namespace DG.Tweening
             if (!EnsureStartup())
                 return;
             Goto(EndTime);
-        }
-
-        internal void DoRewind()
-        {
-            if (!active)
-                return;
-            isPlaying = false;
-            isComplete = false;
-            completedLoops = 0;
-            currentLoop = 0;
-            elapsed = 0f;
-            if (startupDone)
-                Apply(0f);
-        }
-
-        internal void DoRestart()
-        {
-            if (!active)
-                return;
-            DoRewind();
-            DoPlay();
-        }
-
-        internal void DoGoto(float to, bool andPlay)
-        {
-            if (!active || !EnsureStartup())
-                return;
-            isComplete = false;
-            Goto(delay + Math.Max(0f, to));
-            if (!active)
-                return;
-            if (andPlay)
-                DoPlay();
-            else
-                isPlaying = false;
         }
 
         internal virtual void DoKill()

@@ -8,35 +8,11 @@ namespace DG.Tweening
 {
     public static class TweenSettingsExtensions
     {
-        public static T SetAutoKill<T>(this T t) where T : Tween
-        {
-            return t.SetAutoKill(true);
-        }
-
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion) where T : Tween
-        {
-            if (t != null && t.active)
-                t.autoKill = autoKillOnCompletion;
-            return t;
-        }
-
-        public static T SetId<T>(this T t, object id) where T : Tween
-        {
-            if (t != null && t.active)
-                t.id = id;
-            return t;
-        }
-
         public static T SetTarget<T>(this T t, object target) where T : Tween
         {
             if (t != null && t.active)
                 t.target = target;
             return t;
-        }
-
-        public static T SetLoops<T>(this T t, int loops) where T : Tween
-        {
-            return t.SetLoops(loops, t != null ? t.loopType : LoopType.Restart);
         }
 
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
@@ -62,18 +38,6 @@ namespace DG.Tweening
         {
             if (t != null && t.active)
                 t.easeCurve = animCurve;
-            return t;
-        }
-
-        public static T SetRelative<T>(this T t) where T : Tween
-        {
-            return t.SetRelative(true);
-        }
-
-        public static T SetRelative<T>(this T t, bool isRelative) where T : Tween
-        {
-            if (t != null && t.active && !t.startupDone)
-                t.isRelative = isRelative;
             return t;
         }
 
@@ -118,31 +82,10 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active)
-                t.onPlay = action;
-            return t;
-        }
-
-        public static T OnPause<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active)
-                t.onPause = action;
-            return t;
-        }
-
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
         {
             if (t != null && t.active)
                 t.onUpdate = action;
-            return t;
-        }
-
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active)
-                t.onStepComplete = action;
             return t;
         }
 
@@ -153,53 +96,11 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active)
-                t.onKill = action;
-            return t;
-        }
-
         public static TweenerCore<Vector3, Path, PathOptions> SetOptions(this TweenerCore<Vector3, Path, PathOptions> t, bool closePath)
         {
             if (t != null && t.active && !t.startupDone)
                 t.plugOptions.isClosedPath = closePath;
             return t;
-        }
-
-        public static Sequence Append(this Sequence s, Tween t)
-        {
-            return s != null && s.active && !s.startupDone ? s.Append(t) : s;
-        }
-
-        public static Sequence Join(this Sequence s, Tween t)
-        {
-            return s != null && s.active && !s.startupDone ? s.Join(t) : s;
-        }
-
-        public static Sequence Insert(this Sequence s, float atPosition, Tween t)
-        {
-            return s != null && s.active && !s.startupDone ? s.Insert(atPosition, t) : s;
-        }
-
-        public static Sequence AppendInterval(this Sequence s, float interval)
-        {
-            return s != null && s.active && !s.startupDone ? s.AppendInterval(interval) : s;
-        }
-
-        public static Sequence PrependInterval(this Sequence s, float interval)
-        {
-            return s != null && s.active && !s.startupDone ? s.PrependInterval(interval) : s;
-        }
-
-        public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
-        {
-            return s != null && s.active && !s.startupDone ? s.AppendCallback(callback) : s;
-        }
-
-        public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback)
-        {
-            return s != null && s.active && !s.startupDone ? s.InsertCallback(atPosition, callback) : s;
         }
     }
 }
