@@ -13,38 +13,16 @@ namespace TMPro
         public class OptionData
         {
             [SerializeField] private string m_Text;
-            [SerializeField] private Sprite m_Image;
-
-            public OptionData()
-            {
-            }
 
             public OptionData(string text)
             {
                 m_Text = text;
             }
 
-            public OptionData(Sprite image)
-            {
-                m_Image = image;
-            }
-
-            public OptionData(string text, Sprite image)
-            {
-                m_Text = text;
-                m_Image = image;
-            }
-
             public string text
             {
                 get { return m_Text; }
                 set { m_Text = value; }
-            }
-
-            public Sprite image
-            {
-                get { return m_Image; }
-                set { m_Image = value; }
             }
         }
 
@@ -58,47 +36,16 @@ namespace TMPro
         [SerializeField] private int m_Value;
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public TMP_Text captionText
-        {
-            get { return m_CaptionText; }
-            set { m_CaptionText = value; RefreshShownValue(); }
-        }
-
         public List<OptionData> options
         {
             get { return m_Options; }
             set { m_Options = value ?? new List<OptionData>(); RefreshShownValue(); }
         }
 
-        public DropdownEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
         public int value
         {
             get { return m_Value; }
             set { Set(value, true); }
-        }
-
-        public void SetValueWithoutNotify(int input)
-        {
-            Set(input, false);
-        }
-
-        public void AddOptions(List<string> texts)
-        {
-            foreach (var text in texts)
-                m_Options.Add(new OptionData(text));
-            RefreshShownValue();
-        }
-
-        public void ClearOptions()
-        {
-            m_Options.Clear();
-            m_Value = 0;
-            RefreshShownValue();
         }
 
         public void RefreshShownValue()

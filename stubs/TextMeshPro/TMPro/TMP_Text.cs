@@ -6,31 +6,10 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions
-    {
-        TopLeft,
-        Top,
-        TopRight,
-        Left,
-        Center,
-        Right,
-        BottomLeft,
-        Bottom,
-        BottomRight
-    }
-
-    public class TMP_FontAsset : ScriptableObject
-    {
-    }
-
     public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] private string m_text = string.Empty;
-        [SerializeField] private TMP_FontAsset m_fontAsset;
         [SerializeField] private float m_fontSize = 36f;
-        [SerializeField] private TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
-        [SerializeField] private bool m_enableWordWrapping = true;
-        [SerializeField] private bool m_isRichText = true;
 
         public virtual string text
         {
@@ -43,36 +22,6 @@ namespace TMPro
                 SetVerticesDirty();
                 SetLayoutDirty();
             }
-        }
-
-        public TMP_FontAsset font
-        {
-            get { return m_fontAsset; }
-            set { m_fontAsset = value; }
-        }
-
-        public float fontSize
-        {
-            get { return m_fontSize; }
-            set { m_fontSize = value; }
-        }
-
-        public TextAlignmentOptions alignment
-        {
-            get { return m_textAlignment; }
-            set { m_textAlignment = value; }
-        }
-
-        public bool enableWordWrapping
-        {
-            get { return m_enableWordWrapping; }
-            set { m_enableWordWrapping = value; }
-        }
-
-        public bool richText
-        {
-            get { return m_isRichText; }
-            set { m_isRichText = value; }
         }
 
         public Bounds bounds
@@ -91,10 +40,6 @@ namespace TMPro
     }
 
     public class TextMeshProUGUI : TMP_Text
-    {
-    }
-
-    public class TextMeshPro : TMP_Text
     {
     }
 }
