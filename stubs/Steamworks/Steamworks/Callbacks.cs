@@ -19,11 +19,6 @@ namespace Steamworks
             return new Callback<T>(func);
         }
 
-        public void Register(DispatchDelegate func)
-        {
-            this.func = func;
-        }
-
         public void Unregister()
         {
             func = null;
@@ -58,7 +53,6 @@ namespace Steamworks
     {
         public ulong m_nGameID;
         public EResult m_eResult;
-        public CSteamID m_steamIDUser;
     }
 
     public struct UserStatsStored_t
@@ -69,11 +63,6 @@ namespace Steamworks
 
     public struct UserAchievementStored_t
     {
-        public ulong m_nGameID;
-        public bool m_bGroupAchievement;
-        public string m_rgchAchievementName;
-        public uint m_nCurProgress;
-        public uint m_nMaxProgress;
     }
 
     public struct CreateItemResult_t

@@ -17,11 +17,6 @@ namespace Steamworks
             return false;
         }
 
-        public static bool IsSteamRunning()
-        {
-            return false;
-        }
-
         public static void RunCallbacks()
         {
         }

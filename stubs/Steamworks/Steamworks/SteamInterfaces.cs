@@ -8,11 +8,6 @@ namespace Steamworks
         {
             return CSteamID.Nil;
         }
-
-        public static bool BLoggedOn()
-        {
-            return false;
-        }
     }
 
     public static class SteamFriends
@@ -39,11 +34,6 @@ namespace Steamworks
             pchName = string.Empty;
             return false;
         }
-
-        public static bool BIsSubscribed()
-        {
-            return false;
-        }
     }
 
     public static class SteamUtils
@@ -51,11 +41,6 @@ namespace Steamworks
         public static AppId_t GetAppID()
         {
             return AppId_t.Invalid;
-        }
-
-        public static bool IsOverlayEnabled()
-        {
-            return false;
         }
     }
 
@@ -78,11 +63,6 @@ namespace Steamworks
         }
 
         public static bool SetAchievement(string pchName)
-        {
-            return false;
-        }
-
-        public static bool ClearAchievement(string pchName)
         {
             return false;
         }
@@ -189,34 +169,6 @@ namespace Steamworks
             pchFolder = string.Empty;
             punTimeStamp = 0;
             return false;
-        }
-    }
-
-    public static class SteamRemoteStorage
-    {
-        public static bool FileExists(string pchFile)
-        {
-            return false;
-        }
-
-        public static bool FileWrite(string pchFile, byte[] pvData, int cubData)
-        {
-            return false;
-        }
-
-        public static int FileRead(string pchFile, byte[] pvData, int cubDataToRead)
-        {
-            return 0;
-        }
-
-        public static bool FileDelete(string pchFile)
-        {
-            return false;
-        }
-
-        public static int GetFileCount()
-        {
-            return 0;
         }
     }
 }

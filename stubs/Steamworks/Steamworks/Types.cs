@@ -16,9 +16,6 @@ namespace Steamworks
         }
 
         public static explicit operator AppId_t(uint value) { return new AppId_t(value); }
-        public static explicit operator uint(AppId_t that) { return that.m_AppId; }
-        public static bool operator ==(AppId_t x, AppId_t y) { return x.m_AppId == y.m_AppId; }
-        public static bool operator !=(AppId_t x, AppId_t y) { return !(x == y); }
         public bool Equals(AppId_t other) { return m_AppId == other.m_AppId; }
         public override bool Equals(object other) { return other is AppId_t id && Equals(id); }
         public override int GetHashCode() { return m_AppId.GetHashCode(); }
@@ -37,11 +34,6 @@ namespace Steamworks
             m_SteamID = id;
         }
 
-        public bool IsValid() { return m_SteamID != 0; }
-        public static explicit operator CSteamID(ulong value) { return new CSteamID(value); }
-        public static explicit operator ulong(CSteamID that) { return that.m_SteamID; }
-        public static bool operator ==(CSteamID x, CSteamID y) { return x.m_SteamID == y.m_SteamID; }
-        public static bool operator !=(CSteamID x, CSteamID y) { return !(x == y); }
         public bool Equals(CSteamID other) { return m_SteamID == other.m_SteamID; }
         public override bool Equals(object other) { return other is CSteamID id && Equals(id); }
         public override int GetHashCode() { return m_SteamID.GetHashCode(); }
@@ -53,22 +45,12 @@ namespace Steamworks
     {
         public ulong m_GameID;
 
-        public CGameID(ulong id)
-        {
-            m_GameID = id;
-        }
-
         public CGameID(AppId_t appId)
         {
             m_GameID = appId.m_AppId;
         }
 
-        public AppId_t AppID() { return new AppId_t((uint)(m_GameID & 0xFFFFFF)); }
-        public bool IsValid() { return m_GameID != 0; }
-        public static explicit operator CGameID(ulong value) { return new CGameID(value); }
         public static explicit operator ulong(CGameID that) { return that.m_GameID; }
-        public static bool operator ==(CGameID x, CGameID y) { return x.m_GameID == y.m_GameID; }
-        public static bool operator !=(CGameID x, CGameID y) { return !(x == y); }
         public bool Equals(CGameID other) { return m_GameID == other.m_GameID; }
         public override bool Equals(object other) { return other is CGameID id && Equals(id); }
         public override int GetHashCode() { return m_GameID.GetHashCode(); }
@@ -78,8 +60,6 @@ namespace Steamworks
     [Serializable]
     public struct PublishedFileId_t : IEquatable<PublishedFileId_t>
     {
-        public static readonly PublishedFileId_t Invalid = new PublishedFileId_t(0);
-
         public ulong m_PublishedFileId;
 
         public PublishedFileId_t(ulong value)
@@ -87,10 +67,6 @@ namespace Steamworks
             m_PublishedFileId = value;
         }
 
-        public static explicit operator PublishedFileId_t(ulong value) { return new PublishedFileId_t(value); }
-        public static explicit operator ulong(PublishedFileId_t that) { return that.m_PublishedFileId; }
-        public static bool operator ==(PublishedFileId_t x, PublishedFileId_t y) { return x.m_PublishedFileId == y.m_PublishedFileId; }
-        public static bool operator !=(PublishedFileId_t x, PublishedFileId_t y) { return !(x == y); }
         public bool Equals(PublishedFileId_t other) { return m_PublishedFileId == other.m_PublishedFileId; }
         public override bool Equals(object other) { return other is PublishedFileId_t id && Equals(id); }
         public override int GetHashCode() { return m_PublishedFileId.GetHashCode(); }
