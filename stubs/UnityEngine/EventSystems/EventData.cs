@@ -5,16 +5,9 @@ namespace UnityEngine.EventSystems
     {
         protected bool m_Used;
 
-        public virtual bool used => m_Used;
-
         public virtual void Reset()
         {
             m_Used = false;
-        }
-
-        public virtual void Use()
-        {
-            m_Used = true;
         }
     }
 
@@ -26,40 +19,6 @@ namespace UnityEngine.EventSystems
         {
             m_EventSystem = eventSystem;
         }
-
-        public GameObject selectedObject
-        {
-            get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
-            set
-            {
-                if (m_EventSystem != null)
-                {
-                    m_EventSystem.SetSelectedGameObject(value, this);
-                }
-            }
-        }
-    }
-
-    public enum MoveDirection
-    {
-        Left,
-        Up,
-        Right,
-        Down,
-        None
-    }
-
-    public class AxisEventData : BaseEventData
-    {
-        public AxisEventData(EventSystem eventSystem) : base(eventSystem)
-        {
-            moveVector = Vector2.zero;
-            moveDir = MoveDirection.None;
-        }
-
-        public Vector2 moveVector { get; set; }
-
-        public MoveDirection moveDir { get; set; }
     }
 
     public class PointerEventData : BaseEventData
@@ -86,16 +45,6 @@ namespace UnityEngine.EventSystems
             button = InputButton.Left;
         }
 
-        public GameObject pointerEnter { get; set; }
-
-        public GameObject lastPress { get; private set; }
-
-        public GameObject rawPointerPress { get; set; }
-
-        public GameObject pointerDrag { get; set; }
-
-        public RaycastResult pointerCurrentRaycast { get; set; }
-
         public RaycastResult pointerPressRaycast { get; set; }
 
         public bool eligibleForClick { get; set; }
@@ -120,24 +69,6 @@ namespace UnityEngine.EventSystems
 
         public InputButton button { get; set; }
 
-        public Camera enterEventCamera => pointerCurrentRaycast.module != null ? pointerCurrentRaycast.module.eventCamera : null;
-
         public Camera pressEventCamera => pointerPressRaycast.module != null ? pointerPressRaycast.module.eventCamera : null;
-
-        public GameObject pointerPress
-        {
-            get => m_PointerPress;
-            set
-            {
-                if (m_PointerPress == value)
-                {
-                    return;
-                }
-                lastPress = m_PointerPress;
-                m_PointerPress = value;
-            }
-        }
-
-        private GameObject m_PointerPress;
     }
 }

@@ -30,8 +30,6 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject => m_CurrentSelected;
 
-        public bool alreadySelecting => m_SelectionGuard;
-
         public void SetSelectedGameObject(GameObject selected)
         {
             SetSelectedGameObject(selected, new BaseEventData(this));

@@ -28,12 +28,5 @@ namespace UnityEngine.EventSystems
             get => m_GameObject;
             set => m_GameObject = value;
         }
-
-        public bool isValid => module != null && gameObject != null;
-
-        public void Clear()
-        {
-            this = default;
-        }
     }
 }

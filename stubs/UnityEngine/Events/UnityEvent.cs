@@ -17,11 +17,6 @@ namespace UnityEngine.Events
             }
         }
 
-        protected void RemoveCall(Delegate call)
-        {
-            listeners.RemoveAll(l => l.Equals(call));
-        }
-
         protected Delegate[] GetCalls()
         {
             return listeners.ToArray();
@@ -31,19 +26,12 @@ namespace UnityEngine.Events
         {
             listeners.Clear();
         }
-
-        public int GetPersistentEventCount()
-        {
-            return 0;
-        }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddCall(call);
-
-        public void RemoveListener(UnityAction call) => RemoveCall(call);
 
         public void Invoke()
         {
@@ -59,8 +47,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) => AddCall(call);
 
-        public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
-
         public void Invoke(T0 arg0)
         {
             foreach (var call in GetCalls())
@@ -75,45 +61,11 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
 
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
-
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (var call in GetCalls())
             {
                 ((UnityAction<T0, T1>)call)(arg0, arg1);
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) => AddCall(call);
-
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveCall(call);
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            foreach (var call in GetCalls())
-            {
-                ((UnityAction<T0, T1, T2>)call)(arg0, arg1, arg2);
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2, T3> call) => AddCall(call);
-
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => RemoveCall(call);
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
-        {
-            foreach (var call in GetCalls())
-            {
-                ((UnityAction<T0, T1, T2, T3>)call)(arg0, arg1, arg2, arg3);
             }
         }
     }

@@ -40,15 +40,6 @@ namespace UnityEngine.SceneManagement
 
         public static event Action<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount
-        {
-            get
-            {
-                EnsureScene();
-                return s_Loaded.Count;
-            }
-        }
-
         internal static SceneData Data(int handle)
         {
             if (handle == DontDestroyOnLoadHandle)
@@ -86,18 +77,6 @@ namespace UnityEngine.SceneManagement
             return data;
         }
 
-        private static string NameOf(int sceneBuildIndex)
-        {
-            foreach (KeyValuePair<string, int> entry in s_BuildIndices)
-            {
-                if (entry.Value == sceneBuildIndex)
-                {
-                    return entry.Key;
-                }
-            }
-            return "Scene" + sceneBuildIndex;
-        }
-
         public static Scene GetActiveScene()
         {
             EnsureScene();
@@ -119,12 +98,6 @@ namespace UnityEngine.SceneManagement
                 activeSceneChanged?.Invoke(new Scene(previous.Handle), scene);
             }
             return true;
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            EnsureScene();
-            return new Scene(s_Loaded[index].Handle);
         }
 
         public static Scene GetSceneByName(string name)
@@ -152,10 +125,6 @@ namespace UnityEngine.SceneManagement
             DoLoad(sceneName, mode);
         }
 
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(NameOf(sceneBuildIndex), LoadSceneMode.Single);
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(NameOf(sceneBuildIndex), mode);
-
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -170,13 +139,7 @@ namespace UnityEngine.SceneManagement
             return operation;
         }
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single);
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(NameOf(sceneBuildIndex), mode);
-
         public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByName(NameOf(sceneBuildIndex)));
 
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {

@@ -1,11 +1,10 @@
-// Stand-in for the Unity engine: the UI Button; a click or a submit calls onClick while it is active and interactable.
+// Stand-in for the Unity engine: the UI Button and its onClick event.
 using System;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -18,29 +17,6 @@ namespace UnityEngine.UI
         {
             get => m_OnClick;
             set => m_OnClick = value;
-        }
-
-        private void Press()
-        {
-            if (!IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            m_OnClick.Invoke();
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left)
-            {
-                return;
-            }
-            Press();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            Press();
         }
     }
 }

@@ -2,11 +2,10 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Dropdown : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler
+    public class Dropdown : Selectable
     {
         [Serializable]
         public class OptionData
@@ -15,24 +14,9 @@ namespace UnityEngine.UI
 
             [SerializeField] private Sprite m_Image;
 
-            public OptionData()
-            {
-            }
-
             public OptionData(string text)
             {
                 m_Text = text;
-            }
-
-            public OptionData(Sprite image)
-            {
-                m_Image = image;
-            }
-
-            public OptionData(string text, Sprite image)
-            {
-                m_Text = text;
-                m_Image = image;
             }
 
             public string text
@@ -53,27 +37,15 @@ namespace UnityEngine.UI
         {
         }
 
-        [SerializeField] private RectTransform m_Template;
-
         [SerializeField] private Text m_CaptionText;
 
         [SerializeField] private Image m_CaptionImage;
-
-        [SerializeField] private Text m_ItemText;
-
-        [SerializeField] private Image m_ItemImage;
 
         [SerializeField] private int m_Value;
 
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
 
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
-
-        public RectTransform template
-        {
-            get => m_Template;
-            set => m_Template = value;
-        }
 
         public Text captionText
         {
@@ -83,28 +55,6 @@ namespace UnityEngine.UI
                 m_CaptionText = value;
                 RefreshShownValue();
             }
-        }
-
-        public Image captionImage
-        {
-            get => m_CaptionImage;
-            set
-            {
-                m_CaptionImage = value;
-                RefreshShownValue();
-            }
-        }
-
-        public Text itemText
-        {
-            get => m_ItemText;
-            set => m_ItemText = value;
-        }
-
-        public Image itemImage
-        {
-            get => m_ItemImage;
-            set => m_ItemImage = value;
         }
 
         public List<OptionData> options
@@ -127,11 +77,6 @@ namespace UnityEngine.UI
         {
             get => m_Value;
             set => Set(value, true);
-        }
-
-        public void SetValueWithoutNotify(int input)
-        {
-            Set(input, false);
         }
 
         private void Set(int input, bool sendCallback)
@@ -181,15 +126,6 @@ namespace UnityEngine.UI
             RefreshShownValue();
         }
 
-        public void AddOptions(List<Sprite> options)
-        {
-            foreach (var option in options)
-            {
-                m_Options.Add(new OptionData(option));
-            }
-            RefreshShownValue();
-        }
-
         public void ClearOptions()
         {
             m_Options.Clear();
@@ -197,27 +133,8 @@ namespace UnityEngine.UI
             RefreshShownValue();
         }
 
-        public void Show()
-        {
-        }
-
         public void Hide()
         {
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            Show();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            Show();
-        }
-
-        public virtual void OnCancel(BaseEventData eventData)
-        {
-            Hide();
         }
 
         protected override void OnDisable()

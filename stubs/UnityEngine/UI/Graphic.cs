@@ -5,11 +5,7 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
-        [SerializeField] private Material m_Material;
-
         [SerializeField] private Color m_Color = Color.white;
-
-        [SerializeField] private bool m_RaycastTarget = true;
 
         private CanvasRenderer m_CanvasRenderer;
 
@@ -26,22 +22,6 @@ namespace UnityEngine.UI
                 SetVerticesDirty();
             }
         }
-
-        public virtual bool raycastTarget
-        {
-            get => m_RaycastTarget;
-            set => m_RaycastTarget = value;
-        }
-
-        public virtual Material material
-        {
-            get => m_Material;
-            set => m_Material = value;
-        }
-
-        public RectTransform rectTransform => transform as RectTransform;
-
-        public Canvas canvas => GetComponentInParent<Canvas>();
 
         public CanvasRenderer canvasRenderer
         {
@@ -78,10 +58,6 @@ namespace UnityEngine.UI
         {
         }
 
-        public virtual void SetNativeSize()
-        {
-        }
-
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
         {
             CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);
@@ -109,12 +85,5 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] private bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get => m_Maskable;
-            set => m_Maskable = value;
-        }
     }
 }

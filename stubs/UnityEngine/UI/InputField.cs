@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class InputField : Selectable, IPointerClickHandler, ISubmitHandler, IUpdateSelectedHandler
+    public class InputField : Selectable
     {
         public enum ContentType
         {
@@ -62,8 +62,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private int m_CharacterLimit;
 
-        [SerializeField] private bool m_ReadOnly;
-
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
 
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
@@ -80,41 +78,6 @@ namespace UnityEngine.UI
             set => SetText(value, true);
         }
 
-        public void SetTextWithoutNotify(string input)
-        {
-            SetText(input, false);
-        }
-
-        public bool isFocused => m_AllowInput;
-
-        public bool readOnly
-        {
-            get => m_ReadOnly;
-            set => m_ReadOnly = value;
-        }
-
-        public bool multiLine => m_LineType != LineType.SingleLine;
-
-        public Text textComponent
-        {
-            get => m_TextComponent;
-            set
-            {
-                m_TextComponent = value;
-                UpdateLabel();
-            }
-        }
-
-        public Graphic placeholder
-        {
-            get => m_Placeholder;
-            set
-            {
-                m_Placeholder = value;
-                UpdateLabel();
-            }
-        }
-
         public SubmitEvent onEndEdit
         {
             get => m_OnEndEdit;
@@ -125,86 +88,6 @@ namespace UnityEngine.UI
         {
             get => m_OnValueChanged;
             set => m_OnValueChanged = value;
-        }
-
-        public OnValidateInput onValidateInput
-        {
-            get => m_OnValidateInput;
-            set => m_OnValidateInput = value;
-        }
-
-        public int characterLimit
-        {
-            get => m_CharacterLimit;
-            set
-            {
-                m_CharacterLimit = Math.Max(0, value);
-                if (m_CharacterLimit > 0 && m_Text.Length > m_CharacterLimit)
-                {
-                    SetText(m_Text.Substring(0, m_CharacterLimit), true);
-                }
-            }
-        }
-
-        public ContentType contentType
-        {
-            get => m_ContentType;
-            set
-            {
-                m_ContentType = value;
-                switch (value)
-                {
-                    case ContentType.Standard:
-                    case ContentType.Autocorrected:
-                    case ContentType.Password:
-                        m_CharacterValidation = CharacterValidation.None;
-                        break;
-                    case ContentType.IntegerNumber:
-                    case ContentType.Pin:
-                        m_CharacterValidation = CharacterValidation.Integer;
-                        break;
-                    case ContentType.DecimalNumber:
-                        m_CharacterValidation = CharacterValidation.Decimal;
-                        break;
-                    case ContentType.Alphanumeric:
-                        m_CharacterValidation = CharacterValidation.Alphanumeric;
-                        break;
-                    case ContentType.Name:
-                        m_CharacterValidation = CharacterValidation.Name;
-                        break;
-                    case ContentType.EmailAddress:
-                        m_CharacterValidation = CharacterValidation.EmailAddress;
-                        break;
-                }
-                if (value != ContentType.Standard && value != ContentType.Autocorrected && value != ContentType.Custom)
-                {
-                    m_LineType = LineType.SingleLine;
-                }
-                UpdateLabel();
-            }
-        }
-
-        public CharacterValidation characterValidation
-        {
-            get => m_CharacterValidation;
-            set
-            {
-                m_CharacterValidation = value;
-                m_ContentType = ContentType.Custom;
-            }
-        }
-
-        public LineType lineType
-        {
-            get => m_LineType;
-            set
-            {
-                m_LineType = value;
-                if (m_ContentType != ContentType.Standard && m_ContentType != ContentType.Autocorrected)
-                {
-                    m_ContentType = ContentType.Custom;
-                }
-            }
         }
 
         private void SetText(string value, bool sendCallback)
@@ -317,35 +200,6 @@ namespace UnityEngine.UI
         {
             DeactivateInputField();
             base.OnDeselect(eventData);
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left)
-            {
-                return;
-            }
-            ActivateInputField();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            if (!IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            if (m_AllowInput)
-            {
-                DeactivateInputField();
-            }
-            else
-            {
-                ActivateInputField();
-            }
-        }
-
-        public virtual void OnUpdateSelected(BaseEventData eventData)
-        {
         }
 
         protected override void OnDisable()

@@ -9,17 +9,9 @@ namespace UnityEngine.UI
 
         [SerializeField] private float m_MinWidth = -1f;
 
-        [SerializeField] private float m_MinHeight = -1f;
-
         [SerializeField] private float m_PreferredWidth = -1f;
 
         [SerializeField] private float m_PreferredHeight = -1f;
-
-        [SerializeField] private float m_FlexibleWidth = -1f;
-
-        [SerializeField] private float m_FlexibleHeight = -1f;
-
-        [SerializeField] private int m_LayoutPriority = 1;
 
         public virtual bool ignoreLayout
         {
@@ -33,12 +25,6 @@ namespace UnityEngine.UI
             set => m_MinWidth = value;
         }
 
-        public virtual float minHeight
-        {
-            get => m_MinHeight;
-            set => m_MinHeight = value;
-        }
-
         public virtual float preferredWidth
         {
             get => m_PreferredWidth;
@@ -50,91 +36,13 @@ namespace UnityEngine.UI
             get => m_PreferredHeight;
             set => m_PreferredHeight = value;
         }
-
-        public virtual float flexibleWidth
-        {
-            get => m_FlexibleWidth;
-            set => m_FlexibleWidth = value;
-        }
-
-        public virtual float flexibleHeight
-        {
-            get => m_FlexibleHeight;
-            set => m_FlexibleHeight = value;
-        }
-
-        public virtual int layoutPriority
-        {
-            get => m_LayoutPriority;
-            set => m_LayoutPriority = value;
-        }
     }
 
     public abstract class LayoutGroup : UIBehaviour
     {
-        [SerializeField] protected RectOffset m_Padding = new RectOffset();
-
-        [SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
-
-        public RectOffset padding
-        {
-            get => m_Padding;
-            set => m_Padding = value;
-        }
-
-        public TextAnchor childAlignment
-        {
-            get => m_ChildAlignment;
-            set => m_ChildAlignment = value;
-        }
-
-        protected RectTransform rectTransform => transform as RectTransform;
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        [SerializeField] protected float m_Spacing;
-
-        [SerializeField] protected bool m_ChildForceExpandWidth = true;
-
-        [SerializeField] protected bool m_ChildForceExpandHeight = true;
-
-        [SerializeField] protected bool m_ChildControlWidth = true;
-
-        [SerializeField] protected bool m_ChildControlHeight = true;
-
-        public float spacing
-        {
-            get => m_Spacing;
-            set => m_Spacing = value;
-        }
-
-        public bool childForceExpandWidth
-        {
-            get => m_ChildForceExpandWidth;
-            set => m_ChildForceExpandWidth = value;
-        }
-
-        public bool childForceExpandHeight
-        {
-            get => m_ChildForceExpandHeight;
-            set => m_ChildForceExpandHeight = value;
-        }
-
-        public bool childControlWidth
-        {
-            get => m_ChildControlWidth;
-            set => m_ChildControlWidth = value;
-        }
-
-        public bool childControlHeight
-        {
-            get => m_ChildControlHeight;
-            set => m_ChildControlHeight = value;
-        }
-    }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
     }
 
@@ -142,111 +50,13 @@ namespace UnityEngine.UI
     {
     }
 
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public enum Corner
-        {
-            UpperLeft = 0,
-            UpperRight = 1,
-            LowerLeft = 2,
-            LowerRight = 3
-        }
-
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1
-        }
-
-        public enum Constraint
-        {
-            Flexible = 0,
-            FixedColumnCount = 1,
-            FixedRowCount = 2
-        }
-
-        [SerializeField] protected Corner m_StartCorner = Corner.UpperLeft;
-
-        [SerializeField] protected Axis m_StartAxis = Axis.Horizontal;
-
-        [SerializeField] protected Vector2 m_CellSize = new Vector2(100f, 100f);
-
-        [SerializeField] protected Vector2 m_Spacing = Vector2.zero;
-
-        [SerializeField] protected Constraint m_Constraint = Constraint.Flexible;
-
-        [SerializeField] protected int m_ConstraintCount = 2;
-
-        public Corner startCorner
-        {
-            get => m_StartCorner;
-            set => m_StartCorner = value;
-        }
-
-        public Axis startAxis
-        {
-            get => m_StartAxis;
-            set => m_StartAxis = value;
-        }
-
-        public Vector2 cellSize
-        {
-            get => m_CellSize;
-            set => m_CellSize = value;
-        }
-
-        public Vector2 spacing
-        {
-            get => m_Spacing;
-            set => m_Spacing = value;
-        }
-
-        public Constraint constraint
-        {
-            get => m_Constraint;
-            set => m_Constraint = value;
-        }
-
-        public int constraintCount
-        {
-            get => m_ConstraintCount;
-            set => m_ConstraintCount = Mathf.Max(1, value);
-        }
-    }
-
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode
-        {
-            Unconstrained = 0,
-            MinSize = 1,
-            PreferredSize = 2
-        }
-
-        [SerializeField] protected FitMode m_HorizontalFit = FitMode.Unconstrained;
-
-        [SerializeField] protected FitMode m_VerticalFit = FitMode.Unconstrained;
-
-        public FitMode horizontalFit
-        {
-            get => m_HorizontalFit;
-            set => m_HorizontalFit = value;
-        }
-
-        public FitMode verticalFit
-        {
-            get => m_VerticalFit;
-            set => m_VerticalFit = value;
-        }
     }
 
     public static class LayoutRebuilder
     {
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-        }
-
-        public static void MarkLayoutForRebuild(RectTransform rect)
         {
         }
     }

@@ -5,8 +5,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Texture m_Texture;
 
-        [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
-
         public Texture texture
         {
             get => m_Texture;
@@ -19,12 +17,6 @@ namespace UnityEngine.UI
                 m_Texture = value;
                 SetAllDirty();
             }
-        }
-
-        public Rect uvRect
-        {
-            get => m_UVRect;
-            set => m_UVRect = value;
         }
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         public enum Transition
         {
@@ -22,8 +22,6 @@ namespace UnityEngine.UI
             Disabled = 4
         }
 
-        [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
-
         [SerializeField] private Transition m_Transition = Transition.ColorTint;
 
         [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
@@ -39,42 +37,6 @@ namespace UnityEngine.UI
         private bool isPointerDown;
 
         private bool hasSelection;
-
-        public Navigation navigation
-        {
-            get => m_Navigation;
-            set => m_Navigation = value;
-        }
-
-        public Transition transition
-        {
-            get => m_Transition;
-            set
-            {
-                m_Transition = value;
-                OnSetProperty();
-            }
-        }
-
-        public ColorBlock colors
-        {
-            get => m_Colors;
-            set
-            {
-                m_Colors = value;
-                OnSetProperty();
-            }
-        }
-
-        public SpriteState spriteState
-        {
-            get => m_SpriteState;
-            set
-            {
-                m_SpriteState = value;
-                OnSetProperty();
-            }
-        }
 
         public Graphic targetGraphic
         {
@@ -161,26 +123,6 @@ namespace UnityEngine.UI
             return true;
         }
 
-        protected bool IsHighlighted()
-        {
-            return IsActive() && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection;
-        }
-
-        protected bool IsPressed()
-        {
-            return IsActive() && IsInteractable() && isPointerDown;
-        }
-
-        public virtual void Select()
-        {
-            var eventSystem = EventSystem.current;
-            if (eventSystem == null || eventSystem.alreadySelecting)
-            {
-                return;
-            }
-            eventSystem.SetSelectedGameObject(gameObject);
-        }
-
         protected override void OnEnable()
         {
             base.OnEnable();
@@ -256,47 +198,6 @@ namespace UnityEngine.UI
                     }
                     break;
             }
-        }
-
-        public virtual void OnMove(AxisEventData eventData)
-        {
-        }
-
-        public virtual void OnPointerDown(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left)
-            {
-                return;
-            }
-            var eventSystem = EventSystem.current;
-            if (IsInteractable() && navigation.mode != Navigation.Mode.None && eventSystem != null)
-            {
-                eventSystem.SetSelectedGameObject(gameObject, eventData);
-            }
-            isPointerDown = true;
-            EvaluateAndTransitionToSelectionState();
-        }
-
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left)
-            {
-                return;
-            }
-            isPointerDown = false;
-            EvaluateAndTransitionToSelectionState();
-        }
-
-        public virtual void OnPointerEnter(PointerEventData eventData)
-        {
-            isPointerInside = true;
-            EvaluateAndTransitionToSelectionState();
-        }
-
-        public virtual void OnPointerExit(PointerEventData eventData)
-        {
-            isPointerInside = false;
-            EvaluateAndTransitionToSelectionState();
         }
 
         public virtual void OnSelect(BaseEventData eventData)

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
+    public class Slider : Selectable, IDragHandler
     {
         public enum Direction
         {
@@ -20,10 +20,6 @@ namespace UnityEngine.UI
         {
         }
 
-        [SerializeField] private RectTransform m_FillRect;
-
-        [SerializeField] private RectTransform m_HandleRect;
-
         [SerializeField] private Direction m_Direction = Direction.LeftToRight;
 
         [SerializeField] private float m_MinValue;
@@ -35,24 +31,6 @@ namespace UnityEngine.UI
         [SerializeField] protected float m_Value;
 
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public RectTransform fillRect
-        {
-            get => m_FillRect;
-            set => m_FillRect = value;
-        }
-
-        public RectTransform handleRect
-        {
-            get => m_HandleRect;
-            set => m_HandleRect = value;
-        }
-
-        public Direction direction
-        {
-            get => m_Direction;
-            set => m_Direction = value;
-        }
 
         public float minValue
         {
@@ -82,41 +60,16 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool wholeNumbers
-        {
-            get => m_WholeNumbers;
-            set
-            {
-                if (m_WholeNumbers == value)
-                {
-                    return;
-                }
-                m_WholeNumbers = value;
-                Set(m_Value, true);
-            }
-        }
-
         public virtual float value
         {
             get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
             set => Set(value, true);
         }
 
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
-
         public SliderEvent onValueChanged
         {
             get => m_OnValueChanged;
             set => m_OnValueChanged = value;
-        }
-
-        public virtual void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
         }
 
         protected virtual void Set(float input, bool sendCallback = true)
@@ -146,15 +99,6 @@ namespace UnityEngine.UI
         public void SetDirection(Direction direction, bool includeRectLayouts)
         {
             m_Direction = direction;
-        }
-
-        public virtual void OnDrag(PointerEventData eventData)
-        {
-        }
-
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData)
-        {
-            eventData.useDragThreshold = false;
         }
     }
 }

@@ -1,11 +1,10 @@
 // Stand-in for the Unity engine: the UI Toggle; isOn raises onValueChanged when it changes and a ToggleGroup keeps one of its toggles on.
 using System;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable
     {
         public enum ToggleTransition
         {
@@ -114,29 +113,6 @@ namespace UnityEngine.UI
                 return;
             }
             graphic.CrossFadeAlpha(m_IsOn ? 1f : 0f, instant ? 0f : 0.1f, true);
-        }
-
-        private void InternalToggle()
-        {
-            if (!IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            isOn = !isOn;
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left)
-            {
-                return;
-            }
-            InternalToggle();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            InternalToggle();
         }
     }
 }

@@ -53,37 +53,5 @@ namespace UnityEngine.UI
         {
             return m_Toggles.Any(t => t != null && t.isOn);
         }
-
-        public IEnumerable<Toggle> ActiveToggles()
-        {
-            return m_Toggles.Where(t => t != null && t.isOn);
-        }
-
-        public Toggle GetFirstActiveToggle()
-        {
-            return ActiveToggles().FirstOrDefault();
-        }
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            var oldAllowSwitchOff = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var toggle in m_Toggles.ToArray())
-            {
-                if (toggle == null)
-                {
-                    continue;
-                }
-                if (sendCallback)
-                {
-                    toggle.isOn = false;
-                }
-                else
-                {
-                    toggle.SetIsOnWithoutNotify(false);
-                }
-            }
-            m_AllowSwitchOff = oldAllowSwitchOff;
-        }
     }
 }

@@ -15,14 +15,6 @@ namespace UnityEngine
             outTangent = 0f;
         }
 
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
-        }
-
         public float time { get; set; }
         public float value { get; set; }
         public float inTangent { get; set; }
@@ -34,42 +26,7 @@ namespace UnityEngine
     {
         private readonly List<Keyframe> m_Keys = new List<Keyframe>();
 
-        public AnimationCurve()
-        {
-        }
-
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            this.keys = keys;
-        }
-
-        public Keyframe[] keys
-        {
-            get { return m_Keys.ToArray(); }
-            set
-            {
-                m_Keys.Clear();
-                if (value != null)
-                {
-                    m_Keys.AddRange(value);
-                    m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
-                }
-            }
-        }
-
         public int length => m_Keys.Count;
-
-        public Keyframe this[int index] => m_Keys[index];
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
-        }
 
         public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
 
@@ -90,8 +47,6 @@ namespace UnityEngine
             m_Keys.Add(key);
             return m_Keys.Count - 1;
         }
-
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
 
         public float Evaluate(float time)
         {

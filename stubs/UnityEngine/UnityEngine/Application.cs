@@ -11,21 +11,9 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
 
-        public static bool isEditor => false;
-
-        public static bool isFocused => true;
-
         public static bool runInBackground { get; set; }
 
         public static int targetFrameRate { get; set; } = -1;
-
-        public static string version => "1.0";
-
-        public static string productName => "Game";
-
-        public static string companyName => "DefaultCompany";
-
-        public static string unityVersion => "2019.4.0f1";
 
         public static RuntimePlatform platform =>
             OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer :
@@ -33,11 +21,7 @@ namespace UnityEngine
 
         public static string persistentDataPath => Folder("persistent");
 
-        public static string dataPath => Folder("Data");
-
         public static string streamingAssetsPath => Folder(Path.Combine("Data", "StreamingAssets"));
-
-        public static string temporaryCachePath => Folder("cache");
 
         public static void SetDataRoot(string path)
         {
@@ -66,8 +50,6 @@ namespace UnityEngine
         }
 
         public static bool CanStreamedLevelBeLoaded(string levelName) => !string.IsNullOrEmpty(levelName);
-
-        public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
 
         public static void Quit()
         {

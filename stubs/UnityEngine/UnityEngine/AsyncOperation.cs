@@ -14,24 +14,6 @@ namespace UnityEngine
 
         public bool allowSceneActivation { get; set; } = true;
 
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (m_IsDone)
-                {
-                    value?.Invoke(this);
-                }
-                else
-                {
-                    m_Completed += value;
-                }
-            }
-            remove => m_Completed -= value;
-        }
-
         internal void SetDone()
         {
             if (m_IsDone)
@@ -44,12 +26,5 @@ namespace UnityEngine
             m_Completed = null;
             callback?.Invoke(this);
         }
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        internal Object m_Asset;
-
-        public Object asset => m_Asset;
     }
 }

@@ -57,8 +57,6 @@ namespace UnityEngine
             set { m_Aspect = value; }
         }
 
-        public void ResetAspect() => m_Aspect = -1f;
-
         public static Camera main
         {
             get
@@ -83,8 +81,6 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current => main;
-
         public static Camera[] allCameras
         {
             get
@@ -100,8 +96,6 @@ namespace UnityEngine
                 return result.ToArray();
             }
         }
-
-        public static int allCamerasCount => allCameras.Length;
 
         public void CopyFrom(Camera other)
         {
@@ -125,10 +119,6 @@ namespace UnityEngine
             m_Aspect = other.m_Aspect;
             transform.position = other.transform.position;
             transform.rotation = other.transform.rotation;
-        }
-
-        public void Render()
-        {
         }
 
         public void RenderWithShader(Shader shader, string replacementTag)

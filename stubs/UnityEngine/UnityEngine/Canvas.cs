@@ -9,11 +9,7 @@ namespace UnityEngine
 
         [SerializeField] private bool m_OverrideSorting;
 
-        [SerializeField] private int m_SortingOrder;
-
         [SerializeField] private string m_SortingLayerName = "Default";
-
-        [SerializeField] private float m_ScaleFactor = 1f;
 
         public RenderMode renderMode
         {
@@ -33,26 +29,10 @@ namespace UnityEngine
             set => m_OverrideSorting = value;
         }
 
-        public int sortingOrder
-        {
-            get => m_SortingOrder;
-            set => m_SortingOrder = value;
-        }
-
         public string sortingLayerName
         {
             get => m_SortingLayerName;
             set => m_SortingLayerName = value;
-        }
-
-        public float scaleFactor
-        {
-            get => m_ScaleFactor;
-            set => m_ScaleFactor = value;
-        }
-
-        public static void ForceUpdateCanvases()
-        {
         }
     }
 }

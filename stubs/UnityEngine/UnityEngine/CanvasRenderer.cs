@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         private Color m_Color = Color.white;
 
-        public bool cull { get; set; }
-
         public Color GetColor()
         {
             return m_Color;
@@ -15,20 +13,6 @@ namespace UnityEngine
         public void SetColor(Color color)
         {
             m_Color = color;
-        }
-
-        public float GetAlpha()
-        {
-            return m_Color.a;
-        }
-
-        public void SetAlpha(float alpha)
-        {
-            m_Color.a = alpha;
-        }
-
-        public void Clear()
-        {
         }
     }
 }

@@ -4,21 +4,10 @@ using System;
 
 namespace UnityEngine
 {
-    public enum CapsuleDirection2D
-    {
-        Vertical = 0,
-        Horizontal = 1
-    }
-
     public class PhysicsMaterial2D : Object
     {
         public PhysicsMaterial2D()
         {
-        }
-
-        public PhysicsMaterial2D(string name)
-        {
-            this.name = name;
         }
 
         public float friction { get; set; } = 0.4f;
@@ -30,14 +19,9 @@ namespace UnityEngine
         public Vector2 offset { get; set; }
         public bool isTrigger { get; set; }
         public bool usedByEffector { get; set; }
-        public bool usedByComposite { get; set; }
-        public float density { get; set; } = 1f;
         public PhysicsMaterial2D sharedMaterial { get; set; }
 
         public Rigidbody2D attachedRigidbody => gameObject != null ? GetComponentInParent<Rigidbody2D>() : null;
-
-        public float friction => sharedMaterial != null ? sharedMaterial.friction : 0.4f;
-        public float bounciness => sharedMaterial != null ? sharedMaterial.bounciness : 0f;
 
         internal virtual bool IsCircle => false;
 
@@ -81,38 +65,12 @@ namespace UnityEngine
         }
 
         internal bool Usable => isActiveAndEnabled;
-
-        public bool OverlapPoint(Vector2 point) => Physics2D.ShapeContainsPoint(this, point);
-
-        public bool IsTouching(Collider2D collider)
-        {
-            return collider != null && collider != this && Usable && collider.Usable && Physics2D.ShapesOverlap(this, collider);
-        }
-
-        public bool IsTouchingLayers() => IsTouchingLayers(Physics2D.AllLayers);
-
-        public bool IsTouchingLayers(int layerMask)
-        {
-            if (!Usable)
-            {
-                return false;
-            }
-            foreach (Collider2D other in Physics2D.ActiveColliders())
-            {
-                if (other != this && (layerMask & (1 << other.gameObject.layer)) != 0 && Physics2D.ShapesOverlap(this, other))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
     }
 
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
         public float edgeRadius { get; set; }
-        public bool autoTiling { get; set; }
 
         internal override Vector2 LocalSize => size + new Vector2(edgeRadius * 2f, edgeRadius * 2f);
     }
@@ -143,7 +101,6 @@ namespace UnityEngine
     public class CapsuleCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = new Vector2(0.5f, 1f);
-        public CapsuleDirection2D direction { get; set; } = CapsuleDirection2D.Vertical;
 
         internal override Vector2 LocalSize => size;
     }

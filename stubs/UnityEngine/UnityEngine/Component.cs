@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Component, anything attached to a GameObject.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -20,12 +19,6 @@ namespace UnityEngine
 
         public Transform transform => m_GameObject?.m_Transform;
 
-        public string tag
-        {
-            get => m_GameObject?.tag;
-            set => m_GameObject.tag = value;
-        }
-
         internal override string GetName() => m_GameObject != null ? m_GameObject.name : base.GetName();
 
         internal override void SetName(string value)
@@ -44,65 +37,17 @@ namespace UnityEngine
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
 
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-
-        public Component GetComponent(string type) => m_GameObject.GetComponent(type);
-
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
 
-        public void GetComponents<T>(List<T> results) => m_GameObject.GetComponents(results);
-
-        public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
-
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
-
-        public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
-
-        public Component GetComponentInChildren(Type type) => m_GameObject.GetComponentInChildren(type);
-
-        public Component GetComponentInChildren(Type type, bool includeInactive) => m_GameObject.GetComponentInChildren(type, includeInactive);
 
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
 
-        public void GetComponentsInChildren<T>(List<T> results) => m_GameObject.GetComponentsInChildren(results);
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => m_GameObject.GetComponentsInChildren(includeInactive, results);
-
-        public Component[] GetComponentsInChildren(Type type) => m_GameObject.GetComponentsInChildren(type);
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) => m_GameObject.GetComponentsInChildren(type, includeInactive);
-
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
 
-        public Component GetComponentInParent(Type type) => m_GameObject.GetComponentInParent(type);
-
-        public T[] GetComponentsInParent<T>() => m_GameObject.GetComponentsInParent<T>();
-
-        public T[] GetComponentsInParent<T>(bool includeInactive) => m_GameObject.GetComponentsInParent<T>(includeInactive);
-
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false) => m_GameObject.GetComponentsInParent(type, includeInactive);
-
-        public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
-
-        public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => m_GameObject.SendMessage(methodName, value, options);
-
         public void SendMessage(string methodName, SendMessageOptions options) => m_GameObject.SendMessage(methodName, options);
-
-        public void BroadcastMessage(string methodName) => m_GameObject.BroadcastMessage(methodName);
-
-        public void BroadcastMessage(string methodName, object parameter) => m_GameObject.BroadcastMessage(methodName, parameter);
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => m_GameObject.BroadcastMessage(methodName, parameter, options);
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => m_GameObject.BroadcastMessage(methodName, options);
-
-        public void SendMessageUpwards(string methodName) => m_GameObject.SendMessageUpwards(methodName);
-
-        public void SendMessageUpwards(string methodName, object value) => m_GameObject.SendMessageUpwards(methodName, value);
 
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) => m_GameObject.SendMessageUpwards(methodName, value, options);
 

@@ -7,17 +7,9 @@ namespace UnityEngine
         ForceSoftware = 1
     }
 
-    public enum CursorLockMode
-    {
-        None = 0,
-        Locked = 1,
-        Confined = 2
-    }
-
     public class Cursor
     {
         public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; } = CursorLockMode.None;
         internal static Texture2D Texture { get; private set; }
         internal static Vector2 Hotspot { get; private set; }
 

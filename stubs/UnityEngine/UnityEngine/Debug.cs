@@ -15,23 +15,15 @@ namespace UnityEngine
 
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 
-        public static void LogFormat(Object context, string format, params object[] args) => LogFormat(format, args);
-
         public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + Text(message));
 
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-
-        public static void LogWarningFormat(Object context, string format, params object[] args) => LogWarningFormat(format, args);
 
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + Text(message));
 
         public static void LogError(object message, Object context) => LogError(message);
 
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-
-        public static void LogErrorFormat(Object context, string format, params object[] args) => LogErrorFormat(format, args);
 
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + (exception == null ? "Null" : exception.GetType().FullName + ": " + exception.Message + "\n" + exception.StackTrace));
 

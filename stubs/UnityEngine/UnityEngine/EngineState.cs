@@ -595,19 +595,6 @@ namespace UnityEngine
             }
         }
 
-        internal static List<GameObject> RootsOfScene(int sceneHandle)
-        {
-            var roots = new List<GameObject>();
-            foreach (GameObject go in LiveGameObjects())
-            {
-                if (go.m_Transform.m_Parent == null && go.m_SceneHandle == sceneHandle)
-                {
-                    roots.Add(go);
-                }
-            }
-            return roots;
-        }
-
         private static MethodInfo[] Methods(Type type, string name)
         {
             if (!s_Methods.TryGetValue((type, name), out MethodInfo[] methods))
@@ -718,11 +705,6 @@ namespace UnityEngine
                     e.Cancelled = true;
                 }
             }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return s_Invokes.Exists(e => !e.Cancelled && e.Target == (object)target && (method == null || e.Method == method));
         }
 
         internal static void RunInvokes()

@@ -29,19 +29,8 @@ namespace UnityEngine
         public EventType type { get; set; }
         public Vector2 mousePosition { get; set; }
         public Vector2 delta { get; set; }
-        public int button { get; set; }
         public KeyCode keyCode { get; set; }
-        public char character { get; set; }
-        public bool shift { get; set; }
-        public bool control { get; set; }
-        public bool alt { get; set; }
 
         public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
-        public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag;
-
-        public void Use()
-        {
-            type = EventType.Used;
-        }
     }
 }

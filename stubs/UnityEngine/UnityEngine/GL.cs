@@ -5,11 +5,7 @@ namespace UnityEngine
 {
     public sealed class GL
     {
-        public const int TRIANGLES = 4;
-        public const int TRIANGLE_STRIP = 5;
-        public const int QUADS = 7;
         public const int LINES = 1;
-        public const int LINE_STRIP = 2;
 
         private static readonly Stack<Matrix4x4> s_Stack = new Stack<Matrix4x4>();
 
@@ -33,10 +29,6 @@ namespace UnityEngine
         public static void Color(Color c) => CurrentColor = c;
 
         public static void Vertex3(float x, float y, float z)
-        {
-        }
-
-        public static void Vertex(Vector3 v)
         {
         }
     }

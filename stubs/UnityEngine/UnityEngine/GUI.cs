@@ -13,32 +13,16 @@ namespace UnityEngine
 
     public class GUIContent
     {
-        public GUIContent()
-        {
-        }
-
         public GUIContent(string text)
         {
             this.text = text;
         }
 
-        public GUIContent(string text, Texture image)
-        {
-            this.text = text;
-            this.image = image;
-        }
-
         public string text { get; set; } = "";
-        public Texture image { get; set; }
-        public string tooltip { get; set; } = "";
     }
 
     public class GUIStyle
     {
-        public GUIStyle()
-        {
-        }
-
         public GUIStyle(string styleName)
         {
             name = styleName;
@@ -63,16 +47,10 @@ namespace UnityEngine
 
     public sealed class GUISkin : ScriptableObject
     {
-        public GUIStyle label { get; set; } = new GUIStyle("label");
-        public GUIStyle button { get; set; } = new GUIStyle("button");
-        public GUIStyle box { get; set; } = new GUIStyle("box");
-        public GUIStyle textField { get; set; } = new GUIStyle("textfield");
-        public GUIStyle window { get; set; } = new GUIStyle("window");
     }
 
     public class TextEditor
     {
-        public string text { get; set; } = "";
         public int cursorIndex { get; set; }
         public int selectIndex { get; set; }
     }
@@ -86,11 +64,8 @@ namespace UnityEngine
 
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static Color color { get; set; } = Color.white;
-        public static Color backgroundColor { get; set; } = Color.white;
-        public static Color contentColor { get; set; } = Color.white;
         public static bool enabled { get; set; } = true;
         public static bool changed { get; set; }
-        public static int depth { get; set; }
         public static GUISkin skin { get; set; }
 
         internal static string TakeControlName()
@@ -104,7 +79,6 @@ namespace UnityEngine
         public static string GetNameOfFocusedControl() => s_FocusedControl;
         public static void FocusControl(string name) => s_FocusedControl = name ?? "";
 
-        public static void Label(Rect position, string text) => TakeControlName();
         public static void Label(Rect position, GUIContent content) => TakeControlName();
         public static void Box(Rect position, string text) => TakeControlName();
         public static void DrawTexture(Rect position, Texture image) => TakeControlName();
@@ -113,24 +87,6 @@ namespace UnityEngine
         {
             TakeControlName();
             return false;
-        }
-
-        public static bool Button(Rect position, GUIContent content)
-        {
-            TakeControlName();
-            return false;
-        }
-
-        public static string TextField(Rect position, string text)
-        {
-            TakeControlName();
-            return text;
-        }
-
-        public static bool Toggle(Rect position, bool value, string text)
-        {
-            TakeControlName();
-            return value;
         }
 
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) => scrollPosition;
@@ -145,11 +101,8 @@ namespace UnityEngine
     public class GUILayout
     {
         public static GUILayoutOption Width(float width) => new GUILayoutOption("Width", width);
-        public static GUILayoutOption Height(float height) => new GUILayoutOption("Height", height);
         public static GUILayoutOption MinWidth(float minWidth) => new GUILayoutOption("MinWidth", minWidth);
         public static GUILayoutOption MaxWidth(float maxWidth) => new GUILayoutOption("MaxWidth", maxWidth);
-        public static GUILayoutOption MinHeight(float minHeight) => new GUILayoutOption("MinHeight", minHeight);
-        public static GUILayoutOption MaxHeight(float maxHeight) => new GUILayoutOption("MaxHeight", maxHeight);
 
         public static void BeginHorizontal(params GUILayoutOption[] options)
         {
@@ -159,24 +112,11 @@ namespace UnityEngine
         {
         }
 
-        public static void BeginVertical(params GUILayoutOption[] options)
-        {
-        }
-
-        public static void EndVertical()
-        {
-        }
-
         public static void FlexibleSpace()
         {
         }
 
-        public static void Space(float pixels)
-        {
-        }
-
         public static void Label(string text, params GUILayoutOption[] options) => GUI.TakeControlName();
-        public static void Label(GUIContent content, params GUILayoutOption[] options) => GUI.TakeControlName();
 
         public static bool Button(string text, params GUILayoutOption[] options)
         {
@@ -234,7 +174,6 @@ namespace UnityEngine
         private static int s_NextControlID = 1;
 
         public static int keyboardControl { get; set; }
-        public static int hotControl { get; set; }
 
         public static int GetControlID(FocusType focus) => s_NextControlID++;
 
@@ -250,7 +189,6 @@ namespace UnityEngine
         }
 
         public static Vector2 GUIToScreenPoint(Vector2 guiPoint) => GUI.matrix.MultiplyPoint3x4(guiPoint);
-        public static Vector2 ScreenToGUIPoint(Vector2 screenPoint) => GUI.matrix.inverse.MultiplyPoint3x4(screenPoint);
 
         public static void RotateAroundPivot(float angle, Vector2 pivotPoint)
         {

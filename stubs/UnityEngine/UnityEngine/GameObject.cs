@@ -85,8 +85,6 @@ namespace UnityEngine
 
         public bool activeInHierarchy => m_ActiveInHierarchy;
 
-        public Scene scene => new Scene(RootObject().m_SceneHandle);
-
         internal GameObject RootObject()
         {
             Transform t = m_Transform;
@@ -231,8 +229,6 @@ namespace UnityEngine
             return c is T t ? t : default;
         }
 
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             if (!includeInactive && !m_ActiveInHierarchy)
@@ -264,8 +260,6 @@ namespace UnityEngine
             return results.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
@@ -274,10 +268,6 @@ namespace UnityEngine
                 results.Add((T)(object)c);
             }
         }
-
-        public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) => EngineState.ComponentsInChildren(this, type, includeInactive).ToArray();
 
         public T GetComponentInParent<T>()
         {
@@ -302,35 +292,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var results = new List<T>();
-            foreach (Component c in GetComponentsInParent(typeof(T), includeInactive))
-            {
-                results.Add((T)(object)c);
-            }
-            return results.ToArray();
-        }
-
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-        {
-            var results = new List<Component>();
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (includeInactive || t.m_GameObject.m_ActiveInHierarchy)
-                {
-                    results.AddRange(t.m_GameObject.GetComponents(type));
-                }
-            }
-            return results.ToArray();
-        }
-
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -338,10 +299,6 @@ namespace UnityEngine
             bool received = EngineState.SendMessageTo(this, methodName, value);
             EngineState.CheckReceiver(received, methodName, options);
         }
-
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
 
         public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
 
@@ -358,10 +315,6 @@ namespace UnityEngine
             EngineState.CheckReceiver(received, methodName, options);
         }
 
-        public void SendMessageUpwards(string methodName) => SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-
-        public void SendMessageUpwards(string methodName, object value) => SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-
         public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
 
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
@@ -372,35 +325,6 @@ namespace UnityEngine
                 received |= EngineState.SendMessageTo(t.m_GameObject, methodName, value);
             }
             EngineState.CheckReceiver(received, methodName, options);
-        }
-
-        public static GameObject Find(string name)
-        {
-            if (string.IsNullOrEmpty(name))
-            {
-                return null;
-            }
-            bool rooted = name.StartsWith("/");
-            string path = rooted ? name.Substring(1) : name;
-            int slash = path.IndexOf('/');
-            string first = slash < 0 ? path : path.Substring(0, slash);
-            foreach (GameObject go in EngineState.LiveGameObjects())
-            {
-                if (!go.m_ActiveInHierarchy || go.name != first || (rooted && go.m_Transform.m_Parent != null))
-                {
-                    continue;
-                }
-                if (slash < 0)
-                {
-                    return go;
-                }
-                Transform found = go.m_Transform.Find(path.Substring(slash + 1));
-                if (found != null && found.m_GameObject.m_ActiveInHierarchy)
-                {
-                    return found.m_GameObject;
-                }
-            }
-            return null;
         }
     }
 }

@@ -3,17 +3,7 @@ namespace UnityEngine
 {
     public class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest)
-        {
-            RenderTexture.active = dest;
-        }
-
         public static void Blit(Texture source, RenderTexture dest, Material mat)
-        {
-            RenderTexture.active = dest;
-        }
-
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass)
         {
             RenderTexture.active = dest;
         }

@@ -1,6 +1,5 @@
-// Stand-in for the Unity engine: Input. It reads a state that the host or a test sets (SetKey, SetMouseButton,
-// SetMousePosition, SetAxis, SetMouseScrollDelta, SetInputString); "Down" and "Up" hold only for the frame in which the
-// state changed, and the engine loop calls NextFrame at the end of each frame.
+// Stand-in for the Unity engine: Input. It reads a state that the host or a test sets (SetKey); "Down" and "Up" hold
+// only for the frame in which the state changed, and the engine loop calls NextFrame at the end of each frame.
 using System;
 using System.Collections.Generic;
 
@@ -12,20 +11,10 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
         private static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
-        private static readonly Dictionary<string, KeyCode> s_Buttons = new Dictionary<string, KeyCode>
-        {
-            { "Fire1", KeyCode.Mouse0 },
-            { "Fire2", KeyCode.Mouse1 },
-            { "Fire3", KeyCode.Mouse2 },
-            { "Jump", KeyCode.Space },
-            { "Submit", KeyCode.Return },
-            { "Cancel", KeyCode.Escape }
-        };
 
         public static Vector3 mousePosition { get; private set; }
         public static Vector2 mouseScrollDelta { get; private set; }
         public static string inputString { get; private set; } = "";
-        public static bool mousePresent => true;
         public static bool anyKey => s_Held.Count > 0;
         public static bool anyKeyDown => s_Down.Count > 0;
 
@@ -42,31 +31,6 @@ namespace UnityEngine
             {
                 s_Up.Add(key);
             }
-        }
-
-        public static void SetMouseButton(int button, bool down)
-        {
-            SetKey(MouseKey(button), down);
-        }
-
-        public static void SetMousePosition(Vector3 position)
-        {
-            mousePosition = position;
-        }
-
-        public static void SetMouseScrollDelta(Vector2 delta)
-        {
-            mouseScrollDelta = delta;
-        }
-
-        public static void SetAxis(string axisName, float value)
-        {
-            s_Axes[axisName] = Mathf.Clamp(value, -1f, 1f);
-        }
-
-        public static void SetInputString(string value)
-        {
-            inputString = value ?? "";
         }
 
         public static void NextFrame()
@@ -90,27 +54,9 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
 
-        public static bool GetKey(string name) => GetKey(KeyFromName(name));
-        public static bool GetKeyDown(string name) => GetKeyDown(KeyFromName(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
-
-        private static KeyCode KeyFromName(string name)
-        {
-            KeyCode key;
-            if (Enum.TryParse(name, true, out key))
-            {
-                return key;
-            }
-            throw new ArgumentException("Input Key named: " + name + " is unknown");
-        }
-
         public static bool GetMouseButton(int button) => GetKey(MouseKey(button));
         public static bool GetMouseButtonDown(int button) => GetKeyDown(MouseKey(button));
         public static bool GetMouseButtonUp(int button) => GetKeyUp(MouseKey(button));
-
-        public static bool GetButton(string buttonName) => s_Buttons.TryGetValue(buttonName, out KeyCode key) ? GetKey(key) : GetAxisRaw(buttonName) != 0f;
-        public static bool GetButtonDown(string buttonName) => s_Buttons.TryGetValue(buttonName, out KeyCode key) && GetKeyDown(key);
-        public static bool GetButtonUp(string buttonName) => s_Buttons.TryGetValue(buttonName, out KeyCode key) && GetKeyUp(key);
 
         public static float GetAxis(string axisName)
         {

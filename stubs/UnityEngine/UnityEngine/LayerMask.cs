@@ -48,23 +48,5 @@ namespace UnityEngine
             }
             return Array.IndexOf(s_LayerNames, layerName);
         }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            if (layerNames == null)
-            {
-                throw new ArgumentNullException(nameof(layerNames));
-            }
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
-        }
     }
 }

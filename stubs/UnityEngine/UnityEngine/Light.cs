@@ -1,13 +1,6 @@
 // Stand-in for the Unity engine: Light (its settings only; nothing is lit).
 namespace UnityEngine
 {
-    public enum LightType
-    {
-        Spot = 0,
-        Directional = 1,
-        Point = 2
-    }
-
     public enum LightShadows
     {
         None = 0,
@@ -17,8 +10,6 @@ namespace UnityEngine
 
     public sealed class Light : Behaviour
     {
-        public LightType type { get; set; } = LightType.Point;
-        public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
         public float spotAngle { get; set; } = 30f;

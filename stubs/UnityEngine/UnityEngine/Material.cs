@@ -42,29 +42,17 @@ namespace UnityEngine
 
         public bool SetPass(int pass) => pass >= 0 && pass < passCount;
 
-        public bool HasProperty(string name) => Properties.Has(Shader.PropertyToID(name));
         public bool HasProperty(int nameID) => Properties.Has(nameID);
 
         public void SetFloat(string name, float value) => Properties.Set(Shader.PropertyToID(name), value);
-        public void SetFloat(int nameID, float value) => Properties.Set(nameID, value);
         public float GetFloat(string name) => Properties.Get<float>(Shader.PropertyToID(name));
-        public float GetFloat(int nameID) => Properties.Get<float>(nameID);
-        public void SetInt(string name, int value) => Properties.Set(Shader.PropertyToID(name), (float)value);
-        public int GetInt(string name) => (int)Properties.Get<float>(Shader.PropertyToID(name));
         public void SetColor(string name, Color value) => Properties.Set(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) => Properties.Set(nameID, value);
-        public Color GetColor(string name) => Properties.Get<Color>(Shader.PropertyToID(name));
         public Color GetColor(int nameID) => Properties.Get<Color>(nameID);
         public void SetVector(string name, Vector4 value) => Properties.Set(Shader.PropertyToID(name), value);
-        public void SetVector(int nameID, Vector4 value) => Properties.Set(nameID, value);
-        public Vector4 GetVector(string name) => Properties.Get<Vector4>(Shader.PropertyToID(name));
-        public Vector4 GetVector(int nameID) => Properties.Get<Vector4>(nameID);
         public void SetMatrix(string name, Matrix4x4 value) => Properties.Set(Shader.PropertyToID(name), value);
-        public void SetMatrix(int nameID, Matrix4x4 value) => Properties.Set(nameID, value);
-        public Matrix4x4 GetMatrix(string name) => Properties.Get<Matrix4x4>(Shader.PropertyToID(name));
         public void SetTexture(string name, Texture value) => Properties.Set(Shader.PropertyToID(name), value);
         public void SetTexture(int nameID, Texture value) => Properties.Set(nameID, value);
-        public Texture GetTexture(string name) => Properties.Get<Texture>(Shader.PropertyToID(name));
         public Texture GetTexture(int nameID) => Properties.Get<Texture>(nameID);
     }
 }

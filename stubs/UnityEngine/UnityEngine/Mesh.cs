@@ -15,22 +15,10 @@ namespace UnityEngine
             }
         }
 
-        public int vertexCount => m_Vertices.Length;
         public int[] triangles { get; set; } = new int[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
-        public Color[] colors { get; set; } = new Color[0];
         public Bounds bounds { get; set; }
-
-        public void Clear()
-        {
-            m_Vertices = new Vector3[0];
-            triangles = new int[0];
-            uv = new Vector2[0];
-            normals = new Vector3[0];
-            colors = new Color[0];
-            bounds = new Bounds();
-        }
 
         public void RecalculateBounds()
         {

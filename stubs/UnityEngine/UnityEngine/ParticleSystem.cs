@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: ParticleSystem with its main and emission modules, ParticleCollisionEvent and
 // ParticlePhysicsExtensions. The system keeps its play state, its settings and a count of emitted particles; it
 // simulates and draws nothing.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -40,9 +39,7 @@ namespace UnityEngine
         public bool isPlaying => m_Playing && !m_Paused;
         public bool isPaused => m_Paused;
         public bool isStopped => !m_Playing && !m_Paused && !IsAlive(false);
-        public bool isEmitting => isPlaying && m_EmissionEnabled;
         public float time { get; set; }
-        public int particleCount => IsAlive(false) ? m_ParticleCount : 0;
 
         private IEnumerable<ParticleSystem> Systems(bool withChildren)
         {
@@ -68,18 +65,7 @@ namespace UnityEngine
             }
         }
 
-        public void Pause() => Pause(true);
-
-        public void Pause(bool withChildren)
-        {
-            foreach (ParticleSystem ps in Systems(withChildren))
-            {
-                ps.m_Paused = true;
-            }
-        }
-
         public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
-        public void Stop(bool withChildren) => Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
 
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
         {
@@ -98,8 +84,6 @@ namespace UnityEngine
             }
         }
 
-        public void Clear() => Clear(true);
-
         public void Clear(bool withChildren)
         {
             foreach (ParticleSystem ps in Systems(withChildren))
@@ -107,15 +91,6 @@ namespace UnityEngine
                 ps.m_ParticleCount = 0;
             }
         }
-
-        public void Emit(int count)
-        {
-            m_ParticleCount = Math.Min(m_MaxParticles, m_ParticleCount + Math.Max(0, count));
-            m_StopTime = m_Playing ? m_StopTime : Time.time;
-        }
-
-        public void Simulate(float t) => Simulate(t, true, true);
-        public void Simulate(float t, bool withChildren) => Simulate(t, withChildren, true);
 
         public void Simulate(float t, bool withChildren, bool restart)
         {
@@ -130,8 +105,6 @@ namespace UnityEngine
                 ps.m_Paused = true;
             }
         }
-
-        public bool IsAlive() => IsAlive(true);
 
         public bool IsAlive(bool withChildren)
         {
@@ -178,11 +151,6 @@ namespace UnityEngine
             public float constantMin { get; set; }
             public float constantMax { get; set; }
             public float curveMultiplier { get; set; }
-
-            public float Evaluate(float time) => constantMax;
-            public float Evaluate(float time, float lerpFactor) => Mathf.Lerp(constantMin, constantMax, lerpFactor);
-
-            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
         public struct MinMaxGradient
@@ -191,12 +159,6 @@ namespace UnityEngine
             {
                 colorMin = color;
                 colorMax = color;
-            }
-
-            public MinMaxGradient(Color min, Color max)
-            {
-                colorMin = min;
-                colorMax = max;
             }
 
             public Color color

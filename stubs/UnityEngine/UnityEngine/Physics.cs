@@ -53,8 +53,6 @@ namespace UnityEngine
             set { m_Mesh = value; }
         }
 
-        public bool convex { get; set; }
-
         internal override Bounds LocalBounds => sharedMesh != null ? sharedMesh.bounds : base.LocalBounds;
     }
 
@@ -65,19 +63,11 @@ namespace UnityEngine
         public float distance { get; set; }
         public Vector2 textureCoord { get; internal set; }
         public Collider collider { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public class Physics
     {
-        public const int DefaultRaycastLayers = -5;
-        public const int IgnoreRaycastLayer = 4;
-        public const int AllLayers = -1;
-
         public static bool queriesHitTriggers { get; set; } = true;
-
-        public static RaycastHit[] RaycastAll(Ray ray) => RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers);
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => RaycastAll(ray, maxDistance, DefaultRaycastLayers);
 
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
         {
@@ -102,24 +92,6 @@ namespace UnityEngine
             }
             return hits.ToArray();
         }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            hitInfo = new RaycastHit();
-            bool found = false;
-            foreach (RaycastHit hit in RaycastAll(ray, maxDistance, layerMask))
-            {
-                if (!found || hit.distance < hitInfo.distance)
-                {
-                    hitInfo = hit;
-                    found = true;
-                }
-            }
-            return found;
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
 
         private static IEnumerable<Collider> FindColliders()
         {

@@ -7,28 +7,15 @@ namespace UnityEngine
 {
     public class Physics2D
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         private static readonly HashSet<long> s_IgnoredPairs = new HashSet<long>();
-        private static readonly int[] s_LayerCollisionMasks = CreateLayerMasks();
 
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
         public static bool queriesHitTriggers { get; set; } = true;
         public static bool queriesStartInColliders { get; set; } = true;
 
-        private static int[] CreateLayerMasks()
-        {
-            int[] masks = new int[32];
-            for (int i = 0; i < 32; i++)
-            {
-                masks[i] = -1;
-            }
-            return masks;
-        }
-
-        // Collision matrix and per-pair ignores (recorded; read back by the Get methods).
+        // Per-pair collision ignores (recorded; read back by GetIgnoreCollision).
 
         private static long PairKey(Collider2D a, Collider2D b)
         {
@@ -63,33 +50,6 @@ namespace UnityEngine
             }
             return s_IgnoredPairs.Contains(PairKey(collider1, collider2));
         }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2) => IgnoreLayerCollision(layer1, layer2, true);
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
-        {
-            if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31)
-            {
-                throw new ArgumentException("Layer numbers must be between 0 and 31.");
-            }
-            if (ignore)
-            {
-                s_LayerCollisionMasks[layer1] &= ~(1 << layer2);
-                s_LayerCollisionMasks[layer2] &= ~(1 << layer1);
-            }
-            else
-            {
-                s_LayerCollisionMasks[layer1] |= 1 << layer2;
-                s_LayerCollisionMasks[layer2] |= 1 << layer1;
-            }
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return (s_LayerCollisionMasks[layer1] & (1 << layer2)) == 0;
-        }
-
-        public static int GetLayerCollisionMask(int layer) => s_LayerCollisionMasks[layer];
 
         // Shapes.
 
@@ -178,17 +138,6 @@ namespace UnityEngine
             Vector2 cmin, cmax;
             BoxOf(c, out cmin, out cmax);
             return cmin.x <= max.x && cmax.x >= min.x && cmin.y <= max.y && cmax.y >= min.y;
-        }
-
-        internal static bool ShapesOverlap(Collider2D a, Collider2D b)
-        {
-            if (a.IsCircle)
-            {
-                return CircleOverlapsShape(b, a.WorldCenter, a.WorldRadius);
-            }
-            Vector2 min, max;
-            BoxOf(a, out min, out max);
-            return BoxOverlapsShape(b, min, max);
         }
 
         // Sweeps a point (a ray), a circle (radius) or a box (halfExtents) along a direction against one shape.
@@ -331,45 +280,17 @@ namespace UnityEngine
 
         // Raycasts.
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, Mathf.Infinity, DefaultRaycastLayers);
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, DefaultRaycastLayers);
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => First(CastAll(origin, direction, distance, layerMask, 0f, Vector2.zero));
 
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction) => RaycastAll(origin, direction, Mathf.Infinity, DefaultRaycastLayers);
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance) => RaycastAll(origin, direction, distance, DefaultRaycastLayers);
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask) => CastAll(origin, direction, distance, layerMask, 0f, Vector2.zero).ToArray();
-
-        public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results) => RaycastNonAlloc(origin, direction, results, Mathf.Infinity, DefaultRaycastLayers);
         public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance) => RaycastNonAlloc(origin, direction, results, distance, DefaultRaycastLayers);
         public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance, int layerMask) => Fill(CastAll(origin, direction, distance, layerMask, 0f, Vector2.zero), results);
 
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end) => Linecast(start, end, DefaultRaycastLayers);
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask) => Raycast(start, end - start, (end - start).magnitude, layerMask);
-        public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end) => LinecastAll(start, end, DefaultRaycastLayers);
-        public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask) => RaycastAll(start, end - start, (end - start).magnitude, layerMask);
-        public static int LinecastNonAlloc(Vector2 start, Vector2 end, RaycastHit2D[] results) => LinecastNonAlloc(start, end, results, DefaultRaycastLayers);
         public static int LinecastNonAlloc(Vector2 start, Vector2 end, RaycastHit2D[] results, int layerMask) => RaycastNonAlloc(start, end - start, results, (end - start).magnitude, layerMask);
 
         // Shape casts.
 
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction) => CircleCast(origin, radius, direction, Mathf.Infinity, DefaultRaycastLayers);
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance) => CircleCast(origin, radius, direction, distance, DefaultRaycastLayers);
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance, int layerMask) => First(CastAll(origin, direction, distance, layerMask, Math.Max(0f, radius), Vector2.zero));
-        public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction) => CircleCastAll(origin, radius, direction, Mathf.Infinity, DefaultRaycastLayers);
-        public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance) => CircleCastAll(origin, radius, direction, distance, DefaultRaycastLayers);
-        public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance, int layerMask) => CastAll(origin, direction, distance, layerMask, Math.Max(0f, radius), Vector2.zero).ToArray();
-        public static int CircleCastNonAlloc(Vector2 origin, float radius, Vector2 direction, RaycastHit2D[] results) => CircleCastNonAlloc(origin, radius, direction, results, Mathf.Infinity, DefaultRaycastLayers);
-        public static int CircleCastNonAlloc(Vector2 origin, float radius, Vector2 direction, RaycastHit2D[] results, float distance) => CircleCastNonAlloc(origin, radius, direction, results, distance, DefaultRaycastLayers);
         public static int CircleCastNonAlloc(Vector2 origin, float radius, Vector2 direction, RaycastHit2D[] results, float distance, int layerMask) => Fill(CastAll(origin, direction, distance, layerMask, Math.Max(0f, radius), Vector2.zero), results);
 
-        public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction) => BoxCast(origin, size, angle, direction, Mathf.Infinity, DefaultRaycastLayers);
-        public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance) => BoxCast(origin, size, angle, direction, distance, DefaultRaycastLayers);
-        public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance, int layerMask) => First(CastAll(origin, direction, distance, layerMask, 0f, BoxHalfExtents(size, angle)));
-        public static RaycastHit2D[] BoxCastAll(Vector2 origin, Vector2 size, float angle, Vector2 direction) => BoxCastAll(origin, size, angle, direction, Mathf.Infinity, DefaultRaycastLayers);
-        public static RaycastHit2D[] BoxCastAll(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance) => BoxCastAll(origin, size, angle, direction, distance, DefaultRaycastLayers);
-        public static RaycastHit2D[] BoxCastAll(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance, int layerMask) => CastAll(origin, direction, distance, layerMask, 0f, BoxHalfExtents(size, angle)).ToArray();
-        public static int BoxCastNonAlloc(Vector2 origin, Vector2 size, float angle, Vector2 direction, RaycastHit2D[] results) => BoxCastNonAlloc(origin, size, angle, direction, results, Mathf.Infinity, DefaultRaycastLayers);
-        public static int BoxCastNonAlloc(Vector2 origin, Vector2 size, float angle, Vector2 direction, RaycastHit2D[] results, float distance) => BoxCastNonAlloc(origin, size, angle, direction, results, distance, DefaultRaycastLayers);
         public static int BoxCastNonAlloc(Vector2 origin, Vector2 size, float angle, Vector2 direction, RaycastHit2D[] results, float distance, int layerMask) => Fill(CastAll(origin, direction, distance, layerMask, 0f, BoxHalfExtents(size, angle)), results);
 
         // Overlaps.
@@ -415,39 +336,11 @@ namespace UnityEngine
             return found;
         }
 
-        private static List<Collider2D> OverlapBoxList(Vector2 point, Vector2 size, float angle, int layerMask)
-        {
-            Vector2 half = BoxHalfExtents(size, angle);
-            return OverlapAreaList(point - half, point + half, layerMask);
-        }
-
-        private static Collider2D FirstCollider(List<Collider2D> found) => found.Count > 0 ? found[0] : null;
-
-        public static Collider2D OverlapPoint(Vector2 point) => OverlapPoint(point, DefaultRaycastLayers);
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask) => FirstCollider(OverlapPointList(point, layerMask));
-        public static Collider2D[] OverlapPointAll(Vector2 point) => OverlapPointAll(point, DefaultRaycastLayers);
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask) => OverlapPointList(point, layerMask).ToArray();
-        public static int OverlapPointNonAlloc(Vector2 point, Collider2D[] results) => OverlapPointNonAlloc(point, results, DefaultRaycastLayers);
         public static int OverlapPointNonAlloc(Vector2 point, Collider2D[] results, int layerMask) => Fill(OverlapPointList(point, layerMask), results);
 
-        public static Collider2D OverlapCircle(Vector2 point, float radius) => OverlapCircle(point, radius, DefaultRaycastLayers);
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask) => FirstCollider(OverlapCircleList(point, radius, layerMask));
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) => OverlapCircleAll(point, radius, DefaultRaycastLayers);
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask) => OverlapCircleList(point, radius, layerMask).ToArray();
         public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results) => OverlapCircleNonAlloc(point, radius, results, DefaultRaycastLayers);
         public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask) => Fill(OverlapCircleList(point, radius, layerMask), results);
 
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle) => OverlapBox(point, size, angle, DefaultRaycastLayers);
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask) => FirstCollider(OverlapBoxList(point, size, angle, layerMask));
-        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle) => OverlapBoxAll(point, size, angle, DefaultRaycastLayers);
-        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask) => OverlapBoxList(point, size, angle, layerMask).ToArray();
-        public static int OverlapBoxNonAlloc(Vector2 point, Vector2 size, float angle, Collider2D[] results) => OverlapBoxNonAlloc(point, size, angle, results, DefaultRaycastLayers);
-        public static int OverlapBoxNonAlloc(Vector2 point, Vector2 size, float angle, Collider2D[] results, int layerMask) => Fill(OverlapBoxList(point, size, angle, layerMask), results);
-
-        public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB) => OverlapArea(pointA, pointB, DefaultRaycastLayers);
-        public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB, int layerMask) => FirstCollider(OverlapAreaList(pointA, pointB, layerMask));
-        public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB) => OverlapAreaAll(pointA, pointB, DefaultRaycastLayers);
-        public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB, int layerMask) => OverlapAreaList(pointA, pointB, layerMask).ToArray();
         public static int OverlapAreaNonAlloc(Vector2 pointA, Vector2 pointB, Collider2D[] results) => OverlapAreaNonAlloc(pointA, pointB, results, DefaultRaycastLayers);
         public static int OverlapAreaNonAlloc(Vector2 pointA, Vector2 pointB, Collider2D[] results, int layerMask) => Fill(OverlapAreaList(pointA, pointB, layerMask), results);
     }

@@ -63,37 +63,7 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) => Set(key, "int", value.ToString(CultureInfo.InvariantCulture));
 
-        public static int GetInt(string key) => GetInt(key, 0);
-
         public static int GetInt(string key, int defaultValue) => TryGet(key, "int", out string v) ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-
-        public static void SetFloat(string key, float value) => Set(key, "float", value.ToString("R", CultureInfo.InvariantCulture));
-
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-
-        public static float GetFloat(string key, float defaultValue) => TryGet(key, "float", out string v) ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-
-        public static void SetString(string key, string value) => Set(key, "string", value ?? "");
-
-        public static string GetString(string key) => GetString(key, "");
-
-        public static string GetString(string key, string defaultValue) => TryGet(key, "string", out string v) ? v : defaultValue;
-
-        public static bool HasKey(string key) => key != null && Entries.ContainsKey(key);
-
-        public static void DeleteKey(string key)
-        {
-            if (key != null && Entries.Remove(key))
-            {
-                s_Dirty = true;
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            Entries.Clear();
-            s_Dirty = true;
-        }
 
         public static void Save()
         {

@@ -9,8 +9,6 @@ namespace UnityEngine
 
         public static int GetQualityLevel() => s_Level;
 
-        public static void SetQualityLevel(int index) => s_Level = index;
-
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) => s_Level = index;
 
         internal static void ResetState()

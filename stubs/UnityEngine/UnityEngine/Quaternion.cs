@@ -41,19 +41,6 @@ namespace UnityEngine
             set { this = Euler(value); }
         }
 
-        public void Set(float newX, float newY, float newZ, float newW)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-            w = newW;
-        }
-
-        public void Normalize()
-        {
-            this = normalized;
-        }
-
         public static Quaternion Euler(float x, float y, float z)
         {
             Quaternion qx = AngleAxisRad(x * Mathf.Deg2Rad, 1f, 0f, 0f);
@@ -78,15 +65,6 @@ namespace UnityEngine
                 return identity;
             }
             return AngleAxisRad(angle * Mathf.Deg2Rad, n.x, n.y, n.z);
-        }
-
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = normalized;
-            float half = (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f));
-            angle = half * 2f * Mathf.Rad2Deg;
-            float s = (float)Math.Sin(half);
-            axis = s > 1E-06f ? new Vector3(q.x / s, q.y / s, q.z / s) : Vector3.right;
         }
 
         private static float NormalizeAngle(float degrees)
@@ -143,12 +121,6 @@ namespace UnityEngine
         }
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return dot > 0.999999f ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
-        }
 
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
@@ -216,53 +188,6 @@ namespace UnityEngine
             }
             Vector3 c = Vector3.Cross(from, to);
             return new Quaternion(c.x, c.y, c.z, 1f + dot).normalized;
-        }
-
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
-        {
-            this = FromToRotation(fromDirection, toDirection);
-        }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            float dot = Dot(a, b);
-            if (dot < 0f)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-                dot = -dot;
-            }
-            if (dot > 0.9995f)
-            {
-                return LerpUnclamped(a, b, t);
-            }
-            float theta = (float)Math.Acos(dot);
-            float sinTheta = (float)Math.Sin(theta);
-            float wa = (float)Math.Sin((1f - t) * theta) / sinTheta;
-            float wb = (float)Math.Sin(t * theta) / sinTheta;
-            return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-        }
-
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-
-        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            if (Dot(a, b) < 0f)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            }
-            return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f)
-            {
-                return to;
-            }
-            return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)

@@ -12,8 +12,6 @@ namespace UnityEngine
             s_Random = new System.Random(seed);
         }
 
-        public static float value => (float)s_Random.NextDouble();
-
         public static float Range(float minInclusive, float maxInclusive)
         {
             return minInclusive + (maxInclusive - minInclusive) * (float)s_Random.NextDouble();
@@ -32,16 +30,6 @@ namespace UnityEngine
             return s_Random.Next(maxExclusive + 1, minInclusive + 1);
         }
 
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double angle = s_Random.NextDouble() * Math.PI * 2.0;
-                double radius = Math.Sqrt(s_Random.NextDouble());
-                return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
-            }
-        }
-
         public static Vector3 onUnitSphere
         {
             get
@@ -52,7 +40,5 @@ namespace UnityEngine
                 return new Vector3((float)(Math.Cos(angle) * r), (float)(Math.Sin(angle) * r), (float)z);
             }
         }
-
-        public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(s_Random.NextDouble(), 1.0 / 3.0);
     }
 }

@@ -9,9 +9,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public float fraction { get; set; }
         public Collider2D collider { get; internal set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
         public Transform transform => collider != null ? collider.transform : null;
-
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 }

@@ -20,20 +20,7 @@ namespace UnityEngine
             m_Height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size)
-        {
-            m_XMin = position.x;
-            m_YMin = position.y;
-            m_Width = size.x;
-            m_Height = size.y;
-        }
-
         public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-        {
-            return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-        }
 
         public void Set(float x, float y, float width, float height)
         {
@@ -107,15 +94,10 @@ namespace UnityEngine
             return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         }
 
-        public bool Contains(Vector3 point) => Contains((Vector2)point);
-
         public bool Overlaps(Rect other)
         {
             return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
         }
-
-        public static bool operator ==(Rect lhs, Rect rhs) => lhs.Equals(rhs);
-        public static bool operator !=(Rect lhs, Rect rhs) => !lhs.Equals(rhs);
 
         public override bool Equals(object other) => other is Rect r && Equals(r);
         public bool Equals(Rect other) => x == other.x && y == other.y && width == other.width && height == other.height;

@@ -5,12 +5,6 @@ namespace UnityEngine
 {
     public class RectTransform : Transform
     {
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1
-        }
-
         [SerializeField] private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
 
         [SerializeField] private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
@@ -84,21 +78,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get
-            {
-                var position = anchoredPosition;
-                return new Vector3(position.x, position.y, localPosition.z);
-            }
-            set
-            {
-                anchoredPosition = new Vector2(value.x, value.y);
-                var local = localPosition;
-                localPosition = new Vector3(local.x, local.y, value.z);
-            }
-        }
-
         public Vector2 offsetMin
         {
             get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
@@ -128,43 +107,6 @@ namespace UnityEngine
                 var size = ParentSize() * (anchorMax - anchorMin) + sizeDelta;
                 return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var parentSize = ParentSize();
-            var delta = sizeDelta;
-            if (axis == Axis.Horizontal)
-            {
-                delta.x = size - parentSize.x * (anchorMax.x - anchorMin.x);
-            }
-            else
-            {
-                delta.y = size - parentSize.y * (anchorMax.y - anchorMin.y);
-            }
-            sizeDelta = delta;
-        }
-
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            var r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            GetLocalCorners(fourCornersArray);
-            for (int i = 0; i < 4; i++)
-            {
-                fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-            }
-        }
-
-        public void ForceUpdateRectTransforms()
-        {
         }
 
         private Rect ParentRect()

@@ -44,11 +44,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
-        {
-            return RectangleContainsScreenPoint(rect, screenPoint, null);
-        }
-
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
             return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var localPoint) && rect.rect.Contains(localPoint);

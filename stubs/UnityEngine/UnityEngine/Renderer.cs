@@ -80,20 +80,6 @@ namespace UnityEngine
             }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return sharedMaterial != null ? new[] { sharedMaterial } : new Material[0]; }
-            set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
-        }
-
-        public Material[] materials
-        {
-            get { return material != null ? new[] { material } : new Material[0]; }
-            set { material = value != null && value.Length > 0 ? value[0] : null; }
-        }
-
-        public bool HasPropertyBlock() => m_PropertyBlock != null && !m_PropertyBlock.isEmpty;
-
         public void GetPropertyBlock(MaterialPropertyBlock properties)
         {
             if (m_PropertyBlock == null)
@@ -138,9 +124,6 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
 
         protected override Bounds LocalBounds => sprite != null ? sprite.bounds : base.LocalBounds;
     }

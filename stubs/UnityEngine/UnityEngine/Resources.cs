@@ -36,39 +36,6 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            var results = new List<Object>();
-            string folder = string.IsNullOrEmpty(path) ? "" : path.TrimEnd('/') + "/";
-            foreach (KeyValuePair<string, Object> entry in s_Assets)
-            {
-                if (entry.Key == path || entry.Key.StartsWith(folder))
-                {
-                    Object match = Match(entry.Value, systemTypeInstance);
-                    if (match != null)
-                    {
-                        results.Add(match);
-                    }
-                }
-            }
-            return results.ToArray();
-        }
-
-        public static T[] LoadAll<T>(string path) where T : Object => Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o);
-
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var request = new ResourceRequest { m_Asset = Load(path, type) };
-            request.SetDone();
-            return request;
-        }
-
         public static AsyncOperation UnloadUnusedAssets()
         {
             var operation = new AsyncOperation();

@@ -29,26 +29,6 @@ namespace UnityEngine
         Impulse = 1
     }
 
-    public enum RigidbodyInterpolation2D
-    {
-        None = 0,
-        Interpolate = 1,
-        Extrapolate = 2
-    }
-
-    public enum CollisionDetectionMode2D
-    {
-        Discrete = 0,
-        Continuous = 1
-    }
-
-    public enum RigidbodySleepMode2D
-    {
-        NeverSleep = 0,
-        StartAwake = 1,
-        StartAsleep = 2
-    }
-
     public sealed class Rigidbody2D : Component
     {
         private static readonly List<(Rigidbody2D, Vector2)> s_Moves = new List<(Rigidbody2D, Vector2)>();
@@ -65,15 +45,9 @@ namespace UnityEngine
             set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         }
 
-        public bool simulated { get; set; } = true;
         public float gravityScale { get; set; } = 1f;
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public RigidbodyConstraints2D constraints { get; set; }
-        public RigidbodyInterpolation2D interpolation { get; set; }
-        public CollisionDetectionMode2D collisionDetectionMode { get; set; }
-        public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
-        public bool useAutoMass { get; set; }
 
         public float mass
         {
@@ -125,18 +99,6 @@ namespace UnityEngine
                 transform.position = new Vector3(value.x, value.y, p.z);
             }
         }
-
-        public float rotation
-        {
-            get { return transform.eulerAngles.z; }
-            set
-            {
-                Vector3 e = transform.eulerAngles;
-                transform.rotation = Quaternion.Euler(e.x, e.y, value);
-            }
-        }
-
-        public Vector2 worldCenterOfMass => position;
 
         public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
 
@@ -195,19 +157,7 @@ namespace UnityEngine
             s_Moves.Clear();
         }
 
-        public void MoveRotation(float angle)
-        {
-            rotation = angle;
-        }
-
-        public void MoveRotation(Quaternion rotation)
-        {
-            transform.rotation = rotation;
-        }
-
         public bool IsSleeping() => m_Sleeping;
-        public bool IsAwake() => !m_Sleeping;
-        public void Sleep() => m_Sleeping = true;
         public void WakeUp() => m_Sleeping = false;
     }
 }

@@ -24,8 +24,6 @@ namespace UnityEngine
 
         public static int height => s_Height;
 
-        public static float dpi => 96f;
-
         public static Resolution[] resolutions => (Resolution[])s_Resolutions.Clone();
 
         public static Resolution currentResolution => new Resolution { width = s_Width, height = s_Height, refreshRate = s_RefreshRate };
@@ -34,12 +32,6 @@ namespace UnityEngine
         {
             get => s_Mode != FullScreenMode.Windowed;
             set => s_Mode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
-        }
-
-        public static FullScreenMode fullScreenMode
-        {
-            get => s_Mode;
-            set => s_Mode = value;
         }
 
         public static void SetResolution(int width, int height, bool fullscreen) => SetResolution(width, height, fullscreen, 0);

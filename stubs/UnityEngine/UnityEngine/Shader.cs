@@ -6,28 +6,7 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         private static readonly Dictionary<string, int> s_PropertyIds = new Dictionary<string, int>();
-        private static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
         internal static readonly ShaderProperties Globals = new ShaderProperties();
-
-        private Shader(string shaderName)
-        {
-            name = shaderName;
-        }
-
-        public static Shader Find(string name)
-        {
-            if (string.IsNullOrEmpty(name))
-            {
-                return null;
-            }
-            Shader shader;
-            if (!s_Shaders.TryGetValue(name, out shader))
-            {
-                shader = new Shader(name);
-                s_Shaders[name] = shader;
-            }
-            return shader;
-        }
 
         public static int PropertyToID(string name)
         {
@@ -44,13 +23,7 @@ namespace UnityEngine
         }
 
         public static void SetGlobalFloat(string name, float value) => Globals.Set(PropertyToID(name), value);
-        public static void SetGlobalFloat(int nameID, float value) => Globals.Set(nameID, value);
         public static void SetGlobalVector(string name, Vector4 value) => Globals.Set(PropertyToID(name), value);
-        public static void SetGlobalVector(int nameID, Vector4 value) => Globals.Set(nameID, value);
-        public static void SetGlobalColor(string name, Color value) => Globals.Set(PropertyToID(name), value);
-        public static void SetGlobalTexture(string name, Texture value) => Globals.Set(PropertyToID(name), value);
-        public static float GetGlobalFloat(string name) => Globals.Get<float>(PropertyToID(name));
-        public static Vector4 GetGlobalVector(string name) => Globals.Get<Vector4>(PropertyToID(name));
     }
 
     internal sealed class ShaderProperties
@@ -75,8 +48,6 @@ namespace UnityEngine
         public bool Has(int id) => m_Values.ContainsKey(id);
 
         public void Clear() => m_Values.Clear();
-
-        public bool IsEmpty => m_Values.Count == 0;
 
         public void CopyFrom(ShaderProperties other)
         {

@@ -16,13 +16,7 @@ namespace UnityEngine
             m_Bytes = Encoding.UTF8.GetBytes(text ?? "");
         }
 
-        internal TextAsset(byte[] bytes)
-        {
-            m_Bytes = bytes ?? new byte[0];
-        }
-
         public string text => Encoding.UTF8.GetString(m_Bytes);
-        public byte[] bytes => (byte[])m_Bytes.Clone();
 
         public override string ToString() => text;
     }

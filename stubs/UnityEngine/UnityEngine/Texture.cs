@@ -46,7 +46,6 @@ namespace UnityEngine
 
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-        public int anisoLevel { get; set; } = 1;
     }
 
     public class Texture2D : Texture
@@ -87,17 +86,6 @@ namespace UnityEngine
             m_Pixels[y * m_Width + x] = color;
         }
 
-        public Color[] GetPixels() => (Color[])m_Pixels.Clone();
-
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null || colors.Length != m_Pixels.Length)
-            {
-                throw new ArgumentException("Array size must be width * height.");
-            }
-            Array.Copy(colors, m_Pixels, colors.Length);
-        }
-
         public Color32[] GetPixels32()
         {
             Color32[] result = new Color32[m_Pixels.Length];
@@ -132,10 +120,6 @@ namespace UnityEngine
         {
         }
 
-        public void Apply(bool updateMipmaps)
-        {
-        }
-
         private int Wrap(int v, int size)
         {
             if (wrapMode == TextureWrapMode.Repeat)
@@ -150,10 +134,6 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         private static readonly List<RenderTexture> s_Free = new List<RenderTexture>();
-
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
-        {
-        }
 
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
@@ -181,26 +161,12 @@ namespace UnityEngine
             return new RenderTexture(width, height, depthBuffer, format);
         }
 
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
-        {
-            return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default);
-        }
-
-        public static RenderTexture GetTemporary(int width, int height)
-        {
-            return GetTemporary(width, height, 0, RenderTextureFormat.Default);
-        }
-
         public static void ReleaseTemporary(RenderTexture temp)
         {
             if (temp != null && !s_Free.Contains(temp))
             {
                 s_Free.Add(temp);
             }
-        }
-
-        public void Release()
-        {
         }
     }
 }

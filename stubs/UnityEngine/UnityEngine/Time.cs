@@ -29,12 +29,6 @@ namespace UnityEngine
 
         public static float unscaledDeltaTime => (float)FrameDuration;
 
-        public static float smoothDeltaTime => deltaTime;
-
-        public static float fixedTime => (float)s_FixedTime;
-
-        public static float fixedUnscaledDeltaTime => s_FixedDeltaTime;
-
         public static int frameCount => s_FrameCount;
 
         public static float timeScale

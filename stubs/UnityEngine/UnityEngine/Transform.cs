@@ -56,12 +56,6 @@ namespace UnityEngine
             set => localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
         public Vector3 localEulerAngles
         {
             get => m_LocalRotation.eulerAngles;
@@ -114,19 +108,6 @@ namespace UnityEngine
         {
             get => m_Parent;
             set => SetParent(value, true);
-        }
-
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while (t.m_Parent != null)
-                {
-                    t = t.m_Parent;
-                }
-                return t;
-            }
         }
 
         public int childCount => m_Children.Count;
@@ -183,19 +164,11 @@ namespace UnityEngine
 
         private static float Divide(float a, float b) => b == 0f ? a : a / b;
 
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-        {
-            this.position = position;
-            this.rotation = rotation;
-        }
-
         public Vector3 TransformPoint(Vector3 position)
         {
             Vector3 p = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, position);
             return m_Parent == null ? p : m_Parent.TransformPoint(p);
         }
-
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 
         public Vector3 InverseTransformPoint(Vector3 position)
         {
@@ -204,15 +177,7 @@ namespace UnityEngine
             return new Vector3(Divide(p.x, m_LocalScale.x), Divide(p.y, m_LocalScale.y), Divide(p.z, m_LocalScale.z));
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-        public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
-        public Vector3 InverseTransformDirection(float x, float y, float z) => InverseTransformDirection(new Vector3(x, y, z));
 
         public Vector3 TransformVector(Vector3 vector)
         {
@@ -220,26 +185,9 @@ namespace UnityEngine
             return m_Parent == null ? v : m_Parent.TransformVector(v);
         }
 
-        public Vector3 TransformVector(float x, float y, float z) => TransformVector(new Vector3(x, y, z));
-
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            Vector3 v = m_Parent == null ? vector : m_Parent.InverseTransformVector(vector);
-            v = Quaternion.Inverse(m_LocalRotation) * v;
-            return new Vector3(Divide(v.x, m_LocalScale.x), Divide(v.y, m_LocalScale.y), Divide(v.z, m_LocalScale.z));
-        }
-
-        public Vector3 InverseTransformVector(float x, float y, float z) => InverseTransformVector(new Vector3(x, y, z));
-
         public void Rotate(Vector3 eulers) => localRotation = m_LocalRotation * Quaternion.Euler(eulers);
 
         public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
-
-        public void Rotate(Vector3 axis, float angle) => localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
-
-        public void Translate(Vector3 translation) => position += TransformDirection(translation);
-
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
         public Transform GetChild(int index) => m_Children[index];
 
@@ -274,26 +222,6 @@ namespace UnityEngine
             return current;
         }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.m_Parent)
-            {
-                if (t == parent)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in m_Children.ToArray())
-            {
-                child.SetParent(null, true);
-            }
-        }
-
         public int GetSiblingIndex()
         {
             if (m_Parent != null)
@@ -317,10 +245,6 @@ namespace UnityEngine
             }
             siblings.Insert(index > siblings.Count ? siblings.Count : index, this);
         }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public void SetAsLastSibling() => SetSiblingIndex(m_Parent == null ? 0 : m_Parent.m_Children.Count);
 
         public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
     }

@@ -84,16 +84,4 @@ namespace UnityEngine
 
         public override bool keepWaiting => !m_Predicate();
     }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting => m_Predicate();
-    }
 }
