@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using SOLVAZO.LevelEditor;
 using UIWidgets;
 using UnityEngine;
@@ -61,11 +60,13 @@ public class EditorLevelsTests : EngineTest, IDisposable
     {
         ulong[] ids = new[] { "Meadow", "Bridge", "Finale" }.Select(name => LevelManager.CreateLevel(name).Id).ToArray();
         I2.Loc.LocalizationManager.SetTermTranslation("Chapters/Title", "English", "Title"); // a term of the category its text menus offer
-        var menu = Menu<EditChapterMenu>();
+        var scene = new GameObject("EditorEditChapterScene");
+        scene.SetActive(false); // the menu awakes once the test has set what the scene holds
+        var menu = (EditChapterMenu)Menu(typeof(EditChapterMenu), scene.transform);
         foreach (LocalizableStringMenu text in menu.GetComponentsInChildren<LocalizableStringMenu>(true))
             Set(text, "category", "Chapters");
         Get<Dropdown>(menu, "sourceDropdown").AddOptions(new List<string> { "My levels", "Official levels" });
-        menu.gameObject.SetActive(true);
+        scene.SetActive(true);
         EngineLoop.Run(2);
 
         Get<Button>(menu, "addChapterButton").onClick.Invoke();
@@ -91,33 +92,8 @@ public class EditorLevelsTests : EngineTest, IDisposable
         Assert.Equal("Spring", saved.Title.Content);
         Assert.Equal(ids.Take(2), saved.LevelContainers.Select(container => container.GetMainLevel().LevelId));
         Assert.Equal(ids[2], saved.EndCutscene.LevelId);
-        var publish = Menu<PublishChapterMenu>();
-        publish.gameObject.SetActive(true);
+        var publish = (PublishChapterMenu)Menu(typeof(PublishChapterMenu), null);
         EngineLoop.Run(2);
         Assert.Equal(new[] { "New Chapter" }, Get<ListView>(publish, "chapterList").DataSource);
-    }
-
-    /// <summary>A menu as its scene holds it, inactive until the test activates it: each serialized control, object or sub-menu (built the same way) on a child of its own.</summary>
-    private static T Menu<T>() where T : Component
-    {
-        var root = new GameObject(typeof(T).Name);
-        root.SetActive(false);
-        return (T)Part(typeof(T), root);
-    }
-
-    private static Component Part(Type type, GameObject go)
-    {
-        Component part = go.AddComponent(type);
-        if (type.Assembly != typeof(BaseComponent).Assembly)
-            return part;
-        for (Type t = type; t.Assembly == type.Assembly; t = t.BaseType)
-            foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (field.IsDefined(typeof(SerializeField), false) && (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract))
-                {
-                    var child = new GameObject(field.Name);
-                    child.transform.SetParent(go.transform, false);
-                    field.SetValue(part, field.FieldType == typeof(GameObject) ? child : Part(field.FieldType, child));
-                }
-        return Serialized(part);
     }
 }

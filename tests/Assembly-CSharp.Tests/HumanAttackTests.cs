@@ -9,10 +9,7 @@ public class HumanAttackTests : EngineTest
     [Fact]
     public void HumanWhoseVisionSeesAZombieAttacksItAndTheZombieLosesHealth()
     {
-        var floor = new GameObject("Floor");
-        floor.layer = Layer.Middleground.ToLayer();
-        floor.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
-        floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        Ground("Floor", new Vector2(40f, 1f), new Vector3(0f, -0.5f, 0f));
         var zombie = Zombie(new Vector3(2f, 0f, 0f));
         HumanPrefab.Human(Vector3.zero);
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using SOLVAZO.LevelEditor;
 using UIWidgets;
 using UnityEngine;
@@ -147,27 +146,5 @@ public class LevelSettingsTests : EngineTest
     {
         menu.Quit();
         EngineLoop.Frame();
-    }
-
-    /// <summary>A menu as its scene or prefab holds it: each serialized control or container on a child of its own.</summary>
-    private static Component Menu(Type type, Transform parent, params (string, object)[] fields)
-    {
-        var menu = new GameObject(type.Name);
-        menu.transform.SetParent(parent, false);
-        menu.SetActive(false);
-        Component component = menu.AddComponent(type);
-        for (Type t = type; t != typeof(BaseComponent); t = t.BaseType)
-            foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (field.IsDefined(typeof(SerializeField)) && (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType)))
-                {
-                    var control = new GameObject(field.Name);
-                    control.transform.SetParent(menu.transform, false);
-                    field.SetValue(component, field.FieldType == typeof(GameObject) ? control
-                        : field.FieldType == typeof(Transform) ? control.transform : control.AddComponent(field.FieldType));
-                }
-        foreach ((string name, object value) in fields)
-            Set(component, name, value);
-        menu.SetActive(true);
-        return component;
     }
 }

@@ -21,10 +21,7 @@ public class MutationsTests : EngineTest, IDisposable
     [Fact]
     public void OverlordsAnywhereTurnBackTheZombiesWalkingAtThemAndCancelReleasesThem()
     {
-        var floor = new GameObject("Floor");
-        floor.layer = Layer.Middleground.ToLayer();
-        floor.AddComponent<BoxCollider2D>().size = new Vector2(80f, 1f);
-        floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        Ground("Floor", new Vector2(80f, 1f), new Vector3(0f, -0.5f, 0f));
         GameSettings.Load();
         Create<TimeManager>("TimeManager", null, ("timescaleRange", new Range(0f, 3f)));
         Create<GameHud>("GameHud", null, ("ScreenSpaceCanvas", new GameObject("ScreenSpaceCanvas").AddComponent<Canvas>()));

@@ -1,4 +1,3 @@
-using System.Reflection;
 using Framework.Inputs;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,12 +19,7 @@ public partial class LevelCompletionTests
         (GameManager game, _) = PlayLevel(LevelManager.GetLevelById(7), chapter, settings => settings.HideObjective = true);
         Create<CameraManager>("CameraManager", null, ("bloom", new GameObject().AddComponent<UnityStandardAssets.ImageEffects.Bloom>()),
             ("noise", new GameObject().AddComponent<UnityStandardAssets.ImageEffects.NoiseAndScratches>()), ("mainBlur", new GameObject().AddComponent<UnityStandardAssets.ImageEffects.Blur>()));
-        var menuObject = new GameObject("PauseMenu");
-        menuObject.SetActive(false);
-        var menu = menuObject.AddComponent<PauseMenu>();
-        foreach (FieldInfo field in typeof(PauseMenu).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            Set(menu, field.Name, field.FieldType == typeof(GameObject) ? new GameObject(field.Name) : new GameObject(field.Name).AddComponent(field.FieldType));
-        menuObject.SetActive(true);
+        var menu = (PauseMenu)Menu(typeof(PauseMenu), null);
         GameHud hud = GameHud.Instance;
         Set(hud, "pauseMenu", menu);
         EngineLoop.Run(3);

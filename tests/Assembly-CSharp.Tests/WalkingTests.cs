@@ -9,13 +9,8 @@ public class WalkingTests : EngineTest
     [Fact]
     public void ZombieWalksItsSpeedAlongTheFloorAndTurnsRoundOnlyAtAWall()
     {
-        foreach (var (name, size, position) in new[] { ("Floor", new Vector2(40f, 1f), new Vector3(0f, -0.5f, 0f)), ("Wall", new Vector2(1f, 3f), new Vector3(3f, 1.5f, 0f)) })
-        {
-            var block = new GameObject(name);
-            block.layer = Layer.Middleground.ToLayer();
-            block.AddComponent<BoxCollider2D>().size = size;
-            block.transform.position = position;
-        }
+        Ground("Floor", new Vector2(40f, 1f), new Vector3(0f, -0.5f, 0f));
+        Ground("Wall", new Vector2(1f, 3f), new Vector3(3f, 1.5f, 0f));
         var zombie = Zombie(Vector3.zero);
         var mover = zombie.Components.Mover;
         var climber = zombie.Components.Climber;
