@@ -147,7 +147,8 @@ public class MusicPlayer : ComponentSingleton<MusicPlayer> {
     public void StopMusic() {
         musicState = MusicState.Ingame;
         ingameTrack = IngameTrack.NoMusic;
-        this.Play();
+        SoundManager.SetEventParameter(MusicControlEvent, "MusicState", (float) this.musicState);
+        this.SetIngameTrack(this.ingameTrack);
     }
 
     public void ForceStop() {
