@@ -87,7 +87,7 @@ public abstract class TriggerDetection : BaseComponent, IDestroyable, IActivable
       return;
     }
 
-    if (Trigger.IgnoreWithTags)
+    if (Trigger.IgnoreWithTags && Trigger.IgnoreWithoutTags)
     {
       for (var j = 0; j < hitNumber; j++)
       {
