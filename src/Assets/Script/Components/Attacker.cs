@@ -238,7 +238,10 @@ public class Attacker : BaseComponent, IAttacker
 	{
 		if (State != AttackerState.Depleted && newTarget != null)
 		{
-			State = State == AttackerState.Idle && !DirectAim ? AttackerState.Aiming : AttackerState.Attacking;
+			if (State == AttackerState.Idle && !DirectAim)
+				State = AttackerState.Aiming;
+			else if (State != AttackerState.Attacking)
+				StartAttack();
 
 			Targeting = true;
 			stopAimTimer = 0;
@@ -267,7 +270,8 @@ public class Attacker : BaseComponent, IAttacker
 	{
 		if (Targeting)
 		{
-			State = State == AttackerState.Idle ? AttackerState.Idle : AttackerState.Attacking;
+			if (State != AttackerState.Idle && State != AttackerState.Depleted && State != AttackerState.Busy)
+				State = AttackerState.Attacking;
 			Targeting = false;
 			Target = null;
 
