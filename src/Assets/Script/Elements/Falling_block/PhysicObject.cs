@@ -171,6 +171,7 @@ public class PhysicObject : BaseComponent, IDeserializable
             component.forceMode = forceMode;
 
             component.body.ResetVelocity();
+            component.body.isKinematic = true;
         }
     }
     #endregion
