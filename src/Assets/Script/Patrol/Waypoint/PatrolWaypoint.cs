@@ -305,8 +305,8 @@ public sealed class PatrolWaypoint : ITimelineContainer
                         
                         if(index < actions.Count)
                         {
-                            currentActionIndex = index;
-                            currentAction = actions[currentActionIndex];
+                            currentAction = actions[index];
+                            currentActionIndex = index + 1;
                         }
 
                         return;
@@ -327,7 +327,7 @@ public sealed class PatrolWaypoint : ITimelineContainer
         {
             if(currentAction != null)
             {
-                for(var i = currentActionIndex; i >= 0; i--)
+                for(var i = Math.Min(currentActionIndex, actions.Count - 1); i >= 0; i--)
                 {
                     if(i == 0)
                     {
@@ -343,8 +343,8 @@ public sealed class PatrolWaypoint : ITimelineContainer
                         
                             if(index < actions.Count)
                             {
-                                currentActionIndex = index;
-                                currentAction = actions[currentActionIndex];
+                                currentAction = actions[index];
+                                currentActionIndex = index + 1;
                             }
 
                             return;
