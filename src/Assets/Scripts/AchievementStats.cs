@@ -87,8 +87,8 @@ public static class AchievementStats
         Steamworks.SteamUserStats.GetStat("destroyed_doors", out destroyedDoors);
         Steamworks.SteamUserStats.GetStat("killed_cops", out killedCops);
         Steamworks.SteamUserStats.GetStat("eaten_humans", out eatenHumans);
-        Steamworks.SteamUserStats.GetStat("levels_progression", out levelsCompletion);
-        Steamworks.SteamUserStats.GetStat("challenges_progression", out challengesCompletion);
+        Steamworks.SteamUserStats.GetStat("levels_completion", out levelsCompletion);
+        Steamworks.SteamUserStats.GetStat("challenges_completion", out challengesCompletion);
         Steamworks.SteamUserStats.GetStat("fallen_zombies", out fallenZombies);
         Steamworks.SteamUserStats.GetStat("credit_time", out creditTime);
     }
