@@ -76,6 +76,7 @@ public class AchievementTracker : BaseComponent
         }
         fallTimer.Stop();
         repulsed = false;
+        jumping = false;
     }
 
     public void AddKilledHuman(Parameters damageParams)
