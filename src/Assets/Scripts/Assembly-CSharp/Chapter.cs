@@ -221,6 +221,8 @@ public class Chapter : IIndexedFile
 				nextLevel = nextChapter.FirstLevel.Levels[0];
 				return true;
 			}
+			nextLevel = null;
+			return false;
 		}
 		ChapterLevelContainer chapterLevelContainer = GetLevelContainer(currentLevelId, out currentLevelId);
 		if (chapterLevelContainer != null)
