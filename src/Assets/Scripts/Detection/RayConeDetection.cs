@@ -66,7 +66,7 @@ public class RayConeDetection : TriggerDetection, INoAllocDetection
 
     [SerializeField]
     [Min(3)]
-    [FormerlySerializedAs("Angle")]
+    [FormerlySerializedAs("RayCount")]
     private int rayCount = 5;
 
     [SerializeInEditor]
@@ -174,6 +174,7 @@ public class RayConeDetection : TriggerDetection, INoAllocDetection
     public void ResetDeviatonAngle()
     {
         deviationAngle = 0;
+        needUpdate = true;
     }
 
     public void InvertDirection()
