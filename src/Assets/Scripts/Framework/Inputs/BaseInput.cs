@@ -45,12 +45,13 @@ namespace Framework.Inputs
 			}
 			else
 			{
+				condition = true;
 				for (int i = 0; i < modifiers.Length; ++i)
 				{
 					var modifier = modifiers[i];
-					if (InputManager.Instance.IsModifierPressed(modifier))
+					if (!InputManager.Instance.IsModifierPressed(modifier))
 					{
-						condition = true;
+						condition = false;
 						break;
 					}
 				}
