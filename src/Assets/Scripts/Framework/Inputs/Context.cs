@@ -52,6 +52,10 @@ namespace Framework.Inputs
 
         public void LateUpdate()
         {
+            if (isActive == false)
+            {
+                return;
+            }
             for (int i = 0; i < lateUpdateActions.Count; ++i)
             {
                 lateUpdateActions[i].Update();
