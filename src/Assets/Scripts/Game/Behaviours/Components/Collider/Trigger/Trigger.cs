@@ -323,7 +323,7 @@ public class Trigger : BaseComponent, IActivable, IDeserializable {
 		}
 		else {
 			StartEffect();
-			ApplyEffect(Detection.FindGameObjects(), DetectTiles ? Detection.GetTiles() : null);
+			ApplyEffect(DetectGameObjects ? Detection.FindGameObjects() : null, DetectTiles ? Detection.GetTiles() : null);
 			StopEffect();
 		}
 	}
