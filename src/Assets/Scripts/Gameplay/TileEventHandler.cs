@@ -87,6 +87,7 @@ public class TileEventHandler : ComponentSingleton<TileEventHandler>
         if (init && ApplicationClosing == false)
         {
             PaintingUtility.TilePainted -= TilePainted;
+            init = false;
         }
     }
 
