@@ -223,18 +223,26 @@ public static class LevelManager
     public static bool IsLevelNameExists(string levelName, SourceMode mode)
     {
         var original = Mode;
+        var originalLevelIndex = customLevelIndex;
+        var originalChapterIndex = customChapterIndex;
         Mode = mode;
         bool exists = File.Exists(Path.Combine(CurrentLevelsPath, levelName + ".lvl"));
         Mode = original;
+        customLevelIndex = originalLevelIndex;
+        customChapterIndex = originalChapterIndex;
         return exists;
     }
 
     public static bool IsChapterNameExists(string chapterName, SourceMode mode)
     {
         var original = Mode;
+        var originalLevelIndex = customLevelIndex;
+        var originalChapterIndex = customChapterIndex;
         Mode = mode;
         bool exists = File.Exists(Path.Combine(CurrentChaptersPath, chapterName + ".chp"));
         Mode = original;
+        customLevelIndex = originalLevelIndex;
+        customChapterIndex = originalChapterIndex;
         return exists;
     }
 
