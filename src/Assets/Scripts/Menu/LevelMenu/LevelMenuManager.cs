@@ -117,7 +117,7 @@ public class LevelMenuManager : ComponentSingleton<LevelMenuManager>
 		for (int i = 0; i < chapter.LevelContainers.Count; i++)
 		{
 			var container = chapter.LevelContainers[i];
-			ChapterLevelContainer previousContainer = chapter.LevelContainers.Count > 1 && i > 1 ? chapter.LevelContainers[i - 1] : null;
+			ChapterLevelContainer previousContainer = chapter.LevelContainers.Count > 1 && i > 0 ? chapter.LevelContainers[i - 1] : null;
 
 			bool locked = i == 0 ||
 			              PlayerProgression.IsLevelUnlocked(chapter, container) ||
