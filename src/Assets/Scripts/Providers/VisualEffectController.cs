@@ -92,7 +92,7 @@ public class VisualEffectController : BaseComponent
 
     private void OnDisable()
     {
-        if (CanDespawn())
+        if (DespawnOnDisable && CanDespawn())
         {
             ComponentSingleton<GamePoolManager>.Instance.DespawnAtEndOfFrame(transform);
         }
