@@ -33,6 +33,43 @@ public static class Serializer
         }
     }
 
+    /// <summary>
+    /// Resolves embedded type names only to the game's own types, engine value types and generic collections of those.
+    /// </summary>
+    private class TypeBinder : DefaultSerializationBinder
+    {
+        public static readonly TypeBinder Instance = new TypeBinder();
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = base.BindToType(assemblyName, typeName);
+            if (!IsAllowedType(type))
+            {
+                throw new JsonSerializationException("Type is not allowed in game files: " + typeName);
+            }
+            return type;
+        }
+    }
+
+    private static bool IsAllowedType(Type type)
+    {
+        if (type.IsArray)
+        {
+            return IsAllowedType(type.GetElementType());
+        }
+        if (type.IsGenericType && !type.IsGenericTypeDefinition)
+        {
+            return IsAllowedType(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(IsAllowedType);
+        }
+        if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type.Assembly == typeof(Serializer).Assembly)
+        {
+            return true;
+        }
+        string ns = type.Namespace ?? string.Empty;
+        return (type.IsValueType && (ns == "System" || ns.StartsWith("UnityEngine", StringComparison.Ordinal)))
+            || ns == "System.Collections.Generic";
+    }
+
     private static JsonSerializerSettings CreateSettings(JsonSerializerSettings settings)
     {
         if (settings == null)
@@ -40,6 +77,7 @@ public static class Serializer
             settings = new JsonSerializerSettings
             {
                 TypeNameHandling = TypeNameHandling.Auto,
+                SerializationBinder = TypeBinder.Instance,
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
                 PreserveReferencesHandling = PreserveReferencesHandling.Objects
             };
