@@ -54,8 +54,8 @@ public class BreakablePropAsset : CustomAssetObject
 
         if(UserInteractable && propInteraction != null)
         {
-            propInteraction.enabled = false;
-            propInteraction.EditorVisibility = false;
+            propInteraction.enabled = true;
+            propInteraction.EditorVisibility = true;
             propInteraction.MenuOffset = MenuOffset;
         }
     }
