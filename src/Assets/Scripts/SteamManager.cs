@@ -18,6 +18,7 @@ public class SteamManager : ComponentSingleton<SteamManager>
 
     private bool initialized;
     private SteamAPIWarningMessageHook_t steamWarningMessageHook;
+    private Callback<GameOverlayActivated_t> gameOverlayActivated;
 
     private static void SteamApiDebugTextHook(int nSeverity, StringBuilder pchDebugText)
     {
@@ -104,7 +105,8 @@ public class SteamManager : ComponentSingleton<SteamManager>
         }
 
         // setup callback functions
-        Callback<GameOverlayActivated_t>.Create(OnGameOverlayActivated);
+        if (gameOverlayActivated == null)
+            gameOverlayActivated = Callback<GameOverlayActivated_t>.Create(OnGameOverlayActivated);
     }
 
     private void DeleteSteamAppId()
