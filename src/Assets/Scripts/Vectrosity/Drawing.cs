@@ -160,7 +160,7 @@ public class Drawing
 	{
 		Vector2 lastV = CubeBezier(start, startTangent, end, endTangent, 0);
 
-		for (int i = 1; i < segments; ++i)
+		for (int i = 1; i <= segments; ++i)
 		{
 			Vector2 v = CubeBezier(start, startTangent, end, endTangent, i / (float)segments);
 			DrawLine(lastV, v, color, width, antiAlias);
