@@ -39,6 +39,7 @@ public class Counter : BaseComponent
         }
         else
         {
+            reachedZero = false;
             currentCount++;
             Count();
         }
