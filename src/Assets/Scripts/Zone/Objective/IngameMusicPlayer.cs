@@ -18,7 +18,7 @@ public class IngameMusicPlayer : BaseComponent
         ComponentSingleton<MusicPlayer>.Instance.SetBand(true);
     }
 
-    [SignalReceiver("Start Band")]
+    [SignalReceiver("Stop Band")]
     public void StopBand()
     {
         ComponentSingleton<MusicPlayer>.Instance.SetBand(false);
