@@ -123,7 +123,7 @@ public sealed class ChemistBehaviour : BaseComponent
             if (openHeartTimer.IsComplete())
             {
                 popEyeTimer.Start();
-                eyeOut = true;
+                IsHeartVisible = false;
             }
 
             if (popEyeTimer.IsComplete())
