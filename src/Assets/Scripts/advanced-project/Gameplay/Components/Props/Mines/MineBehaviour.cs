@@ -81,6 +81,7 @@ public class MineBehaviour : PropBehaviour, IActivable
     {
         if (!exploding)
         {
+            exploding = true;
             StartCoroutine(ExplodeAfterDelay());
         }
     }
