@@ -761,7 +761,7 @@ public class HumanBehaviour : CharacterBehaviour {
         }
     }
     private bool CanReactToAlert() {
-        return !Frozen && !SensesIgnored && State != BehaviourState.Screamed && State != BehaviourState.Attacked && State != BehaviourState.Charging && !IsGrabbed && Mover.IsGrounded && Mover.State == MoveableState.Stand || Mover.State == MoveableState.Moving;
+        return !Frozen && !SensesIgnored && State != BehaviourState.Screamed && State != BehaviourState.Attacked && State != BehaviourState.Charging && !IsGrabbed && Mover.IsGrounded && (Mover.State == MoveableState.Stand || Mover.State == MoveableState.Moving);
     }
     private void RelayAlert(GameObject alert, Vector3 position, float radius) {
         if (alert != null && TagsExtentions.HasAnyTags(alert, EnemyTag)) {
@@ -1150,6 +1150,10 @@ public class HumanBehaviour : CharacterBehaviour {
     public void StopAllTimers() {
         AlertedTimer.Stop();
         AlertRelayTimer.Stop();
+        if (alerter != null) {
+            ComponentSingleton<GamePoolManager>.Instance.Despawn(alerter.transform);
+            alerter = null;
+        }
         IgnoreHumanAlertTimer.Stop();
         fleeingExplosion = false;
         FleeingTimer.Stop();
