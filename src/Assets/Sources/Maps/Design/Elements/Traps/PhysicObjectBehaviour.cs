@@ -202,7 +202,7 @@ public sealed class PhysicObjectBehaviour : PropBehaviour, ITrigger2D
 
     public void OnDamage(Parameters param)
     {
-        if (exploded)
+        if (exploded && parentObject != null)
         {
             UnsetParent();
             parentHealth.ReceiveDamage(
