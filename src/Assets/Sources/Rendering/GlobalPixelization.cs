@@ -66,7 +66,7 @@ public class GlobalPixelization: ImageEffectBase
     {
         if (renderCamera != null)
         {
-            renderCamera.enabled = true;
+            renderCamera.enabled = false;
         }
     }
 
