@@ -100,7 +100,7 @@ public class TimelineUi : BaseComponent
 
     public void SetItems(ITimelineContainer newItems)
     {
-        foreach (RectTransform child in container)
+        foreach (RectTransform child in container.Cast<RectTransform>().ToList())
         {
             DestroyImmediate(child.gameObject);
         }
