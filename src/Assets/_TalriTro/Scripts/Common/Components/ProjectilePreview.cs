@@ -211,6 +211,11 @@ public class ProjectilePreview : BaseComponent
             time += timeStep;
         }
 
+        if (end == maxLength && velocityPreview != null)
+        {
+            velocityPreview.gameObject.SetActive(false);
+        }
+
         // Diminution Tail
         var startShade = (int)Mathf.Max(end - end * 0.2f, 0);
         var startlineClr = capsuleHitIndicator ? invalidColor : line.lineColors[startShade];
@@ -380,6 +385,17 @@ public class ProjectilePreview : BaseComponent
     {
         if (capsuleHit)
         {
+            if (visibleIcons != null)
+            {
+                for (int i = 0; i < visibleIcons.Length; i++)
+                {
+                    if (!capsuleHits.ContainsKey(i))
+                    {
+                        HideHitIcon(i);
+                    }
+                }
+            }
+
             foreach (var hit in capsuleHits)
             {
                 bool failure = true;
