@@ -17,6 +17,7 @@ public sealed class Follower : BaseComponent
         get => target;
         set {
             target = value;
+            targetDisabledInvoked = false;
             UpdateTranslationOffset();
             UpdateRotationOffset();
         }
@@ -53,6 +54,7 @@ public sealed class Follower : BaseComponent
 
     private Vector3 translationOffset;
     private Quaternion rotationOffset;
+    private bool targetDisabledInvoked;
 
     private void OnEnable()
     {
@@ -80,10 +82,14 @@ public sealed class Follower : BaseComponent
     {
         if (Target == null || !Target.gameObject.activeInHierarchy)
         {
-            Target = null;
-            if (onTargetDisabled != null)
+            if (!targetDisabledInvoked)
             {
-                onTargetDisabled.Invoke();
+                Target = null;
+                targetDisabledInvoked = true;
+                if (onTargetDisabled != null)
+                {
+                    onTargetDisabled.Invoke();
+                }
             }
             return;
         }
@@ -102,7 +108,7 @@ public sealed class Follower : BaseComponent
 
         if (FollowRotation)
         {
-            transform.rotation = Quaternion.Inverse(rotationOffset) * Target.rotation;
+            transform.rotation = Target.rotation * Quaternion.Inverse(rotationOffset);
         }
     }
 
