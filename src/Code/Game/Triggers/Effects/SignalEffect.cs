@@ -134,6 +134,7 @@ public class SignalEffect : TriggerEffect, INoAllocEffect
     public override void ResetEffect()
     {
         previousActiveState = false;
+        stateChanged = false;
         alreadyDetected.Clear();
         currentlyDetected.Clear();
     }
@@ -266,9 +267,12 @@ public class SignalEffect : TriggerEffect, INoAllocEffect
 
     private class ResetSignalEffect : ResetTriggerEffect, IResetComponent<SignalEffect>
     {
+        private bool disableOnTrigger;
+
         public void Save(SignalEffect component)
         {
             base.Save(component);
+            disableOnTrigger = component.DisableOnTrigger;
         }
 
         public void Reset(SignalEffect component)
@@ -282,7 +286,7 @@ public class SignalEffect : TriggerEffect, INoAllocEffect
             component.noDetectionCount = 0;
             component.stateChanged = false;
             component.previousActiveState = false;
-            component.DisableOnTrigger = false;
+            component.DisableOnTrigger = disableOnTrigger;
         }
     }
 
