@@ -600,11 +600,14 @@ public class MovingObjectBehaviour : PropBehaviour, ISpawnable, IActivable
     /// </summary>
     public void OnSpawn(Parameters param = null)
     {
-        orientation = param.GetValue<Vector3>("orientation");
-        mover.Direction = param.GetValue<Vector2>("direction");
-        mover.Speed = param.GetValue<float>("speed");
-        despawner.DespawnAfter(param.GetValue<float>("duration"));
-        applyDamage = param.GetValue<bool>("apply_damages");
+        if (param != null)
+        {
+            orientation = param.GetValue<Vector3>("orientation");
+            mover.Direction = param.GetValue<Vector2>("direction");
+            mover.Speed = param.GetValue<float>("speed");
+            despawner.DespawnAfter(param.GetValue<float>("duration"));
+            applyDamage = param.GetValue<bool>("apply_damages");
+        }
         mover.Move(orientation);
     }
 
