@@ -56,7 +56,7 @@ public sealed class ThreadWorker
 
     public void WaitForMainThread()
     {
-        while (IsActionQueueEmpty())
+        while (!IsActionQueueEmpty())
         {
             WaitForSeconds(0.1f);
         }
