@@ -351,6 +351,11 @@ namespace SOLVAZO.LevelEditor
 
         private void ChangeChapterSource(int index)
         {
+            ShowSaveDialog(() => ApplyChapterSource(index));
+        }
+
+        private void ApplyChapterSource(int index)
+        {
             LevelManager.SourceMode mode = LevelManager.Mode;
             if (index == 1)
             {
@@ -615,14 +620,12 @@ namespace SOLVAZO.LevelEditor
             if (reloadLevelMenu)
             {
                 levelMenu.Clear();
-                cutsceneDropdown.ClearOptions();
                 C5.HashSet<ulong> chapterLevelUsed = selectedChapter.GetAllLevelIds();
                 foreach (KeyValuePair<ulong, Level> valuePair in LevelManager.GetLevelCollection())
                 {
                     if (!chapterLevelUsed.Contains(valuePair.Key))
                     {
                         levelMenu.Add(valuePair.Value.Name);
-                        cutsceneDropdown.options.Add(new Dropdown.OptionData(valuePair.Value.Name));
                     }
                 }
 
@@ -747,6 +750,7 @@ namespace SOLVAZO.LevelEditor
             }
             
             selectedLevelNode = null;
+            selectedNodeDepth = -1;
 
             reloadLevelMenu = true;
             Unsaved = true;
