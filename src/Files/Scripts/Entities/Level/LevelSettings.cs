@@ -185,6 +185,10 @@ public class LevelSettings : ComponentSingleton<LevelSettings>, IDeserializable
             {
                 OnLoseOption = LoseOption.LoadNextLevel;
             }
+            else if (LoadAlternateLevelOnLose)
+            {
+                OnLoseOption = LoseOption.LoadAlternateLevel;
+            }
             else
             {
                 OnLoseOption = LoseOption.ShowGameOver;
