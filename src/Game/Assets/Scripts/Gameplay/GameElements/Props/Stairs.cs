@@ -184,7 +184,10 @@ public class StairBehaviour : PropBehaviour, ITrigger2D, IActivable
 	public void SetActive(bool state)
 	{
 		this.isButtonActive = state;
-		this.stairAnimator.Animator.gameObject.SetActive(state);
+		if (this.stairAnimator != null)
+		{
+			this.stairAnimator.Animator.gameObject.SetActive(state);
+		}
 	}
 
 	[SignalReceiver("Set Button Active", false)]
