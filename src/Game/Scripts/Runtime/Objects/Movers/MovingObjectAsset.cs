@@ -88,7 +88,7 @@ public class MovingObjectAsset : CustomAssetObject
     [Group("Damage"), FormerlySerializedAs("Size")]
     public Vector2 DamageSize;
 
-    [Group("Damage"), FormerlySerializedAs("Size")]
+    [Group("Damage"), FormerlySerializedAs("Radius")]
     public float DamageRadius;
 
     [Group("Damage")]
