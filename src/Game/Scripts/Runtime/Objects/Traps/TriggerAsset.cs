@@ -182,7 +182,7 @@ public class TriggerAsset : CustomAssetObject
 			effect.DamageRate = DamageRate;
 			if (Execution.SceneMode == Execution.Mode.Edition)
 			{
-				effect.EditorVisibility.CustomName = !Name.IsNullOrEmpty() ? Name + " Trap" : trigger.EditorVisibility.CustomName;
+				effect.EditorVisibility.CustomName = !Name.IsNullOrEmpty() ? Name + " Trap" : (trigger != null ? trigger.EditorVisibility.CustomName : effect.EditorVisibility.CustomName);
 			}
 		}
 
@@ -191,7 +191,7 @@ public class TriggerAsset : CustomAssetObject
 			signalEffect.enabled = BitMask.HasAny((int) type, (int) TrapType.Trigger);
 			if (Execution.SceneMode == Execution.Mode.Edition)
 			{
-				signalEffect.EditorVisibility.CustomName = !Name.IsNullOrEmpty() ? Name + " Signal Effect" : trigger.EditorVisibility.CustomName;
+				signalEffect.EditorVisibility.CustomName = !Name.IsNullOrEmpty() ? Name + " Signal Effect" : (trigger != null ? trigger.EditorVisibility.CustomName : signalEffect.EditorVisibility.CustomName);
 			}
 		}
 
