@@ -170,12 +170,30 @@ public class LinkCanvas : ComponentSingleton<LinkCanvas>
 
     public void RemoveSender(SenderLink sender)
     {
-        links.RemoveWhere(link => link.From == sender);
+        links.RemoveWhere(link =>
+        {
+            if (link.From != sender)
+            {
+                return false;
+            }
+
+            link.Destroy();
+            return true;
+        });
     }
 
     public void RemoveReceiver(ReceiverLink receiver)
     {
-        links.RemoveWhere(link => link.To == receiver);
+        links.RemoveWhere(link =>
+        {
+            if (link.To != receiver)
+            {
+                return false;
+            }
+
+            link.Destroy();
+            return true;
+        });
     }
 
     public void SetSelected(GameObject selection)
