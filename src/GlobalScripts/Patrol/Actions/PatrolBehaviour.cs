@@ -35,7 +35,7 @@ public sealed class PatrolBehaviour : PatrolAction
 			Patroller.Character.Behaviour.Mover.Freeze();
 			break;
 		case Control.Toggle:
-			Patroller.Character.Behaviour.Mover.Freeze(!Patroller.Character.Behaviour.Mover.enabled);
+			Patroller.Character.Behaviour.Mover.Freeze(Patroller.Character.Behaviour.Mover.enabled);
 			break;
 		}
 	}
