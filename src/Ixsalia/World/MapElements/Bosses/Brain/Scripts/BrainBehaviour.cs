@@ -204,7 +204,6 @@ public sealed class BrainBehaviour : BaseComponent
         preventShieldHit = true;
         if (state != BrainState.Inactive)
         {
-            preventShieldHit = false;
             state = BrainState.Inactive;
             OnInactivate.Send();
             StartCoroutine(animation.Stun(1.75f));
