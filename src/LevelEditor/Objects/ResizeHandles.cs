@@ -166,7 +166,7 @@ public class ResizeHandles : BaseComponent, IEditorUpdate, IDeserializable {
 
     public void ObjectMovedInEditor(Vector3 previousPosition) {
         Vector3 offset = previousPosition - minBounds.center;
-        UpdateBounds(true, offset);
+        UpdateBounds(true, -offset);
         minBounds.center = transform.position - offset;
         maxBounds.center = transform.position - offset;
     }
@@ -465,10 +465,10 @@ public class ResizeHandles : BaseComponent, IEditorUpdate, IDeserializable {
                 if (invertYClamp) {
                     extentsOffset = Vectors.InvertY(extentsOffset);
                 }
-                bounds.center -= new Vector3(extentsOffset.x, extentsOffset.y, z);
+                bounds.center -= new Vector3(extentsOffset.x, extentsOffset.y, 0);
             }
             else {
-                bounds.center += new Vector3(extentsOffset.x, extentsOffset.y, z);
+                bounds.center += new Vector3(extentsOffset.x, extentsOffset.y, 0);
             }
         }
     }
