@@ -272,7 +272,10 @@ public class SupportedTypeBinder : BaseComponent
 		}
 
 		var val = ReflectionHelper.GetMemberValue<Level>(member, component.Data); 
-		dropdown.value = levels.IndexOf(val.Name);
+		if(val != null)
+		{
+			dropdown.value = levels.IndexOf(val.Name);
+		}
 		dropdown.RefreshShownValue();
 	}
 
