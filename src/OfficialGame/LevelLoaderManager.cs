@@ -411,6 +411,7 @@ public abstract class LevelLoaderManager : BaseManager
         }
 
         var queue = new Queue<TileIndex>();
+        var visited = new HashSet<TileIndex>();
         queue.Enqueue(index);
 
         int count = 0;
@@ -420,6 +421,8 @@ public abstract class LevelLoaderManager : BaseManager
         while (queue.Count > 0 && count <= fillSize)
         {
             index = queue.Dequeue();
+            if (!visited.Add(index))
+                continue;
             prevTile = system.GetTileOrNull(index);
 
             if (prevTile == null)
