@@ -134,10 +134,10 @@ public class CameraManager : ComponentSingleton<CameraManager>
             tileSystemBounds = new Bounds()
             {
                 min =
-                    new Vector3(center.x, -tileSystem.RowCount * tileSystem.CellSize.y,
+                    new Vector3(center.x, center.y - tileSystem.RowCount * tileSystem.CellSize.y,
                         0),
                 max =
-                    new Vector3(tileSystem.ColumnCount * tileSystem.CellSize.x, center.y,
+                    new Vector3(center.x + tileSystem.ColumnCount * tileSystem.CellSize.x, center.y,
                         0),
             };
             
