@@ -32,7 +32,7 @@ public class CameraZoom : ComponentSingleton<CameraZoom>
         if (Execution.SceneMode.HasAny(Execution.Mode.Edition)) Max = 100;
 
         cameraManager = ComponentSingleton<CameraManager>.Instance;
-        CameraManager.OnInitialize += (newLevel => InitializeZoom());
+        CameraManager.OnInitialize += (newLevel => { if (this != null) InitializeZoom(); });
     }
 
     private void InitializeZoom()
