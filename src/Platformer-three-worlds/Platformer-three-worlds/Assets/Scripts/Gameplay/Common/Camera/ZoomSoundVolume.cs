@@ -7,7 +7,7 @@ public class ZoomSoundVolume : BaseComponent
     [SerializeField] Range volumeRange;
     [SerializeField] private float zoomScale;
     [SerializeField] private bool overrideVolume;
-    [Range(1,  20)] private float volume;
+    [SerializeField, Range(1,  20)] private float volume;
 
     private float currentZoom = -1;
 
