@@ -46,7 +46,7 @@ public class SerializableDecorSystem : SerializableLayer
                 var le = levelLoader.Decors[sd.Guid];
                 
                 //Check if this decor is paintable on this layer
-                if (!le.IsPaintable(decorSystem.Layer) && !BitMask.HasMultipleValues((int)le.AllowedTileSystems))
+                if (!le.IsPaintable(decorSystem.Layer) && !BitMask.HasMultipleValues((int)le.AllowedDecorSystems))
                 {
                     
                     DecorSystem decorLayer = levelLoader.DecorSystems[le.AllowedDecorSystems];
