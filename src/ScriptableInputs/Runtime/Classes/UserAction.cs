@@ -267,6 +267,7 @@ namespace Framework.Inputs
                     }
                     
                     // a duplicate input all work is done here
+                    pressableInputs = null;
                     return;
                 }
             }
