@@ -74,7 +74,7 @@ public class BlockerEffect : TriggerEffect
   {
     // center to the center
     Character character;
-    if (target.GetComponent(out character) && !IsAvoidingCharacter(character) && character.Behaviour.Mutation.EffectType != MutationType.Jump)
+    if (target.GetComponent(out character) && !IsAvoidingCharacter(character) && character.Behaviour != null && character.Behaviour.Mutation.EffectType != MutationType.Jump)
     {
       if (Mathf.Abs((target.transform.position - transform.position).x) <= 0.15f)
       {
