@@ -39,6 +39,7 @@ public class AlertMusicManager : ComponentSingleton<AlertMusicManager>
             return;
         }
 
+        timer.Kill();
         reporters.Add(reporter);
         StartAlert();
     }
