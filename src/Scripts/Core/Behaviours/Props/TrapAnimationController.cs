@@ -226,6 +226,8 @@ public class TrapAnimationController : BaseAnimationController
             {
                 case TrapRenderMode.None:
                 {
+                    Sprite.gameObject.SetActive(true);
+
                     Sprite.dimensions = boundSize;
 
                     break;
