@@ -153,7 +153,7 @@ public abstract class UnityDictionary<TKey, TValue> : DrawableDictionary, IDicti
     public Dictionary<TKey, TValue>.Enumerator GetEnumerator()
     {
         if (dict == null)
-            return new Dictionary<TKey, TValue>.Enumerator();
+            return new Dictionary<TKey, TValue>().GetEnumerator();
         return dict.GetEnumerator();
     }
 
