@@ -137,7 +137,10 @@ public abstract class AbstractPoolManager<TManager> : ComponentSingleton<TManage
 
             return SpawnPool.Spawn(prefab, position, rotation, parent);
         }
-        return Instantiate(prefab);
+        Transform instance = Instantiate(prefab, parent);
+        instance.localPosition = position;
+        instance.localRotation = rotation == default(Quaternion) ? Quaternion.identity : rotation;
+        return instance;
     }
 
     public Transform Spawn(GameObject prefab, Transform parent = null, Vector3 position = default(Vector3), Quaternion rotation = default(Quaternion), bool receiveDespawn = true, bool cleanName = true)
