@@ -181,19 +181,19 @@ public class GameSettingsGui : BaseComponent
     private void OnRedColorChanged(Color color)
     {
         ColorBlind.RedChannel = color;
-        GameSettings.Current.ColorblindRed = color;
+        RedColorblind = color;
     }
     
     private void OnGreenColorChanged(Color color)
     {
         ColorBlind.GreenChannel = color;
-        GameSettings.Current.ColorblindGreen = color;
+        GreenColorblind = color;
     }
     
     private void OnBlueColorChanged(Color color)
     {
         ColorBlind.BlueChannel = color;
-        GameSettings.Current.ColorblindBlue = color;
+        BlueColorblind = color;
     }
     
     private void UpdateLanguageMenu()
@@ -235,7 +235,7 @@ public class GameSettingsGui : BaseComponent
     
     private void UpdateBrightness(float val)
     {
-        BrightnessSlider.value = val;
+        ContrastEnhance.brightness = BrightnessSlider.value = val;
     }
 
     private void UpdateGamma(float val)
