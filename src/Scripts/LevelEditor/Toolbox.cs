@@ -135,6 +135,7 @@ namespace SOLVAZO.LevelEditor
         private void OnDestroy()
         {
             SceneLoader.OnSceneLoaded -= SetDefault;
+            OnCurrentToolChanged -= UpdateTools;
         }
 
         private void SetDefault()
