@@ -584,7 +584,7 @@ public class SpriteAnimator : BaseComponent
 		Transform transform = null;
 		if (effect != null)
 		{
-			transform = ComponentSingleton<EffectManager>.Instance.PlayEffect(effect, null, point.position, point.rotation, true, cachedRenderer.sortingLayerID, cachedRenderer.sortingOrder);
+			transform = ComponentSingleton<EffectManager>.Instance.PlayEffect(effect, null, point.position, point.rotation, true, Renderer.sortingLayerID, Renderer.sortingOrder);
 			if (attachedEffect.AttachToPoint)
 			{
 				transform.Follow(point);
