@@ -5,6 +5,7 @@ using UnityEngine;
 public class ComponentCache<TComp> where TComp : Component
 {
     private static readonly Dictionary<GameObject, TComp> CachedComponents = new Dictionary<GameObject, TComp>();
+    private static readonly Dictionary<GameObject, TComp> CachedChildComponents = new Dictionary<GameObject, TComp>();
     
     public bool GetComponent(GameObject go, out TComp component)
     {
@@ -48,10 +49,10 @@ public class ComponentCache<TComp> where TComp : Component
             return false;
         }
 
-        if (!CachedComponents.TryGetValue(go, out component))
+        if (!CachedChildComponents.TryGetValue(go, out component))
         {
             component = go.GetComponentInChildren<TComp>();
-            CachedComponents[go] = component;
+            CachedChildComponents[go] = component;
         }
 
         return component != null;
@@ -60,6 +61,7 @@ public class ComponentCache<TComp> where TComp : Component
     public void Clear()
     {
         CachedComponents.Clear();
+        CachedChildComponents.Clear();
     }
 
     public void Clean()
@@ -68,10 +70,15 @@ public class ComponentCache<TComp> where TComp : Component
         {
             CachedComponents.Remove(c.Key);
         }
+        foreach (var c in (from pair in CachedChildComponents where pair.Key == null select pair).ToArray())
+        {
+            CachedChildComponents.Remove(c.Key);
+        }
     }
 
     public void Remove(GameObject go)
     {
         CachedComponents.Remove(go);
+        CachedChildComponents.Remove(go);
     }
 }
