@@ -216,7 +216,11 @@ public sealed class MutationSelector : ComponentSingleton<MutationSelector>, IDe
         
         UpdateVisibleMutations();
 
-        OnMutationUnlocked(mutationsIndex[mutationType]);
+        CharacterMutation unlockedMutation = GetMutation(mutationType);
+        if (unlockedMutation != null && OnMutationUnlocked != null)
+        {
+            OnMutationUnlocked(unlockedMutation);
+        }
     }
 
     public void LockMutation(MutationType mutationType)
