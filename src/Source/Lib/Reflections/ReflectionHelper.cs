@@ -140,6 +140,14 @@ public static class ReflectionHelper
                 {
                     SetMemberValue(member, obj,longNum);
                 }
+                else if (memberType == typeof(float))
+                {
+                    SetMemberValue(member, obj, Convert.ToSingle(longNum));
+                }
+                else if (memberType == typeof(double))
+                {
+                    SetMemberValue(member, obj, Convert.ToDouble(longNum));
+                }
                 else
                 {
                     Debug.LogWarningFormat("Cannot find type of {0}", member.Name);
