@@ -26,8 +26,8 @@ public class DoorAnimationController : PropAnimationController<DoorBehaviour>
         // Unnuscual use of events but this way the state won't change until the animation is finished
         EventHandler.RegisterEndEvent(openAnimation, () => Behaviour.SetDoorState(DoorState.Open),false);
         EventHandler.RegisterEndEvent(closeAnimation, () => Behaviour.SetDoorState(DoorState.Close), false);
-        EventHandler.RegisterEndEvent(reverseOpening, () => Behaviour.SetDoorState(DoorState.Open), false);
-        EventHandler.RegisterEndEvent(reverseClosing, () => Behaviour.SetDoorState(DoorState.Close), false);
+        EventHandler.RegisterEndEvent(reverseOpening, () => Behaviour.SetDoorState(DoorState.Close), false);
+        EventHandler.RegisterEndEvent(reverseClosing, () => Behaviour.SetDoorState(DoorState.Open), false);
         EventHandler.RegisterEndEvent(damageAnimation, ResetDoorOrientation, false);
     }
 
