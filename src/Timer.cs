@@ -43,6 +43,7 @@ public struct Timer
 	{
 		currentDuration = duration;
 		startTime = Time;
+		pauseDuration = 0;
 		currentState = State.Started;
 	}
 
@@ -91,6 +92,7 @@ public struct Timer
 			else
 			{
 				startTime = currentTime;
+				pauseDuration = 0;
 			}
 			return true;
 		}
