@@ -397,7 +397,7 @@ public static class UiHelper {
 
         value = FocusedField(value, id, width, maxWidth, false,
             (string input, out int result) => {
-                return int.TryParse(Regex.Replace(input, "[^0-9 ]", ""), out result);
+                return int.TryParse(Regex.Replace(input, "[^-0-9 ]", ""), out result);
             }
         );
 	}
@@ -454,7 +454,7 @@ public static class UiHelper {
 
         return FocusedField(value, id, width, maxWidth, false,
             (string input, out int result) => {
-                return int.TryParse(Regex.Replace(input, "[^0-9 ]", ""), out result);
+                return int.TryParse(Regex.Replace(input, "[^-0-9 ]", ""), out result);
             }
         );
     }
@@ -639,7 +639,7 @@ public static class UiHelper {
 			floatSliders.Add(id, lastValue);
  		if (roundValue > 0 && GUI.changed && !lastValue.Equals(value))
  		{
-			var middle = value + value * 0.5f;
+			var middle = value;
 			if (lastValue < middle)
 			{
 				lastValue = MathHelper.CeilTo(value, roundValue);
@@ -760,6 +760,13 @@ public static class UiHelper {
 	{
 		FillLevelNames();
 
+		var names = levelNames;
+		if (!string.IsNullOrEmpty(emptyValueName))
+		{
+			names = new List<string>(levelNames);
+			names.Insert(0, emptyValueName);
+		}
+
 		var index = 0;
 		// Verify the object
 		if (selectedLevel != null)
@@ -767,13 +774,13 @@ public static class UiHelper {
 			selectedLevel = LevelManager.GetLevelById(selectedLevel.Id);
 		}
 
-		if (selectedLevel != null && levelNames.Contains(selectedLevel.Name))
+		if (selectedLevel != null && names.Contains(selectedLevel.Name))
 		{
-			index = levelNames.IndexOf(selectedLevel.Name);
+			index = names.IndexOf(selectedLevel.Name);
 		}
 
-		index = StaticListMenu(levelNames, index, title, id, emptyValueName);
-		selectedLevel = LevelManager.GetLevelByName(levelNames[index]);
+		index = StaticListMenu(names, index, title, id);
+		selectedLevel = LevelManager.GetLevelByName(names[index]);
 	}
 
 
