@@ -156,6 +156,7 @@ public class BlockerMutation : CharacterMutation
         {
             this.BlockerEffect.UnavoidCharacter(behaviour.Character);
             ComponentSingleton<GamePoolManager>.Instance.Despawn(this.BlockerEffect.transform);
+            this.BlockerEffect = null;
         }
 
         behaviour.EnableSenses(true);
