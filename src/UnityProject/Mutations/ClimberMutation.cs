@@ -88,6 +88,7 @@ public class ClimberMutation : CharacterMutation
 
         behaviour.Health.RestoreHp();
 
+        behaviour.Attacker.DamageType = this.DamageType;
         behaviour.Attacker.AttackRange = this.AttackRange;
         behaviour.Attacker.DamageRange = this.DamageRange;
         behaviour.Attacker.HitMultipleTargets = HitMultipleTargets;
