@@ -13,6 +13,7 @@ public static class Utils
     private static readonly Dictionary<Type, HashSet<MemberInfo>> propertiesCache = new();
     private static readonly Dictionary<Type, HashSet<MemberInfo>> fieldsEnumCache = new();
     private static readonly Dictionary<Type, HashSet<MemberInfo>> propertiesEnumCache = new();
+    private static readonly Dictionary<(Type, Type, MemberType, FilterMode, BindingFlags), HashSet<MemberInfo>> membersCache = new();
 
 	public static object GetDefault(Type type)
 	{
@@ -170,9 +171,11 @@ public static class Utils
 		}
 
 		HashSet<MemberInfo> cache;
-		if (cacheMap.TryGetValue(type, out cache) == false)
+		var key = (type, typeof(T), memberType, filterMode, flags);
+		if (membersCache.TryGetValue(key, out cache) == false)
 		{
 			cache = new HashSet<MemberInfo>();
+			membersCache[key] = cache;
 			cacheMap[type] = cache;
 			switch (memberType)
 			{
@@ -184,7 +187,7 @@ public static class Utils
 					break;
 				case MemberType.Properties:
 					{
-						var fields = type.GetFields(flags);
+						var fields = type.GetProperties(flags);
 						FilterMemberInfos<T>(type, filterMode, fields, ref cache);
 					}
 					break;
