@@ -69,6 +69,7 @@ public class ComboBoxGui
             }
             else
             {
+                GUILayout.EndHorizontal();
                 return 0;
             }
 
