@@ -85,8 +85,8 @@ public class DontUseMutationsRuleMenu : ChallengeRuleMenu<DontUseMutationsRule>
 
     private void RemoveMutation()
     {
-        //abort if no mutations
-        if (mutationsToAvoidList.DataSource.Count <= 0)
+        //abort if no valid mutation is selected
+        if (selectedRemoveMutation < 0 || selectedRemoveMutation >= mutationsToAvoidList.DataSource.Count)
         {
             return;
         }
@@ -100,6 +100,8 @@ public class DontUseMutationsRuleMenu : ChallengeRuleMenu<DontUseMutationsRule>
 
     private void RebuildMutationsList()
     {
+        availableMutations.options.Clear();
+
         for (var i = 0; i < allMutations.Length; i++)
         {
             var mutation = allMutations[i];
