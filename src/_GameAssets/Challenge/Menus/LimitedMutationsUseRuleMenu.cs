@@ -67,10 +67,11 @@ public class LimitedMutationsUseRuleMenu : ChallengeRuleMenu<LimitedMutationsUse
 
         var spinner = listViewItem.GetComponentInChildren<Spinner>();
 
+        spinner.onValueChangeInt.RemoveAllListeners();
+
         spinner.Value = Rule.MutationLimits.ContainsKey(mutationEnum) ? Rule.MutationLimits[mutationEnum] : 0;
 
-        spinner.onValueChangeInt.RemoveAllListeners();
-        spinner.onValueChangeInt.AddListener(SetMutationCount);
+        spinner.onValueChangeInt.AddListener(value => Rule.MutationLimits[mutationEnum] = value);
     }
 
     private void SetSelectedMutation(int index)
@@ -108,8 +109,8 @@ public class LimitedMutationsUseRuleMenu : ChallengeRuleMenu<LimitedMutationsUse
 
     private void RemoveMutation()
     {
-        //abort if no mutations
-        if (mutationLimitsList.DataSource.Count <= 0)
+        //abort if no valid mutation is selected
+        if (selectedRemoveMutation < 0 || selectedRemoveMutation >= mutationLimitsList.DataSource.Count)
         {
             return;
         }
@@ -126,6 +127,8 @@ public class LimitedMutationsUseRuleMenu : ChallengeRuleMenu<LimitedMutationsUse
 
     private void RebuildMutationsList()
     {
+        availableMutations.options.Clear();
+
         for (var i = 0; i < allMutations.Length; i++)
         {
             var mutation = allMutations[i];
