@@ -40,7 +40,7 @@ public class SceneLoader : ComponentSingleton<SceneLoader> {
     }
 
     private void OnLoaded(Scene scene, LoadSceneMode loadSceneMode) {
-        IsLoading = false;
+        if (loadSceneMode == LoadSceneMode.Single) IsLoading = false;
     }
 
     public bool SceneExists(string sceneName) {
