@@ -89,6 +89,12 @@ public class ObjectiveHud : BaseComponent, IUiActivable
 		}
 	}
 
+	public void OnDestroy()
+	{
+		EndGameCondition.OnChallengeComplete -= OnChallengeCompleted;
+		EndGameCondition.OnChallengeFail -= OnChallengeFailed;
+	}
+
 	private void UpdateZombiesObjective()
 	{
 		zombiesText.text = ComponentSingleton<EndGameCondition>.Instance.ZombiesRemainingCondition.Alive.ToString();
