@@ -126,6 +126,7 @@ public class TimerHud : ComponentSingleton<TimerHud>, IUiActivable
 		onComplete = completeCallback;
 		timeLeft = countdown;
 		started = true;
+		completed = false;
 		timerText.text = Timer.FormatTime(timeLeft);
 		Show();
 	}
