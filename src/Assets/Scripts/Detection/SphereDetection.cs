@@ -42,11 +42,11 @@ public class SphereDetection : TilesDetection, INoAllocDetection
             var end = GameplayTileSystem.ClosestTileIndexFromWorld(
                 new Vector3(center.x + radius, center.y - radius, center.z));
 
-            start.row = Mathf.Clamp(start.row, 0, GameplayTileSystem.RowCount);
-            start.column = Mathf.Clamp(start.column, 0, GameplayTileSystem.ColumnCount);
+            start.row = Mathf.Clamp(start.row, 0, GameplayTileSystem.RowCount - 1);
+            start.column = Mathf.Clamp(start.column, 0, GameplayTileSystem.ColumnCount - 1);
 
-            end.row = Mathf.Clamp(end.row, 0, GameplayTileSystem.RowCount);
-            end.column = Mathf.Clamp(end.column, 0, GameplayTileSystem.ColumnCount);
+            end.row = Mathf.Clamp(end.row, 0, GameplayTileSystem.RowCount - 1);
+            end.column = Mathf.Clamp(end.column, 0, GameplayTileSystem.ColumnCount - 1);
 
             for (var i = start.row; i <= end.row; ++i)
             {
