@@ -19,6 +19,24 @@ public class HumanAttackTests : EngineTest
 
         Assert.True(zombie.Components.Health.Hp < 100f);
     }
+
+    [Fact]
+    public void HumanThatAimsDirectlyFiresOncePerAttackIntervalNotEveryFrame()
+    {
+        Ground("Floor", new Vector2(40f, 1f), new Vector3(0f, -0.5f, 0f));
+        Zombie(new Vector3(2f, 0f, 0f));
+        var human = HumanPrefab.Human(Vector3.zero);
+        // What HumanAsset.DirectAim gives the weapon's attacker: no aiming before the first attack.
+        human.Components.Attacker.DirectAim = true;
+        var shots = 0;
+        Get<UnityEngine.Events.UnityEvent>(Get<object>(human.Components.Weapon, "events"), "OnFire").AddListener(() => shots++);
+
+        // 2.5 seconds at an attack frequency of one a second.
+        for (int i = 0; i < 150; i++)
+            EngineLoop.Frame();
+
+        Assert.InRange(shots, 1, 3);
+    }
 }
 
 /// <summary>A human as its prefab holds it: weapon, stopper, patroller, alert reporter, vision wired to the character, tk2d clips with their frame events.</summary>
