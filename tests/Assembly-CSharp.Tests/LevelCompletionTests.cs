@@ -128,4 +128,29 @@ public partial class LevelCompletionTests : EngineTest, IDisposable
         var saved = new SettingsFile(FileHelper.SaveDataPath, "Save.sav").Load<PlayerProgression>(); // as PlayerProgression loads it
         Assert.True(saved.UnlockedChapters.Single(completion => completion.ChapterId == chapter.Id).IsLevelFinished(container));
     }
+
+    [Fact]
+    public void TheLastChaptersEndCutsceneHasNoNextLevel()
+    {
+        Chapter chapter = ChapterWithOneLevel(7);
+        var tiles = GameplayTileSystems().GetComponentInChildren<Rotorz.Tile.TileSystem>();
+        tiles.CreateSystem(1, 1, 1, 4, 4, 4, 4);
+        Serializer.SerializeObjectToFile(Path.Combine(LevelManager.CurrentLevelsPath, "Ending.lvl"), new SerializableLevel("Ending", new[] { tiles }, null, null), null, true);
+        Serializer.SerializeObjectToFile(Path.Combine(LevelManager.CurrentLevelsPath, "Ending.lvlm"), new LevelMetadata { Id = 8 }, null, true);
+        LevelManager.LevelIndex.Refresh();
+        chapter.PlayEndCutscene = true;
+        chapter.EndCutscene = new ChapterLevel(8);
+        LevelManager.SaveChapter(chapter);
+
+        (GameManager game, _) = PlayLevel(LevelManager.GetLevelById(8), chapter, settings =>
+        {
+            settings.LevelType = LevelType.Normal;
+            settings.HideObjective = true;
+        });
+        EngineLoop.Run(60);
+
+        Assert.Same(chapter, LevelManager.CurrentChapter);
+        Assert.Equal(8ul, LevelManager.CurrentLevel.Id);
+        Assert.Null(Get<Level>(game, "nextLevel")); // not the chapter's level 7 over again
+    }
 }
