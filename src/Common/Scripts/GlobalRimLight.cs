@@ -67,7 +67,7 @@ public class GlobalRimLight : ImageEffectBase
     {
         if (renderCamera != null)
         {
-            renderCamera.enabled = true;
+            renderCamera.enabled = false;
         }
     }
 
