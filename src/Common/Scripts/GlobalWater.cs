@@ -149,7 +149,7 @@ public class GlobalWater : ImageEffectBase
     {
         if (renderCamera != null)
         {
-            renderCamera.enabled = true;
+            renderCamera.enabled = false;
         }
     }
 
