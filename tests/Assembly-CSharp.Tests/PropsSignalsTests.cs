@@ -76,6 +76,27 @@ public class PropsSignalsTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void UnclampedCounterLoweredToZeroAgainSendsItsZeroSignalAgain()
+    {
+        var tallyObject = Inactive("Tally");
+        var tally = Add<Counter>(tallyObject);
+        tally.CountToReach = 10;
+        tallyObject.SetActive(true);
+        var counterObject = Inactive("Counter");
+        var counter = Add<Counter>(counterObject);
+        counter.CountToReach = 3;
+        Link(counter.OnCountReachZero, tallyObject, "Counter", "Increment");
+        counterObject.SetActive(true);
+
+        counter.Increment();
+        counter.Decrement();
+        Assert.Equal(1, Get<int>(tally, "currentCount"));
+        counter.Increment();
+        counter.Decrement();
+        Assert.Equal(2, Get<int>(tally, "currentCount"));
+    }
+
+    [Fact]
     public void ReceiversWithAMissingMethodOrOnAnInactiveObjectAreSkipped()
     {
         var filter = Filter();
