@@ -37,6 +37,25 @@ public class HumanAttackTests : EngineTest
 
         Assert.InRange(shots, 1, 3);
     }
+
+    [Fact]
+    public void FrozenHumanWalkingIgnoresAnAlert()
+    {
+        Ground("Floor", new Vector2(40f, 1f), new Vector3(0f, -0.5f, 0f));
+        var zombie = Zombie(new Vector3(15f, 0f, 0f));
+        var human = HumanPrefab.Human(Vector3.zero);
+        for (int i = 0; i < 10; i++)
+            EngineLoop.Frame();
+        human.Behaviour.Mover.Move(Vector3.back, MoveSpeed.Walk);
+        EngineLoop.Frame();
+        Assert.Equal(MoveableState.Moving, human.Behaviour.Mover.State);
+        Assert.Equal(BehaviourState.Idle, human.Behaviour.State);
+
+        human.Behaviour.Freeze(true);
+        human.OnAlert(zombie.gameObject);
+
+        Assert.Equal(BehaviourState.Idle, human.Behaviour.State);
+    }
 }
 
 /// <summary>A human as its prefab holds it: weapon, stopper, patroller, alert reporter, vision wired to the character, tk2d clips with their frame events.</summary>
