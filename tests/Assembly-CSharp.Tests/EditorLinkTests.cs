@@ -75,6 +75,36 @@ public class EditorLinkTests : IDisposable
         Assert.True(receiver.GetComponent<ActivationFilter>().IsActive);
     }
 
+    [Fact]
+    public void ErasingALinkedReceiverInTheEditorTakesAwayItsLinkPreview()
+    {
+        GameObject counterPrefab = Prefab("Counter", typeof(Counter), typeof(SignalSenderLinker));
+        var counter = counterPrefab.GetComponent<Counter>();
+        counter.CountToReach = 1;
+        counter.OnCountReached = new SignalSender();
+        counter.OnCountReachZero = new SignalSender();
+        GameObject filterPrefab = Prefab("Filter", typeof(ActivationFilter), typeof(SignalReceiverLinker));
+        filterPrefab.GetComponent<ActivationFilter>().OnFiltered = new SignalSender();
+        LevelElement counterElement = Element("Counter", counterPrefab), filterElement = Element("Filter", filterPrefab);
+
+        LevelEditorManager editor = scene.OpenEditor("new_level", new LevelLoaderManager.NewLevelParams("Erase", 10, 10, Vector3.one));
+        CreateLinkCanvas(SceneManager.GetActiveScene(), LoadSceneMode.Single);
+        TileSystem tiles = editor.TileSystems[TileSystemLayer.LayerType.Gameplay];
+        editor.PaintTile(tiles, counterElement, new TileIndex(2, 2), Toolbox.PaintShape.Square, 1);
+        editor.PaintTile(tiles, filterElement, new TileIndex(2, 6), Toolbox.PaintShape.Square, 1);
+        EngineLoop.Frame();
+        GameObject sender = tiles.GetTileOrNull(2, 2).gameObject, receiver = tiles.GetTileOrNull(2, 6).gameObject;
+        sender.GetComponent<SignalSenderLinker>().Signals[sender.GetComponent<Counter>()].Single(s => s.Name == "OnCountReached").ShowLink();
+        receiver.GetComponent<SignalReceiverLinker>().GetReceiverLink(receiver.GetComponent<ActivationFilter>(), "ToggleActivation").SetLink();
+        SignalPreviewMenu preview = LinkCanvas.Instance.GetComponentInChildren<SignalPreviewMenu>();
+        Assert.NotNull(preview);
+
+        editor.EraseTile(tiles, new TileIndex(2, 6), Toolbox.PaintShape.Square, 1);
+        EngineLoop.Run(2);
+
+        Assert.False(preview.gameObject.activeSelf); // despawned to the editor pool, no longer drawn
+    }
+
     internal static GameObject Prefab(string name, params Type[] components)
     {
         var holder = new GameObject(name + " prefab");
