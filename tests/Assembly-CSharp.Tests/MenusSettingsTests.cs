@@ -92,6 +92,35 @@ public class MenusSettingsTests : EngineTest
         Assert.False(buttons[3].gameObject.activeSelf);
     }
 
+    [Fact]
+    public void SavedBrightnessAndGammaReachTheContrastEffectWhenTheSettingsMenuOpens()
+    {
+        GameSettings.Load();
+        GameSettings.Current.Brightness = 1.2f;
+        GameSettings.Current.Gamma = 0.8f;
+        GameSettings.Save(false);
+        GameSettings.Load();
+
+        var menu = (GameSettingsGui)Menu(typeof(GameSettingsGui), null, PublicParts(typeof(GameSettingsGui)));
+        EngineLoop.Frame();
+
+        Assert.Equal(1.2f, menu.ContrastEnhance.brightness);
+        Assert.Equal(0.8f, menu.ContrastEnhance.gammaCorrection);
+    }
+
+    /// <summary>The menu prefab's controls and effects that the menu holds in public fields, each on a child of its own.</summary>
+    private static (string, object)[] PublicParts(Type type)
+    {
+        return type.GetFields(BindingFlags.Instance | BindingFlags.Public)
+            .Where(field => field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType))
+            .Select(field =>
+            {
+                var child = new GameObject(field.Name);
+                return (field.Name, field.FieldType == typeof(GameObject) ? child : (object)child.AddComponent(field.FieldType));
+            })
+            .ToArray();
+    }
+
     private static Chapter CreateChapter(string name, bool visible)
     {
         Chapter chapter = LevelManager.CreateChapter(name);
