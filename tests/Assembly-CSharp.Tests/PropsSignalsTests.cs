@@ -204,6 +204,27 @@ public class PropsSignalsTests : EngineTest, IDisposable
         Assert.Equal(90f, health.Hp);
     }
 
+    [Fact]
+    public void ACountdownStartedAgainAfterOneRanOutSendsItsSignalAgain()
+    {
+        Menu(typeof(TimerHud), null);
+        var filter = Filter();
+        var countdownObject = Inactive("Countdown");
+        var countdown = Add<CountdownTimer>(countdownObject);
+        countdown.Countdown = 1f;
+        Link(countdown.OnTimerComplete, filter.gameObject, "ActivationFilter", "SetActive");
+        countdownObject.SetActive(true);
+        countdown.StartCountdown();
+        EngineLoop.Run(90);
+        Assert.True(filter.IsActive);
+        filter.SetInactive();
+
+        countdown.StartCountdown();
+        EngineLoop.Run(90);
+
+        Assert.True(filter.IsActive);
+    }
+
     private static ActivationFilter Filter()
     {
         return new GameObject("Filter").AddComponent<ActivationFilter>();
