@@ -87,6 +87,33 @@ public class LevelSettingsTests : EngineTest
         Assert.True(failed);
     }
 
+    [Fact]
+    public void MutationsRemovedFromTheAvoidListComeBackOnceAmongThoseToAddAndRemoveAgainDoesNothing()
+    {
+        using var scene = new EditorTests();
+        scene.OpenEditor("new_level", new LevelLoaderManager.NewLevelParams("Meadow", 10, 10, Vector3.one), Selector);
+        LevelSettingsMenu menu = OpenSettings();
+        AddRule(menu, DontUseMutationsRule.GetTitle());
+        var ruleMenu = RuleMenu<DontUseMutationsRuleMenu>(menu);
+        Dropdown toAdd = Get<Dropdown>(ruleMenu, "availableMutations");
+        string[] all = toAdd.options.Select(option => option.text).ToArray();
+        string[] once = all.Where(text => all.Count(other => other == text) == 1).ToArray();
+        foreach (string mutation in new[] { once[0], once[1] })
+        {
+            toAdd.value = toAdd.options.FindIndex(option => option.text == mutation);
+            Get<Button>(ruleMenu, "addMutationButton").onClick.Invoke();
+        }
+
+        Get<ListView>(ruleMenu, "mutationsToAvoidList").Select(1);
+        Get<Button>(ruleMenu, "removeMutationButton").onClick.Invoke();
+        Get<Button>(ruleMenu, "removeMutationButton").onClick.Invoke();
+
+        var rule = (DontUseMutationsRule)ComponentSingleton<LevelSettings>.Instance.Challenge.Rules[typeof(DontUseMutationsRule)];
+        Assert.Equal(new[] { once[0] }, rule.MutationsToAvoid.Select(mutation => mutation.ToString()));
+        Assert.Equal(all.Where(text => text != once[0]), toAdd.options.Select(option => option.text));
+        Close(menu);
+    }
+
     /// <summary>Types the text into the field as a user does: enters it, types, and leaves it.</summary>
     private static void Type(InputField field, string text)
     {
