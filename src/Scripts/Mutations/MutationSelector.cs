@@ -229,7 +229,11 @@ public sealed class MutationSelector : ComponentSingleton<MutationSelector>, IDe
         {
             AvailableMutations[mutationType] = false;
             UpdateVisibleMutations();
-            OnMutationLocked(mutationsIndex[mutationType]);
+            CharacterMutation lockedMutation = GetMutation(mutationType);
+            if (lockedMutation != null && OnMutationLocked != null)
+            {
+                OnMutationLocked(lockedMutation);
+            }
         }
     }
 
