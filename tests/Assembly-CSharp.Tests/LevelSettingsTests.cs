@@ -151,7 +151,6 @@ public class LevelSettingsTests : EngineTest
         Resources.Register("Assets/CursorSprites", cursors);
         if (UnityEngine.Object.FindObjectOfType<LevelEditorUi>() == null) // kept through the editor scene's loads
             Create<LevelEditorUi>("LevelEditorUi", null, ("group", new GameObject("Group").AddComponent<CanvasGroup>()), ("containers", new GameObject[0]));
-        Toolbox.OnCurrentToolChanged = null; // a destroyed toolbox does not leave this static event
         Menu(typeof(Toolbox), null);
 
         SceneManager.LoadScene("EditorSettingScene", LoadSceneMode.Additive);
