@@ -46,13 +46,13 @@ public class Chapter : IIndexedFile
 
 	private ulong GetNewId()
 	{
-		ulong num = (ulong)UnityEngine.Random.Range(1f, 1.84467441E+19f);
-		while (existingIds.Contains(num))
+		ulong id = (ulong)UnityEngine.Random.Range(1f, 1.84467441E+19f);
+		while (existingIds.Contains(id))
 		{
-			num = (ulong)UnityEngine.Random.Range(1f, 1.84467441E+19f);
+			id = (ulong)UnityEngine.Random.Range(1f, 1.84467441E+19f);
 		}
-		existingIds.Add(num);
-		return num;
+		existingIds.Add(id);
+		return id;
 	}
 
 	private void RemoveId(ulong id)
@@ -101,14 +101,14 @@ public class Chapter : IIndexedFile
 
 	public bool HasDuplicatedLevelIds()
 	{
-		HashSet<ulong> hashSet = new HashSet<ulong>();
+		HashSet<ulong> seenIds = new HashSet<ulong>();
 		foreach (ChapterLevelContainer levelContainer in LevelContainers)
 		{
-			if (hashSet.Contains(levelContainer.Id))
+			if (seenIds.Contains(levelContainer.Id))
 			{
 				return true;
 			}
-			hashSet.Add(levelContainer.Id);
+			seenIds.Add(levelContainer.Id);
 		}
 		return false;
 	}
@@ -197,10 +197,10 @@ public class Chapter : IIndexedFile
 
 	public ChapterLevelContainer GetLevel(ulong levelId)
 	{
-		ChapterLevelContainer value;
-		if (levels.Find((ChapterLevelContainer level) => level.Id == levelId, out value))
+		ChapterLevelContainer container;
+		if (levels.Find((ChapterLevelContainer level) => level.Id == levelId, out container))
 		{
-			return value;
+			return container;
 		}
 		return null;
 	}
@@ -224,13 +224,13 @@ public class Chapter : IIndexedFile
 			nextLevel = null;
 			return false;
 		}
-		ChapterLevelContainer chapterLevelContainer = GetLevelContainer(currentLevelId, out currentLevelId);
-		if (chapterLevelContainer != null)
+		ChapterLevelContainer container = GetLevelContainer(currentLevelId, out currentLevelId);
+		if (container != null)
 		{
-			int levelIndex = GetLevelIndex(currentLevelId, chapterLevelContainer.Levels);
-			if (levelIndex == chapterLevelContainer.Levels.Count - 1)
+			int levelIndex = GetLevelIndex(currentLevelId, container.Levels);
+			if (levelIndex == container.Levels.Count - 1)
 			{
-				int index = levels.IndexOf(chapterLevelContainer);
+				int index = levels.IndexOf(container);
 				if (index == levels.Count - 1)
 				{
 					if (PlayEndCutscene)
@@ -247,14 +247,14 @@ public class Chapter : IIndexedFile
 				}
 				else
 				{
-					ChapterLevelContainer chapterLevelContainer2 = levels[index + 1];
-					nextLevel = chapterLevelContainer2.Levels[0];
+					ChapterLevelContainer nextContainer = levels[index + 1];
+					nextLevel = nextContainer.Levels[0];
 					return true;
 				}
 			}
 			else
 			{
-				nextLevel = chapterLevelContainer.Levels[levelIndex + 1];
+				nextLevel = container.Levels[levelIndex + 1];
 				return true;
 			}
 		}
@@ -270,13 +270,13 @@ public class Chapter : IIndexedFile
 			return false;
 		}
 		ulong parentLevel;
-		ChapterLevelContainer chapterLevelContainer = GetLevelContainer(currentLevelId, out parentLevel);
-		if (chapterLevelContainer != null)
+		ChapterLevelContainer container = GetLevelContainer(currentLevelId, out parentLevel);
+		if (container != null)
 		{
-			ChapterLevel chapterLevel = chapterLevelContainer.Levels.FirstOrDefault((ChapterLevel level) => level.LevelId == currentLevelId);
-			if (chapterLevel != null)
+			ChapterLevel currentLevel = container.Levels.FirstOrDefault((ChapterLevel level) => level.LevelId == currentLevelId);
+			if (currentLevel != null)
 			{
-				alternateLevel = chapterLevel.AlternateLevel;
+				alternateLevel = currentLevel.AlternateLevel;
 				return alternateLevel != null;
 			}
 		}
@@ -286,19 +286,19 @@ public class Chapter : IIndexedFile
 
 	public HashSet<ulong> GetAllLevelIds()
 	{
-		HashSet<ulong> hashSet = new HashSet<ulong>();
-		foreach (ChapterLevelContainer item in levels)
+		HashSet<ulong> levelIds = new HashSet<ulong>();
+		foreach (ChapterLevelContainer container in levels)
 		{
-			foreach (ChapterLevel level in item.Levels)
+			foreach (ChapterLevel level in container.Levels)
 			{
-				hashSet.Add(level.LevelId);
+				levelIds.Add(level.LevelId);
 				if (level.AlternateLevel != null)
 				{
-					hashSet.Add(level.AlternateLevel.LevelId);
+					levelIds.Add(level.AlternateLevel.LevelId);
 				}
 			}
 		}
-		return hashSet;
+		return levelIds;
 	}
 
 	public ChapterLevelContainer GetLevelContainer(ulong id)
@@ -314,14 +314,14 @@ public class Chapter : IIndexedFile
 			parentLevel = levels.Last.Id;
 			return levels.Last;
 		}
-		foreach (ChapterLevelContainer level in levels)
+		foreach (ChapterLevelContainer container in levels)
 		{
-			foreach (ChapterLevel level2 in level.Levels)
+			foreach (ChapterLevel level in container.Levels)
 			{
-				if (level2.LevelId == id || (level2.AlternateLevel != null && level2.AlternateLevel.LevelId == id))
+				if (level.LevelId == id || (level.AlternateLevel != null && level.AlternateLevel.LevelId == id))
 				{
-					parentLevel = level2.LevelId;
-					return level;
+					parentLevel = level.LevelId;
+					return container;
 				}
 			}
 		}
