@@ -166,11 +166,10 @@ public class Chapter : IIndexedFile
 
 	public ChapterLevelContainer AddLevelContainer()
 	{
-		ChapterLevelContainer chapterLevelContainer = new ChapterLevelContainer();
-		chapterLevelContainer.Id = GetNewId();
-		ChapterLevelContainer item = chapterLevelContainer;
-		levels.Add(item);
-		return item;
+		ChapterLevelContainer container = new ChapterLevelContainer();
+		container.Id = GetNewId();
+		levels.Add(container);
+		return container;
 	}
 
 	public ChapterLevel AddLevelToContainer(ChapterLevelContainer container, ChapterLevel level)
@@ -247,8 +246,7 @@ public class Chapter : IIndexedFile
 				}
 				else
 				{
-					ChapterLevelContainer nextContainer = levels[index + 1];
-					nextLevel = nextContainer.Levels[0];
+					nextLevel = levels[index + 1].Levels[0];
 					return true;
 				}
 			}
