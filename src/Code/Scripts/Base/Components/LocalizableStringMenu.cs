@@ -82,10 +82,10 @@ namespace SOLVAZO.LevelEditor
                     }
 
                     // Check Contains invert flag and result
-                    var contains = check.Contains(this.contains);
+                    var containsResult = check.Contains(this.contains);
                     if (!this.contains.IsNullOrEmpty())
                     {
-                        if (invertContains && contains || !invertContains && !contains)
+                        if (invertContains && containsResult || !invertContains && !containsResult)
                         {
                             terms.RemoveAt(i);
                         }
