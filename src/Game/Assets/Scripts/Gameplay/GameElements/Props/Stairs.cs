@@ -49,7 +49,7 @@ public class StairBehaviour : PropBehaviour, ITrigger2D, IActivable
 		{
 			return;
 		}
-		bool flag = !this.users.ContainsLayer(other.gameObject.layer) || this.UseStairs;
+		bool shouldUseStairs = !this.users.ContainsLayer(other.gameObject.layer) || this.UseStairs;
 		Patroller patroller;
 		if (other.GetComponentInChildren(out patroller) && patroller.CanUseStairs())
 		{
@@ -61,14 +61,14 @@ public class StairBehaviour : PropBehaviour, ITrigger2D, IActivable
 					patroller.InformStairsOnWaypoint(this);
 					return;
 				}
-				flag = patroller.ShouldUseStairs(this.RelativePosition, this.WorldPosition.position);
+				shouldUseStairs = patroller.ShouldUseStairs(this.RelativePosition, this.WorldPosition.position);
 			}
 		}
-		if (!this.InformGameObject(other.gameObject, !flag))
+		if (!this.InformGameObject(other.gameObject, !shouldUseStairs))
 		{
-			foreach (Collider2D other2 in this.stairColliders)
+			foreach (Collider2D stairCollider in this.stairColliders)
 			{
-				this.IgnoreCollision(other2, other, !flag);
+				this.IgnoreCollision(stairCollider, other, !shouldUseStairs);
 			}
 		}
 	}
@@ -86,9 +86,9 @@ public class StairBehaviour : PropBehaviour, ITrigger2D, IActivable
 	{
 		if (!this.InformGameObject(other.gameObject, false))
 		{
-			foreach (Collider2D other2 in this.stairColliders)
+			foreach (Collider2D stairCollider in this.stairColliders)
 			{
-				this.IgnoreCollision(other2, other, false);
+				this.IgnoreCollision(stairCollider, other, false);
 			}
 		}
 	}
@@ -142,12 +142,12 @@ public class StairBehaviour : PropBehaviour, ITrigger2D, IActivable
 
 	private bool InformGameObject(GameObject character, bool ignoreCollision)
 	{
-		CapsuleCollider2D capsuleCollider2D;
-		if (character.GetComponent(out capsuleCollider2D))
+		CapsuleCollider2D capsule;
+		if (character.GetComponent(out capsule))
 		{
-			foreach (Collider2D other in this.stairColliders)
+			foreach (Collider2D stairCollider in this.stairColliders)
 			{
-				Physics2D.IgnoreCollision(capsuleCollider2D, other, ignoreCollision);
+				Physics2D.IgnoreCollision(capsule, stairCollider, ignoreCollision);
 			}
 			return true;
 		}
@@ -171,12 +171,12 @@ public class StairBehaviour : PropBehaviour, ITrigger2D, IActivable
 
 	private void IgnoreCharacter(GameObject character, bool ignore)
 	{
-		CapsuleCollider2D capsuleCollider2D;
-		if (character.GetComponent(out capsuleCollider2D))
+		CapsuleCollider2D capsule;
+		if (character.GetComponent(out capsule))
 		{
-			foreach (Collider2D other in this.stairColliders)
+			foreach (Collider2D stairCollider in this.stairColliders)
 			{
-				Physics2D.IgnoreCollision(capsuleCollider2D, other, ignore);
+				Physics2D.IgnoreCollision(capsule, stairCollider, ignore);
 			}
 		}
 	}
