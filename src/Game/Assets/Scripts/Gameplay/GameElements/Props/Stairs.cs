@@ -77,8 +77,7 @@ public class StairBehaviour : PropBehaviour, ITrigger2D, IActivable
 	{
 		for (int i = 0; i < this.stairColliders.Count; i++)
 		{
-			Collider2D other = this.stairColliders[i];
-			this.IgnoreCollision(other, capsule, ignore);
+			this.IgnoreCollision(this.stairColliders[i], capsule, ignore);
 		}
 	}
 
@@ -136,8 +135,7 @@ public class StairBehaviour : PropBehaviour, ITrigger2D, IActivable
 
 	public void RegisterStairBlock(GameObject stairBlock)
 	{
-		Collider2D item = stairBlock.GetComponent<Collider2D>();
-		this.stairColliders.Add(item);
+		this.stairColliders.Add(stairBlock.GetComponent<Collider2D>());
 	}
 
 	private bool InformGameObject(GameObject character, bool ignoreCollision)
