@@ -56,7 +56,7 @@ public class StairBehaviour : PropBehaviour, ITrigger2D, IActivable
 			PatrolWaypoint nextWaypoint = patroller.GetNextWaypoint();
 			if (nextWaypoint != null)
 			{
-				if (patroller.InformStairs || MathHelper.AlmostEquals(nextWaypoint.Position, this.WorldPosition.position, 0.0001f))
+				if (patroller.InformStairs || MathHelper.AlmostEquals(nextWaypoint.Position, this.WorldPosition.position, MathHelper.Epsilon))
 				{
 					patroller.InformStairsOnWaypoint(this);
 					return;
