@@ -88,8 +88,8 @@ public class PathEditor : BaseComponent
 			Vector2 prevPos = waypointEditors[index-1].LocalPosition; 
 			if (ClosePath)
 			{
-				Vector2 nexPos = waypointEditors[0].LocalPosition; 
-				newWaypoint.LocalPosition = prevPos + (nexPos - prevPos)*0.5f; 
+				Vector2 nextPos = waypointEditors[0].LocalPosition; 
+				newWaypoint.LocalPosition = prevPos + (nextPos - prevPos)*0.5f; 
 			}
 			else { 
 				newWaypoint.LocalPosition = prevPos + new Vector2(1, 0);
