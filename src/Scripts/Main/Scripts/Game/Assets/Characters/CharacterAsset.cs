@@ -99,22 +99,22 @@ public class CharacterAsset : CustomAssetObject
 	public override void LoadFromAsset(GameObject gameObject)
 	{
 		base.LoadFromAsset(gameObject);
-		Character component = gameObject.GetComponent<Character>();
-		SetBehaviour(component);
-		SetHealth(component);
-		SetMovements(component);
-		SetVision(component);
-		SetAttack(component);
-		SetRenderer(component);
-		CharacterBehaviour[] mutationBehaviours = component.MutationBehaviours;
-		foreach (CharacterBehaviour characterBehaviour in mutationBehaviours)
+		Character character = gameObject.GetComponent<Character>();
+		SetBehaviour(character);
+		SetHealth(character);
+		SetMovements(character);
+		SetVision(character);
+		SetAttack(character);
+		SetRenderer(character);
+		CharacterBehaviour[] mutationBehaviours = character.MutationBehaviours;
+		foreach (CharacterBehaviour mutationBehaviour in mutationBehaviours)
 		{
-			characterBehaviour.Initialize();
+			mutationBehaviour.Initialize();
 		}
-		BaseAnimationController[] mutationAnimationControllers = component.MutationAnimationControllers;
-		foreach (BaseAnimationController baseAnimationController in mutationAnimationControllers)
+		BaseAnimationController[] mutationAnimationControllers = character.MutationAnimationControllers;
+		foreach (BaseAnimationController mutationAnimationController in mutationAnimationControllers)
 		{
-			baseAnimationController.Initialize();
+			mutationAnimationController.Initialize();
 		}
 	}
 
@@ -192,8 +192,8 @@ public class CharacterAsset : CustomAssetObject
 
 	protected virtual void SetRenderer(Character character)
 	{
-		BaseAnimationController baseAnimationController = character.AnimationController;
-		baseAnimationController.Animator.Sprite.SetSprite(SpriteCollection, SpriteIndex);
-		baseAnimationController.DefaultAnimationLibrary = AnimationLibrary;
+		BaseAnimationController animationController = character.AnimationController;
+		animationController.Animator.Sprite.SetSprite(SpriteCollection, SpriteIndex);
+		animationController.DefaultAnimationLibrary = AnimationLibrary;
 	}
 }
