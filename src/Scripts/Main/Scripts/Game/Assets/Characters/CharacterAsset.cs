@@ -106,13 +106,11 @@ public class CharacterAsset : CustomAssetObject
 		SetVision(character);
 		SetAttack(character);
 		SetRenderer(character);
-		CharacterBehaviour[] mutationBehaviours = character.MutationBehaviours;
-		foreach (CharacterBehaviour mutationBehaviour in mutationBehaviours)
+		foreach (CharacterBehaviour mutationBehaviour in character.MutationBehaviours)
 		{
 			mutationBehaviour.Initialize();
 		}
-		BaseAnimationController[] mutationAnimationControllers = character.MutationAnimationControllers;
-		foreach (BaseAnimationController mutationAnimationController in mutationAnimationControllers)
+		foreach (BaseAnimationController mutationAnimationController in character.MutationAnimationControllers)
 		{
 			mutationAnimationController.Initialize();
 		}
@@ -138,9 +136,7 @@ public class CharacterAsset : CustomAssetObject
 	protected virtual void SetHealth(Character character)
 	{
 		Health health = character.Behaviour.Health;
-		Health obj = health;
-		float num2 = (health.Hp = Hp);
-		obj.MaxHp = num2;
+		health.MaxHp = health.Hp = Hp;
 		health.Invincible = Invincible;
 		health.DamageMultipliers = DamageMultipliers;
 	}
