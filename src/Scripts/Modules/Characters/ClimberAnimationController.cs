@@ -381,9 +381,9 @@ public sealed class ClimberAnimationController : CharacterAnimationController<Cl
 		this.ResetStepping();
 		if (param != null)
 		{
-			DamageType value = param.GetValue<DamageType>("DamageType");
-			UnityEngine.Transform value2 = param.GetValue<UnityEngine.Transform>("Attacker");
-			this.PlayDeath(CorpseType.Zombie, value2, this.Behaviour.Character, value);
+			DamageType damageType = param.GetValue<DamageType>("DamageType");
+			UnityEngine.Transform attacker = param.GetValue<UnityEngine.Transform>("Attacker");
+			this.PlayDeath(CorpseType.Zombie, attacker, this.Behaviour.Character, damageType);
 		}
 		ComponentSingleton<GamePoolManager>.Instance.Despawn(base.transform);
 	}
@@ -456,9 +456,9 @@ public sealed class ClimberAnimationController : CharacterAnimationController<Cl
 
 	public override BaseComponent.IResetComponent<BaseComponent> Save()
 	{
-		ClimberAnimationController.ResetClimberAnimationController resetClimberAnimationController = new ClimberAnimationController.ResetClimberAnimationController();
-		resetClimberAnimationController.Save(this);
-		return resetClimberAnimationController;
+		ClimberAnimationController.ResetClimberAnimationController reset = new ClimberAnimationController.ResetClimberAnimationController();
+		reset.Save(this);
+		return reset;
 	}
 
 	private class ResetClimberAnimationController : CharacterAnimationController<ClimberBehaviour, ZombieAsset>.ResetCharacterAnimationController, BaseComponent.IResetComponent<ClimberAnimationController>
