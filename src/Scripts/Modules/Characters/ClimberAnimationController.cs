@@ -188,8 +188,7 @@ public sealed class ClimberAnimationController : CharacterAnimationController<Cl
 		{
 			return;
 		}
-		MutationType type = effect.Type;
-		switch (type)
+		switch (effect.Type)
 		{
 		case MutationType.Explode:
 			this.ForcePlay(this.explode, null, false, false, true);
