@@ -117,11 +117,11 @@ namespace SOLVAZO.LevelEditor
 						}
 						else
 						{
-							TileData tileOrNull = paintTileSystem.GetTileOrNull(tileIndex);
-							byte b = ((tileOrNull != null) ? tileOrNull.orientationMask : (byte)0);
-							currentVariation = ((tileOrNull != null) ? (tileOrNull.variationIndex + 1) : 0);
-							int num2 = SelectedBrush.Brush.CountTileVariations(b);
-							if (currentVariation >= num2)
+							TileData tile = paintTileSystem.GetTileOrNull(tileIndex);
+							byte orientationMask = ((tile != null) ? tile.orientationMask : (byte)0);
+							currentVariation = ((tile != null) ? (tile.variationIndex + 1) : 0);
+							int variationCount = SelectedBrush.Brush.CountTileVariations(orientationMask);
+							if (currentVariation >= variationCount)
 							{
 								currentVariation = 0;
 							}
@@ -235,23 +235,23 @@ namespace SOLVAZO.LevelEditor
 			{
 				return;
 			}
-			foreach (KeyValuePair<TileSystemLayer.LayerType, TileSystem> tileSystem in LevelEditor.TileSystems)
+			foreach (KeyValuePair<TileSystemLayer.LayerType, TileSystem> layer in LevelEditor.TileSystems)
 			{
-				TileSystem value = tileSystem.Value;
-				TileIndex tileIndex = value.ClosestTileIndexFromRay(ray);
-				TileData tileOrNull = value.GetTileOrNull(tileIndex);
-				if (tileOrNull == null || tileOrNull.gameObject == null)
+				TileSystem tileSystem = layer.Value;
+				TileIndex tileIndex = tileSystem.ClosestTileIndexFromRay(ray);
+				TileData tile = tileSystem.GetTileOrNull(tileIndex);
+				if (tile == null || tile.gameObject == null)
 				{
 					continue;
 				}
-				TileExtent component = tileOrNull.gameObject.GetComponent<TileExtent>();
-				if (component != null)
+				TileExtent extent = tile.gameObject.GetComponent<TileExtent>();
+				if (extent != null)
 				{
-					tileIndex = component.ParentIndex;
-					tileOrNull = value.GetTileOrNull(tileIndex);
+					tileIndex = extent.ParentIndex;
+					tile = tileSystem.GetTileOrNull(tileIndex);
 				}
-				string key = LevelLoaderManager.BrushNameGuids[tileOrNull.brush.name];
-				events.OnSelectTile.Invoke((int)tileSystem.Key, LevelEditor.Brushes[key]);
+				string brushGuid = LevelLoaderManager.BrushNameGuids[tile.brush.name];
+				events.OnSelectTile.Invoke((int)layer.Key, LevelEditor.Brushes[brushGuid]);
 				ComponentSingleton<Toolbox>.Instance.CurrentPaintMode = Toolbox.PaintMode.Brush;
 				break;
 			}
@@ -306,11 +306,11 @@ namespace SOLVAZO.LevelEditor
 			}
 		}
 
-		private void UpdateBrushPreview(TileIndex ti)
+		private void UpdateBrushPreview(TileIndex tileIndex)
 		{
 			if (SelectedBrush != null)
 			{
-				BrushPreview.Index = ti;
+				BrushPreview.Index = tileIndex;
 				BrushPreview.TileSystem = paintTileSystem;
 				BrushPreview.Brush = SelectedBrush.Brush;
 				BrushPreview.Element = SelectedBrush;
