@@ -327,7 +327,7 @@ namespace SOLVAZO.LevelEditor
 			{
 				return false;
 			}
-			return ray.origin.x >= paintTileSystem.transform.position.x && ray.origin.x <= paintTileSystem.transform.position.x + (float)paintTileSystem.ColumnCount * paintTileSystem.CellSize.x && ray.origin.y <= paintTileSystem.transform.position.y && ray.origin.y >= paintTileSystem.transform.position.y - (float)paintTileSystem.RowCount * paintTileSystem.CellSize.y;
+			return ray.origin.x >= paintTileSystem.transform.position.x && ray.origin.x <= paintTileSystem.transform.position.x + paintTileSystem.ColumnCount * paintTileSystem.CellSize.x && ray.origin.y <= paintTileSystem.transform.position.y && ray.origin.y >= paintTileSystem.transform.position.y - paintTileSystem.RowCount * paintTileSystem.CellSize.y;
 		}
 	}
 }
