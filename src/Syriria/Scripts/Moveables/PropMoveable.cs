@@ -58,7 +58,7 @@ public class PropMoveable : BaseComponent
   protected override void OnAwake()
   {
     base.OnAwake();
-    if ((UnityEngine.Object) this.body == (UnityEngine.Object) null)
+    if (this.body == null)
       this.body = this.GetComponent<Rigidbody2D>();
     this.body.isKinematic = true;
   }
@@ -73,7 +73,7 @@ public class PropMoveable : BaseComponent
   public void Move()
   {
     this.Stop();
-    this.startPosition = (Vector2) this.transform.position;
+    this.startPosition = this.transform.position;
     this.currentDirection = this.Direction;
     this.currentSpeed = this.Speed;
     this.lastDist = float.NegativeInfinity;
@@ -85,7 +85,7 @@ public class PropMoveable : BaseComponent
   public void MoveOpposite()
   {
     this.Stop();
-    this.startPosition = (Vector2) this.transform.position;
+    this.startPosition = this.transform.position;
     this.currentDirection = -this.Direction;
     this.currentSpeed = this.Speed;
     this.lastDist = float.NegativeInfinity;
@@ -112,9 +112,9 @@ public class PropMoveable : BaseComponent
 
   private void FixedUpdate()
   {
-    if ((double) this.currentSpeed <= 0.0 || this.StopNext())
+    if (this.currentSpeed <= 0.0 || this.StopNext())
       return;
-    Vector2 vector2 = (Vector2) this.transform.TransformDirection((Vector3) this.currentDirection);
+    Vector2 vector2 = this.transform.TransformDirection(this.currentDirection);
     this.body.MovePosition(this.body.position + vector2 * this.currentSpeed * Time.fixedDeltaTime);
   }
 
@@ -124,7 +124,7 @@ public class PropMoveable : BaseComponent
     {
       float num = MathHelper.AlmostEquals(this.currentDirection.x, 0.0f) ? (this.startPosition.y - this.body.position.y) % this.StepSize : (this.startPosition.x - this.body.position.x) % this.StepSize;
       float x = Mathf.Abs(num);
-      if ((double) this.lastDist > (double) x)
+      if (this.lastDist > x)
       {
         this.shouldStop = false;
         this.StartCoroutine(this.StopAfterFrame(num));
