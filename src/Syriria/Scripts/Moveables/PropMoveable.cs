@@ -114,23 +114,23 @@ public class PropMoveable : BaseComponent
   {
     if (this.currentSpeed <= 0.0 || this.StopNext())
       return;
-    Vector2 vector2 = this.transform.TransformDirection(this.currentDirection);
-    this.body.MovePosition(this.body.position + vector2 * this.currentSpeed * Time.fixedDeltaTime);
+    Vector2 worldDirection = this.transform.TransformDirection(this.currentDirection);
+    this.body.MovePosition(this.body.position + worldDirection * this.currentSpeed * Time.fixedDeltaTime);
   }
 
   public bool StopNext()
   {
     if (this.shouldStop)
     {
-      float num = MathHelper.AlmostEquals(this.currentDirection.x, 0.0f) ? (this.startPosition.y - this.body.position.y) % this.StepSize : (this.startPosition.x - this.body.position.x) % this.StepSize;
-      float x = Mathf.Abs(num);
-      if (this.lastDist > x)
+      float stepOffset = MathHelper.AlmostEquals(this.currentDirection.x, 0.0f) ? (this.startPosition.y - this.body.position.y) % this.StepSize : (this.startPosition.x - this.body.position.x) % this.StepSize;
+      float dist = Mathf.Abs(stepOffset);
+      if (this.lastDist > dist)
       {
         this.shouldStop = false;
-        this.StartCoroutine(this.StopAfterFrame(num));
+        this.StartCoroutine(this.StopAfterFrame(stepOffset));
         return true;
       }
-      this.lastDist = x;
+      this.lastDist = dist;
     }
     return false;
   }
