@@ -90,7 +90,7 @@ public class PauseMenu : ComponentSingleton<PauseMenu>
 	{
 		Chapter currentChapter = LevelManager.CurrentChapter;
 		Level currentLevel = LevelManager.CurrentLevel;
-		bool flag = true;
+		bool clearTexts = true;
 		if (currentChapter != null && currentLevel != null)
 		{
 			ChapterLevelContainer levelContainer = currentChapter.GetLevelContainer(LevelManager.CurrentLevel.Id);
@@ -101,10 +101,10 @@ public class PauseMenu : ComponentSingleton<PauseMenu>
 				objectiveContent.text = levelContainer.Objective.Content;
 				challengeTitle.text = levelContainer.ChallengeTitle.Content;
 				challenge.text = levelContainer.Challenge.Content;
-				flag = false;
+				clearTexts = false;
 			}
 		}
-		if (flag)
+		if (clearTexts)
 		{
 			chapterNameOver.text = (chapterName.text = "");
 			levelNameOver.text = (levelName.text = "");
