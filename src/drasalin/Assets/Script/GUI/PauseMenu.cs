@@ -144,7 +144,7 @@ public class PauseMenu : ComponentSingleton<PauseMenu>
 				quitButton.gameObject.SetActive(false);
 				return;
 			}
-			if (ComponentSingleton<LevelSettings>.Instance.LevelType != 0 || ComponentSingleton<LevelSettings>.Instance.HideObjective)
+			if (ComponentSingleton<LevelSettings>.Instance.LevelType != LevelType.Normal || ComponentSingleton<LevelSettings>.Instance.HideObjective)
 			{
 				objectiveMainTitle.gameObject.SetActive(false);
 				challengeMainTitle.gameObject.SetActive(false);
