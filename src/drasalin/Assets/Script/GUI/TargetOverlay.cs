@@ -80,22 +80,22 @@ public class TargetOverlay : BaseComponent
 		}
 		if (Target != null && Target.gameObject.activeInHierarchy)
 		{
-			Vector3 vector = Offset;
+			Vector3 targetOffset = Offset;
 			if (Target.forward != Vector3.forward)
 			{
-				vector.x = 0f - vector.x;
+				targetOffset.x = 0f - targetOffset.x;
 			}
 			if (overlayType == OverlayType.ScreenSpace)
 			{
-				Vector3 vector2 = Camera.main.WorldToScreenPoint(Target.position + vector);
-				vector2.x -= (float)Screen.width / 2f;
-				vector2.y -= (float)Screen.height / 2f;
-				float num = (float)ComponentSingleton<GameHud>.Instance.CanvasScaler.referenceResolution.y / (float)Screen.height;
-				base.transform.localPosition = new Vector2(vector2.x * num, vector2.y * num);
+				Vector3 screenPosition = Camera.main.WorldToScreenPoint(Target.position + targetOffset);
+				screenPosition.x -= (float)Screen.width / 2f;
+				screenPosition.y -= (float)Screen.height / 2f;
+				float canvasScale = (float)ComponentSingleton<GameHud>.Instance.CanvasScaler.referenceResolution.y / (float)Screen.height;
+				base.transform.localPosition = new Vector2(screenPosition.x * canvasScale, screenPosition.y * canvasScale);
 			}
 			else
 			{
-				base.transform.position = Target.position + vector;
+				base.transform.position = Target.position + targetOffset;
 			}
 		}
 		else
