@@ -88,9 +88,9 @@ public class TargetOverlay : BaseComponent
 			if (overlayType == OverlayType.ScreenSpace)
 			{
 				Vector3 screenPosition = Camera.main.WorldToScreenPoint(Target.position + targetOffset);
-				screenPosition.x -= (float)Screen.width / 2f;
-				screenPosition.y -= (float)Screen.height / 2f;
-				float canvasScale = (float)ComponentSingleton<GameHud>.Instance.CanvasScaler.referenceResolution.y / (float)Screen.height;
+				screenPosition.x -= Screen.width / 2f;
+				screenPosition.y -= Screen.height / 2f;
+				float canvasScale = ComponentSingleton<GameHud>.Instance.CanvasScaler.referenceResolution.y / Screen.height;
 				base.transform.localPosition = new Vector2(screenPosition.x * canvasScale, screenPosition.y * canvasScale);
 			}
 			else
