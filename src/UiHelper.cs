@@ -576,7 +576,7 @@ public static class UiHelper {
 	/// <returns>Value of the enumeration.</returns>
 	public static int EnumList(Type enumType, int value, string title, int labelWidth = 60, int width = 150, int maxWidth = -1, int columnCount = -1)
 	{
-		var values = Enum.GetNames(enumType);
+		var names = Enum.GetNames(enumType);
 		var ids    = Enum.GetValues(enumType);
 
 		if (columnCount < 0) columnCount = ids.Length;
@@ -589,7 +589,7 @@ public static class UiHelper {
 
 		var index = Array.IndexOf(ids, Enum.ToObject(enumType, value));
 		maxWidth = maxWidth > 0 ? maxWidth : Screen.width;
-		var result = GUILayout.SelectionGrid(index, values, columnCount, GUILayout.Width(width), GUILayout.MaxWidth(maxWidth));
+		var result = GUILayout.SelectionGrid(index, names, columnCount, GUILayout.Width(width), GUILayout.MaxWidth(maxWidth));
 		result = Mathf.Clamp(result, 0, ids.Length - 1);
 
 		GUILayout.EndHorizontal();
@@ -824,7 +824,7 @@ public static class UiHelper {
 		                       params int[] ignoredValues
 	                          )
 	{
-		var enumValues = Enum.GetNames(enumType);
+		var enumNames = Enum.GetNames(enumType);
 
 		ComboBoxGui comboBox;
 		if (!comboBoxes.ContainsKey(id) | forceUpdate)
@@ -845,9 +845,9 @@ public static class UiHelper {
 				names.Add(emptyValueName);
 			}
 
-			foreach (string value1 in enumValues)
+			foreach (string enumName in enumNames)
 			{
-				names.Add(value1);
+				names.Add(enumName);
 			}
 
 			comboBox = new ComboBoxGui(id, title, names, ignoreList);
