@@ -20,10 +20,10 @@ public class ResizableRing : BaseComponent
 			{
 				renderer = GetComponent<Renderer>();
 			}
-			float num = Diameter * 2f;
-			renderer.sharedMaterial.SetFloat("_Thickness", Mathf.Clamp(Thickness, 0.1f, num / 2f));
-			base.transform.localScale = new Vector3(num, num, num);
-			renderer.sharedMaterial.SetFloat("_Size", num);
+			float size = Diameter * 2f;
+			renderer.sharedMaterial.SetFloat("_Thickness", Mathf.Clamp(Thickness, 0.1f, size / 2f));
+			base.transform.localScale = new Vector3(size, size, size);
+			renderer.sharedMaterial.SetFloat("_Size", size);
 		}
 	}
 
