@@ -74,33 +74,33 @@ public class TimerHud : ComponentSingleton<TimerHud>, IUiActivable
 			return;
 		}
 		timeLeft -= Time.deltaTime;
-		int num = (int)MathHelper.CeilTo(timeLeft, 1f);
-		if (num != lastRoundedTime)
+		int roundedTime = (int)MathHelper.CeilTo(timeLeft, 1f);
+		if (roundedTime != lastRoundedTime)
 		{
-			bool flag = false;
+			bool playAnimation = false;
 			if (timeLeft <= timeLeftThreshold2)
 			{
 				timerText.color = timeLeftColor2;
 				timerIcon.color = timeLeftColor2;
 				soundPlayer.Sound = thresholdSound2;
-				flag = true;
+				playAnimation = true;
 			}
 			else if (timeLeft <= timeLeftThreshold1)
 			{
 				timerText.color = timeLeftColor1;
 				timerIcon.color = timeLeftColor1;
 				soundPlayer.Sound = thresholdSound1;
-				flag = true;
+				playAnimation = true;
 			}
 			else if (startSoundsCounter > 0)
 			{
 				soundPlayer.Sound = thresholdSound1;
 				startSoundsCounter--;
-				flag = true;
+				playAnimation = true;
 			}
 			if (timeLeft > 0f)
 			{
-				timerText.text = Timer.FormatTime(num);
+				timerText.text = Timer.FormatTime(roundedTime);
 			}
 			else
 			{
@@ -112,11 +112,11 @@ public class TimerHud : ComponentSingleton<TimerHud>, IUiActivable
 				}
 				soundPlayer.Sound = endSound;
 			}
-			if (flag)
+			if (playAnimation)
 			{
 				PlayTextAnimation();
 			}
-			lastRoundedTime = num;
+			lastRoundedTime = roundedTime;
 		}
 	}
 
