@@ -97,9 +97,9 @@ public class CorpseBehaviour : BaseAnimationController
 	public void Dissolve()
 	{
 		Vector3 position = ((!(base.transform.forward == Vector3.forward)) ? new Vector3(0f, 0f, -0.01f) : new Vector3(0f, 0f, 0.01f));
-		Transform transform = ComponentSingleton<EffectManager>.Instance.PlayEffect(dissolveEffect);
-		transform.Follow(base.transform);
-		transform.localPosition = position;
+		Transform effect = ComponentSingleton<EffectManager>.Instance.PlayEffect(dissolveEffect);
+		effect.Follow(base.transform);
+		effect.localPosition = position;
 		dissolveCorpse.Play(Animator);
 		dissolveBlood.Play(EffectAnimator);
 	}
@@ -148,13 +148,13 @@ public class CorpseBehaviour : BaseAnimationController
 
 	public void KillCorpse(Parameters param)
 	{
-		CorpseBehaviour component = ComponentSingleton<GamePoolManager>.Instance.Spawn("Corpse").GetComponent<CorpseBehaviour>();
-		if (component == null)
+		CorpseBehaviour corpse = ComponentSingleton<GamePoolManager>.Instance.Spawn("Corpse").GetComponent<CorpseBehaviour>();
+		if (corpse == null)
 		{
 			return;
 		}
 		parameters.DeathType = param.GetValue<DamageType>("DamageType");
-		component.SetCorpse(parameters);
+		corpse.SetCorpse(parameters);
 		Despawn();
 	}
 
@@ -171,10 +171,10 @@ public class CorpseBehaviour : BaseAnimationController
 		EffectAnimator.Renderer.sortingLayerName = parameters.SortingLayerName;
 		EffectAnimator.Renderer.sortingOrder = parameters.SortingOrder + 1;
 		EffectAnimator.Library = (Animator.Library = parameters.AnimationLibrary);
-		Rigidbody2D body = parameters.Character.Behaviour.Body;
+		Rigidbody2D characterBody = parameters.Character.Behaviour.Body;
 		this.body.isKinematic = false;
-		this.body.velocity = body.velocity;
-		this.body.angularVelocity = body.angularVelocity;
+		this.body.velocity = characterBody.velocity;
+		this.body.angularVelocity = characterBody.angularVelocity;
 		PlayAnimation();
 		switch (parameters.Type)
 		{
@@ -225,12 +225,12 @@ public class CorpseBehaviour : BaseAnimationController
 		{
 			return;
 		}
-		ContactPoint2D contactPoint2D = Contacts[0];
-		if (!contactPoint2D.enabled)
+		ContactPoint2D contact = Contacts[0];
+		if (!contact.enabled)
 		{
 			return;
 		}
-		if (fallAnimation == currentAnimation && collision.relativeVelocity.y < 0f && Vector2.Dot(contactPoint2D.normal, Vector2.up) > 0.5f)
+		if (fallAnimation == currentAnimation && collision.relativeVelocity.y < 0f && Vector2.Dot(contact.normal, Vector2.up) > 0.5f)
 		{
 			PlayAnimSettings(parameters.AnimationAsset.AirDeathLandingAnimation);
 		}
@@ -284,13 +284,13 @@ public class CorpseBehaviour : BaseAnimationController
 				AnimationLibrary = anim.Library;
 				EffectAnimator.Library = AnimationLibrary;
 			}
-			tk2dSpriteAnimationClip tk2dSpriteAnimationClip = GetRandomAnimationClip(anim.Clips);
-			if (tk2dSpriteAnimationClip == null)
+			tk2dSpriteAnimationClip clip = GetRandomAnimationClip(anim.Clips);
+			if (clip == null)
 			{
-				tk2dSpriteAnimationClip = GetRandomAnimationClip(parameters.AnimationAsset.DefaultDeathAnimation);
+				clip = GetRandomAnimationClip(parameters.AnimationAsset.DefaultDeathAnimation);
 			}
-			currentAnimation = tk2dSpriteAnimationClip.name;
-			ForcePlay(tk2dSpriteAnimationClip);
+			currentAnimation = clip.name;
+			ForcePlay(clip);
 		}
 	}
 
@@ -334,13 +334,13 @@ public class CorpseBehaviour : BaseAnimationController
 			CustomAssetObject riseAsset = parameters.RiseAsset;
 			if ((bool)riseAsset)
 			{
-				GameObject gameObject = riseAsset.CreateGameObject(null);
-				gameObject.transform.position = base.transform.position;
-				gameObject.transform.forward = parameters.RiseDirection;
-				Character component = gameObject.GetComponent<Character>();
-				if ((bool)component)
+				GameObject risen = riseAsset.CreateGameObject(null);
+				risen.transform.position = base.transform.position;
+				risen.transform.forward = parameters.RiseDirection;
+				Character character = risen.GetComponent<Character>();
+				if ((bool)character)
 				{
-					component.OnSpawn(Parameters.Set("move_on_start", true, "orientation", gameObject.transform.forward, (!RiseContaminated()) ? "reborn" : "contaminated", true));
+					character.OnSpawn(Parameters.Set("move_on_start", true, "orientation", risen.transform.forward, (!RiseContaminated()) ? "reborn" : "contaminated", true));
 				}
 				if (parameters.RemoveCorpse)
 				{
@@ -369,10 +369,10 @@ public class CorpseBehaviour : BaseAnimationController
 		{
 			if (colliderOffset != ragdoll.localPosition)
 			{
-				Vector3 vector = ragdoll.localPosition - colliderOffset;
-				base.transform.position += base.transform.TransformDirection(vector);
-				Animator.transform.localPosition -= vector;
-				EffectAnimator.transform.localPosition -= vector;
+				Vector3 offsetChange = ragdoll.localPosition - colliderOffset;
+				base.transform.position += base.transform.TransformDirection(offsetChange);
+				Animator.transform.localPosition -= offsetChange;
+				EffectAnimator.transform.localPosition -= offsetChange;
 			}
 			colliderOffset = ragdoll.localPosition;
 			ragdoll.gameObject.SetActive(false);
