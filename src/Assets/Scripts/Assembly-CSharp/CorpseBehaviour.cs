@@ -220,8 +220,7 @@ public class CorpseBehaviour : BaseAnimationController
 		{
 			return;
 		}
-		int num = collision.GetContacts(Contacts);
-		if (num == 0)
+		if (collision.GetContacts(Contacts) == 0)
 		{
 			return;
 		}
@@ -246,8 +245,7 @@ public class CorpseBehaviour : BaseAnimationController
 		aliveCorpses.Enqueue(this);
 		if (aliveCorpses.Count > 20)
 		{
-			CorpseBehaviour corpseBehaviour = aliveCorpses.Dequeue();
-			corpseBehaviour.Dissolve();
+			aliveCorpses.Dequeue().Dissolve();
 		}
 	}
 
