@@ -139,11 +139,11 @@ public sealed class SpitBehaviour : BaseComponent, ICollision2D
 	private void ExplodeOnRebound(ContactPoint2D contact)
 	{
 		Vector2 normal = contact.normal;
-		float num = Vector2.Angle(normal, Vector2.right) * Mathf.Sign(Vector3.Cross(normal, Vector3.right).z);
-		bool flag = normal == Vector2.left || normal == Vector2.right;
-		bool flag2 = MathHelper.AlmostEquals(num, 90f, 0.001f) || MathHelper.AlmostEquals(num, 135f, 0.001f) || MathHelper.AlmostEquals(num, 45f, 0.001f);
-		bool flag3 = MathHelper.AlmostEquals(num, -90f, 0.001f) || MathHelper.AlmostEquals(num, -135f, 0.001f) || MathHelper.AlmostEquals(num, -45f, 0.001f);
-		if (flag)
+		float angle = Vector2.Angle(normal, Vector2.right) * Mathf.Sign(Vector3.Cross(normal, Vector3.right).z);
+		bool isWall = normal == Vector2.left || normal == Vector2.right;
+		bool isCeiling = MathHelper.AlmostEquals(angle, 90f, 0.001f) || MathHelper.AlmostEquals(angle, 135f, 0.001f) || MathHelper.AlmostEquals(angle, 45f, 0.001f);
+		bool isGround = MathHelper.AlmostEquals(angle, -90f, 0.001f) || MathHelper.AlmostEquals(angle, -135f, 0.001f) || MathHelper.AlmostEquals(angle, -45f, 0.001f);
+		if (isWall)
 		{
 			if ((this.reboundOn & SpitBehaviour.ReboundType.Wall) == SpitBehaviour.ReboundType.Wall)
 			{
@@ -151,7 +151,7 @@ public sealed class SpitBehaviour : BaseComponent, ICollision2D
 				return;
 			}
 		}
-		else if (flag2)
+		else if (isCeiling)
 		{
 			if ((this.reboundOn & SpitBehaviour.ReboundType.Ceiling) == SpitBehaviour.ReboundType.Ceiling)
 			{
@@ -159,7 +159,7 @@ public sealed class SpitBehaviour : BaseComponent, ICollision2D
 				return;
 			}
 		}
-		else if (flag3 && (this.reboundOn & SpitBehaviour.ReboundType.Ground) == SpitBehaviour.ReboundType.Ground)
+		else if (isGround && (this.reboundOn & SpitBehaviour.ReboundType.Ground) == SpitBehaviour.ReboundType.Ground)
 		{
 			this.CheckRebound(contact);
 			return;
