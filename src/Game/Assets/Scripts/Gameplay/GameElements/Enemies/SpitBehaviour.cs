@@ -141,8 +141,8 @@ public sealed class SpitBehaviour : BaseComponent, ICollision2D
 		Vector2 normal = contact.normal;
 		float angle = Vector2.Angle(normal, Vector2.right) * Mathf.Sign(Vector3.Cross(normal, Vector3.right).z);
 		bool isWall = normal == Vector2.left || normal == Vector2.right;
-		bool isCeiling = MathHelper.AlmostEquals(angle, 90f, 0.001f) || MathHelper.AlmostEquals(angle, 135f, 0.001f) || MathHelper.AlmostEquals(angle, 45f, 0.001f);
-		bool isGround = MathHelper.AlmostEquals(angle, -90f, 0.001f) || MathHelper.AlmostEquals(angle, -135f, 0.001f) || MathHelper.AlmostEquals(angle, -45f, 0.001f);
+		bool isCeiling = MathHelper.AlmostEquals(angle, 90f, Espilon) || MathHelper.AlmostEquals(angle, 135f, Espilon) || MathHelper.AlmostEquals(angle, 45f, Espilon);
+		bool isGround = MathHelper.AlmostEquals(angle, -90f, Espilon) || MathHelper.AlmostEquals(angle, -135f, Espilon) || MathHelper.AlmostEquals(angle, -45f, Espilon);
 		if (isWall)
 		{
 			if ((this.reboundOn & SpitBehaviour.ReboundType.Wall) == SpitBehaviour.ReboundType.Wall)
