@@ -294,9 +294,9 @@ public sealed class BlockerAnimationController : CharacterAnimationController<Bl
     {
         if (param != null)
         {
-            DamageType value = param.GetValue<DamageType>("DamageType");
-            Transform value2 = param.GetValue<Transform>("Attacker");
-            base.PlayDeath(CorpseType.Zombie, value2, this.Behaviour.Character, value);
+            DamageType damageType = param.GetValue<DamageType>("DamageType");
+            Transform attacker = param.GetValue<Transform>("Attacker");
+            base.PlayDeath(CorpseType.Zombie, attacker, this.Behaviour.Character, damageType);
         }
         ComponentSingleton<GamePoolManager>.Instance.Despawn(base.transform);
     }
