@@ -128,11 +128,11 @@ public partial class TankMutation : CharacterMutation
 
 	public override bool CanUse(CharacterBehaviour behaviour)
 	{
-		float num = behaviour.Capsule.size.y * HeightScale;
-		float num2 = behaviour.Capsule.size.x * WidthScale;
+		float height = behaviour.Capsule.size.y * HeightScale;
+		float width = behaviour.Capsule.size.x * WidthScale;
 		Bounds bounds = default(Bounds);
-		bounds.center = behaviour.transform.position + new Vector3(0f, num / 2f + 0.5f);
-		bounds.size = new Vector2(num2 * 2f, num - 1f - BreakerMargin);
+		bounds.center = behaviour.transform.position + new Vector3(0f, height / 2f + 0.5f);
+		bounds.size = new Vector2(width * 2f, height - 1f - BreakerMargin);
 		Bounds bounds2 = bounds;
 		GrowCheckTiles.Clear();
 		BoxDetection.GetTiles(bounds2, GrowCheckTiles);
@@ -221,24 +221,24 @@ public partial class TankMutation : CharacterMutation
 
 	private Trigger ConfigureTransformBreaker(TankBehaviour tankBehaviour, float tankWidth, float tankHeight)
 	{
-		Trigger component = ComponentSingleton<GamePoolManager>.Instance.Spawn(BreakPrefab, tankBehaviour.transform).GetComponent<Trigger>();
-		BoxDetection boxDetection = component.Detection as BoxDetection;
+		Trigger breaker = ComponentSingleton<GamePoolManager>.Instance.Spawn(BreakPrefab, tankBehaviour.transform).GetComponent<Trigger>();
+		BoxDetection boxDetection = breaker.Detection as BoxDetection;
 		boxDetection.transform.localPosition = new Vector3(0f, tankHeight / 2f + 0.1f);
 		boxDetection.Size = new Vector2(tankWidth, tankHeight - BreakerMargin);
-		component.transform.parent = null;
-		return component;
+		breaker.transform.parent = null;
+		return breaker;
 	}
 
 	private Trigger ConfigureTransformRepulse(TankBehaviour tankBehaviour)
 	{
-		Trigger component = ComponentSingleton<GamePoolManager>.Instance.Spawn(RepulsePrefab, tankBehaviour.transform).GetComponent<Trigger>();
-		(component.Detection as SphereDetection).Radius = RepulseRadius;
-		ExplosionEffect obj = component.Effects[0] as ExplosionEffect;
-		obj.Force = RepulseForce;
-		obj.ApplyDamageOn = ApplyDamageOn;
-		obj.ApplyForceOn = ApplyForceOn;
-		component.transform.parent = null;
-		return component;
+		Trigger repulse = ComponentSingleton<GamePoolManager>.Instance.Spawn(RepulsePrefab, tankBehaviour.transform).GetComponent<Trigger>();
+		(repulse.Detection as SphereDetection).Radius = RepulseRadius;
+		ExplosionEffect explosion = repulse.Effects[0] as ExplosionEffect;
+		explosion.Force = RepulseForce;
+		explosion.ApplyDamageOn = ApplyDamageOn;
+		explosion.ApplyForceOn = ApplyForceOn;
+		repulse.transform.parent = null;
+		return repulse;
 	}
 
 	private void ConfigureSize(TankBehaviour tankBehaviour, float tankWidth, float tankHeight)
@@ -250,36 +250,36 @@ public partial class TankMutation : CharacterMutation
 	{
 		tankBehaviour.Climber.CanClimb = false;
 		tankBehaviour.Climber.CanStepOver = true;
-		BoxDetection boxDetection = tankBehaviour.Climber.TopTrigger.Detection as BoxDetection;
-		BoxDetection boxDetection2 = tankBehaviour.Climber.HeadTrigger.Detection as BoxDetection;
-		BoxDetection boxDetection3 = tankBehaviour.Climber.HipTrigger.Detection as BoxDetection;
-		BoxDetection boxDetection4 = tankBehaviour.Climber.FootTrigger.Detection as BoxDetection;
-		boxDetection.Size = new Vector2(tankWidth - BreakerMargin, 0.6f);
-		boxDetection.Origin.MoveLocalY(1f);
-		float num = tankWidth * 0.5f;
-		boxDetection2.Size = new Vector2(boxDetection2.Size.x / 2f, 0.6f);
-		boxDetection2.Origin.localPosition = new Vector2(num + boxDetection2.Size.x / 2f, 2.5f);
-		boxDetection3.Size = new Vector2(boxDetection3.Size.x, 1.2f);
-		boxDetection3.Origin.localPosition = new Vector2(num + boxDetection3.Size.x / 2f, 1f);
-		boxDetection4.Origin.SetLocalX(num + boxDetection2.Size.x / 2f);
+		BoxDetection topDetection = tankBehaviour.Climber.TopTrigger.Detection as BoxDetection;
+		BoxDetection headDetection = tankBehaviour.Climber.HeadTrigger.Detection as BoxDetection;
+		BoxDetection hipDetection = tankBehaviour.Climber.HipTrigger.Detection as BoxDetection;
+		BoxDetection footDetection = tankBehaviour.Climber.FootTrigger.Detection as BoxDetection;
+		topDetection.Size = new Vector2(tankWidth - BreakerMargin, 0.6f);
+		topDetection.Origin.MoveLocalY(1f);
+		float halfWidth = tankWidth * 0.5f;
+		headDetection.Size = new Vector2(headDetection.Size.x / 2f, 0.6f);
+		headDetection.Origin.localPosition = new Vector2(halfWidth + headDetection.Size.x / 2f, 2.5f);
+		hipDetection.Size = new Vector2(hipDetection.Size.x, 1.2f);
+		hipDetection.Origin.localPosition = new Vector2(halfWidth + hipDetection.Size.x / 2f, 1f);
+		footDetection.Origin.SetLocalX(halfWidth + headDetection.Size.x / 2f);
 	}
 
 	private void ConfigureDecorBreaker(TankBehaviour tankBehaviour)
 	{
-		Trigger component = ComponentSingleton<GamePoolManager>.Instance.Spawn(DecorBreaker, tankBehaviour.transform).GetComponent<Trigger>();
-		BoxDetection boxDetection = component.Detection as BoxDetection;
+		Trigger decorBreaker = ComponentSingleton<GamePoolManager>.Instance.Spawn(DecorBreaker, tankBehaviour.transform).GetComponent<Trigger>();
+		BoxDetection boxDetection = decorBreaker.Detection as BoxDetection;
 		boxDetection.Size = BreakerSize;
 		boxDetection.transform.localPosition = BreakerPosition;
-		tankBehaviour.AttackTrigger = component;
+		tankBehaviour.AttackTrigger = decorBreaker;
 	}
 
 	public GameObject SpawnDashBreaker(TankBehaviour tankBehaviour, Vector2 size, Vector2 offset)
 	{
-		GameObject gameObject = ComponentSingleton<GamePoolManager>.Instance.Spawn(DashBreaker, tankBehaviour.transform).gameObject;
-		gameObject.GetComponent<BoxDetection>().transform.localPosition = offset;
-		BoxDetection component = gameObject.GetComponent<BoxDetection>();
+		GameObject dashBreaker = ComponentSingleton<GamePoolManager>.Instance.Spawn(DashBreaker, tankBehaviour.transform).gameObject;
+		dashBreaker.GetComponent<BoxDetection>().transform.localPosition = offset;
+		BoxDetection component = dashBreaker.GetComponent<BoxDetection>();
 		component.Size = size;
-		return gameObject;
+		return dashBreaker;
 	}
 
 	public override void CancelMutation(Character character)
