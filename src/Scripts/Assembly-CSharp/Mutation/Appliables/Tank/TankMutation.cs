@@ -133,9 +133,8 @@ public partial class TankMutation : CharacterMutation
 		Bounds bounds = default(Bounds);
 		bounds.center = behaviour.transform.position + new Vector3(0f, height / 2f + 0.5f);
 		bounds.size = new Vector2(width * 2f, height - 1f - BreakerMargin);
-		Bounds bounds2 = bounds;
 		GrowCheckTiles.Clear();
-		BoxDetection.GetTiles(bounds2, GrowCheckTiles);
+		BoxDetection.GetTiles(bounds, GrowCheckTiles);
 		for (int i = 0; i < GrowCheckTiles.Count; i++)
 		{
 			if (GrowCheckTiles[i].Data.GetUserFlag(Tile.UserFlag.Indestructible))
@@ -277,8 +276,7 @@ public partial class TankMutation : CharacterMutation
 	{
 		GameObject dashBreaker = ComponentSingleton<GamePoolManager>.Instance.Spawn(DashBreaker, tankBehaviour.transform).gameObject;
 		dashBreaker.GetComponent<BoxDetection>().transform.localPosition = offset;
-		BoxDetection component = dashBreaker.GetComponent<BoxDetection>();
-		component.Size = size;
+		dashBreaker.GetComponent<BoxDetection>().Size = size;
 		return dashBreaker;
 	}
 
