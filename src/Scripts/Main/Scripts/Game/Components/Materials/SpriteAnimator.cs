@@ -132,16 +132,16 @@ public class SpriteAnimator : BaseComponent
 		animator.AnimationPlayed += AnimationPlayed;
 	}
 
-	private void AnimationCompleted(tk2dSpriteAnimator tk2DSpriteAnimator, tk2dSpriteAnimationClip tk2DSpriteAnimationClip)
+	private void AnimationCompleted(tk2dSpriteAnimator spriteAnimator, tk2dSpriteAnimationClip clip)
 	{
 		if (disableOnComplete)
 		{
 			Renderer.enabled = false;
 		}
-		AnimationPlayed(tk2DSpriteAnimator, tk2DSpriteAnimationClip);
+		AnimationPlayed(spriteAnimator, clip);
 	}
 
-	private void AnimationPlayed(tk2dSpriteAnimator tk2DSpriteAnimator, tk2dSpriteAnimationClip tk2DSpriteAnimationClip)
+	private void AnimationPlayed(tk2dSpriteAnimator spriteAnimator, tk2dSpriteAnimationClip clip)
 	{
 		for (int i = attachedEffects.Count - 1; i >= 0; i--)
 		{
@@ -177,9 +177,9 @@ public class SpriteAnimator : BaseComponent
 		{
 			defaultAttachPoints = new Dictionary<string, Transform>();
 			Transform[] array = AttachPoint.attachPoints;
-			foreach (Transform transform in array)
+			foreach (Transform point in array)
 			{
-				defaultAttachPoints.Add(transform.name, transform);
+				defaultAttachPoints.Add(point.name, point);
 			}
 		}
 		if (createEventHandler)
@@ -439,22 +439,22 @@ public class SpriteAnimator : BaseComponent
 
 	public string GetRandomAnimationName(string[] animNames)
 	{
-		string text = animNames.GetRandom();
-		if (!AnimationExists(text))
+		string animName = animNames.GetRandom();
+		if (!AnimationExists(animName))
 		{
-			text = animNames.GetFirst();
+			animName = animNames.GetFirst();
 		}
-		return text;
+		return animName;
 	}
 
 	public tk2dSpriteAnimationClip GetRandomAnimationClip(string[] animNames)
 	{
-		string text = animNames.GetRandom();
-		if (!AnimationExists(text))
+		string animName = animNames.GetRandom();
+		if (!AnimationExists(animName))
 		{
-			text = animNames.GetFirst();
+			animName = animNames.GetFirst();
 		}
-		return animator.GetClipByName(text);
+		return animator.GetClipByName(animName);
 	}
 
 	public tk2dSpriteAnimationClip GetRandomAnimationClip(AnimationSettings animSettings)
@@ -463,45 +463,45 @@ public class SpriteAnimator : BaseComponent
 		{
 			return null;
 		}
-		string text = animSettings.Clips.GetRandom();
-		if (!AnimationExists(text))
+		string animName = animSettings.Clips.GetRandom();
+		if (!AnimationExists(animName))
 		{
-			text = animSettings.Clips.GetFirst();
+			animName = animSettings.Clips.GetFirst();
 		}
-		return animator.GetClipByName(text);
+		return animator.GetClipByName(animName);
 	}
 
 	public string GetRandomAnimationName(string[] animNames, out int index)
 	{
-		string text = animNames.GetRandom(out index);
-		if (!AnimationExists(text))
+		string animName = animNames.GetRandom(out index);
+		if (!AnimationExists(animName))
 		{
-			text = animNames.GetFirst();
+			animName = animNames.GetFirst();
 			index = 0;
 		}
-		return text;
+		return animName;
 	}
 
 	public tk2dSpriteAnimationClip GetRandomAnimationClip(string[] animNames, out int index)
 	{
-		string text = animNames.GetRandom(out index);
-		if (!AnimationExists(text))
+		string animName = animNames.GetRandom(out index);
+		if (!AnimationExists(animName))
 		{
-			text = animNames.GetFirst();
+			animName = animNames.GetFirst();
 			index = 0;
 		}
-		return animator.GetClipByName(text);
+		return animator.GetClipByName(animName);
 	}
 
 	public tk2dSpriteAnimationClip GetRandomAnimationClip(AnimationSettings animSettings, out int index)
 	{
-		string text = animSettings.Clips.GetRandom(out index);
-		if (!AnimationExists(text))
+		string animName = animSettings.Clips.GetRandom(out index);
+		if (!AnimationExists(animName))
 		{
-			text = animSettings.Clips.GetFirst();
+			animName = animSettings.Clips.GetFirst();
 			index = 0;
 		}
-		return animator.GetClipByName(text);
+		return animator.GetClipByName(animName);
 	}
 
 	public string GetAnimationNameAt(string[] animNames, int index)
@@ -556,7 +556,7 @@ public class SpriteAnimator : BaseComponent
 				Debug.LogErrorFormat("Clip {0} @ frame {1} in {3} does not contains attach point {2}.", CurrentClip.name, CurrentFrame, attachedEffect.Name, Library.name);
 				continue;
 			}
-			Transform transform = defaultAttachPoints[attachedEffect.Name];
+			Transform point = defaultAttachPoints[attachedEffect.Name];
 			if (attachedEffect.AttachToPoint && attachedEffects.Count > 0)
 			{
 				switch (attachedEffect.AttachIfUsed)
@@ -564,36 +564,36 @@ public class SpriteAnimator : BaseComponent
 				case tk2dSpriteAnimationFrame.AttachedEffect.AttachSetting.DoNothing:
 					continue;
 				case tk2dSpriteAnimationFrame.AttachedEffect.AttachSetting.Add:
-					PlayEffect(attachedEffect, transform);
+					PlayEffect(attachedEffect, point);
 					continue;
 				case tk2dSpriteAnimationFrame.AttachedEffect.AttachSetting.Replace:
 					StopAttachedEffects();
-					PlayEffect(attachedEffect, transform);
+					PlayEffect(attachedEffect, point);
 					continue;
 				default:
 					continue;
 				}
 			}
-			PlayEffect(attachedEffect, transform);
+			PlayEffect(attachedEffect, point);
 		}
 	}
 
 	private void PlayEffect(tk2dSpriteAnimationFrame.AttachedEffect attachedEffect, Transform point)
 	{
 		VisualEffect effect = (VisualEffect)(attachedEffect.RandomEffect ? attachedEffect.RandomVisualEffects.GetRandom() : attachedEffect.VisualEffect);
-		Transform transform = null;
+		Transform effectTransform = null;
 		if (effect != null)
 		{
-			transform = ComponentSingleton<EffectManager>.Instance.PlayEffect(effect, null, point.position, point.rotation, true, Renderer.sortingLayerID, Renderer.sortingOrder);
+			effectTransform = ComponentSingleton<EffectManager>.Instance.PlayEffect(effect, null, point.position, point.rotation, true, Renderer.sortingLayerID, Renderer.sortingOrder);
 			if (attachedEffect.AttachToPoint)
 			{
-				transform.Follow(point);
+				effectTransform.Follow(point);
 			}
 		}
-		VisualEffectController component;
-		if (transform != null && transform.GetComponent<VisualEffectController>(out component))
+		VisualEffectController controller;
+		if (effectTransform != null && effectTransform.GetComponent<VisualEffectController>(out controller))
 		{
-			attachedEffects.Add(component);
+			attachedEffects.Add(controller);
 		}
 	}
 
