@@ -176,8 +176,7 @@ public class SpriteAnimator : BaseComponent
 		if (AttachPoint != null)
 		{
 			defaultAttachPoints = new Dictionary<string, Transform>();
-			Transform[] array = AttachPoint.attachPoints;
-			foreach (Transform point in array)
+			foreach (Transform point in AttachPoint.attachPoints)
 			{
 				defaultAttachPoints.Add(point.name, point);
 			}
@@ -317,8 +316,7 @@ public class SpriteAnimator : BaseComponent
 			{
 				Animator.Library = anim.Library;
 			}
-			tk2dSpriteAnimationClip randomAnimationClip = GetRandomAnimationClip(anim.Clips);
-			ForcePlayFromFrame(randomAnimationClip, frame);
+			ForcePlayFromFrame(GetRandomAnimationClip(anim.Clips), frame);
 		}
 	}
 
@@ -343,8 +341,7 @@ public class SpriteAnimator : BaseComponent
 			{
 				Animator.Library = anim.Library;
 			}
-			tk2dSpriteAnimationClip randomAnimationClip = GetRandomAnimationClip(anim.Clips);
-			ForcePlay(randomAnimationClip, blockOtherAnimations, startRandom);
+			ForcePlay(GetRandomAnimationClip(anim.Clips), blockOtherAnimations, startRandom);
 		}
 	}
 
