@@ -64,10 +64,9 @@ namespace SOLVAZO.LevelEditor
 			group.blocksRaycasts = visible;
 			group.interactable = visible;
 			group.alpha = (visible ? 1 : 0);
-			GameObject[] array = containers;
-			foreach (GameObject gameObject in array)
+			foreach (GameObject container in containers)
 			{
-				gameObject.SetActive(visible);
+				container.SetActive(visible);
 			}
 		}
 
