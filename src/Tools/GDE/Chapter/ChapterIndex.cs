@@ -29,10 +29,10 @@ public class ChapterIndex : FileIndex<Chapter, ChapterMetadata>
 		Chapter chapter = (FilesById.ContainsKey(chapterId) ? FilesById[chapterId] : null);
 		if (fromDisk && chapter != null)
 		{
-			Chapter chapter2 = Serializer.DeserializeObjectFromFile<Chapter>(chapter.Path, null, UseBinary);
-			chapter2.Path = chapter.Path;
-			chapter2.Name = chapter.Name;
-			return chapter2;
+			Chapter loadedChapter = Serializer.DeserializeObjectFromFile<Chapter>(chapter.Path, null, UseBinary);
+			loadedChapter.Path = chapter.Path;
+			loadedChapter.Name = chapter.Name;
+			return loadedChapter;
 		}
 		return chapter;
 	}
@@ -46,10 +46,10 @@ public class ChapterIndex : FileIndex<Chapter, ChapterMetadata>
 			{
 				if (fromDisk)
 				{
-					Chapter chapter2 = Serializer.DeserializeObjectFromFile<Chapter>(chapter.Path, null, UseBinary);
-					chapter2.Path = chapter.Path;
-					chapter2.Name = chapter.Name;
-					return chapter2;
+					Chapter loadedChapter = Serializer.DeserializeObjectFromFile<Chapter>(chapter.Path, null, UseBinary);
+					loadedChapter.Path = chapter.Path;
+					loadedChapter.Name = chapter.Name;
+					return loadedChapter;
 				}
 				return chapter;
 			}
@@ -62,8 +62,8 @@ public class ChapterIndex : FileIndex<Chapter, ChapterMetadata>
 		FileHelper.CreateDirectoryIfNotExist(FilesPath);
 		string chapterFile = FileHelper.GetUniqueFileName(FilesPath, chapterName + ".chp");
 		chapterName = Path.GetFileNameWithoutExtension(chapterFile);
-		string path = Path.Combine(FilesPath, chapterFile);
-		string path2 = Path.Combine(FilesPath, chapterName + ".chpm");
+		string filePath = Path.Combine(FilesPath, chapterFile);
+		string metaFilePath = Path.Combine(FilesPath, chapterName + ".chpm");
 		Chapter chapter = new Chapter();
 		chapter.Id = GetNewId();
 		chapter.Name = chapterName;
@@ -76,8 +76,8 @@ public class ChapterIndex : FileIndex<Chapter, ChapterMetadata>
 			Content = chapterName
 		};
 		ChapterMetadata obj2 = chapterMetadata;
-		Serializer.SerializeObjectToFile(path, obj, null, UseBinary, !UseBinary);
-		Serializer.SerializeObjectToFile(path2, obj2, null, UseBinary, !UseBinary);
+		Serializer.SerializeObjectToFile(filePath, obj, null, UseBinary, !UseBinary);
+		Serializer.SerializeObjectToFile(metaFilePath, obj2, null, UseBinary, !UseBinary);
 		Refresh();
 		return obj;
 	}
@@ -85,14 +85,14 @@ public class ChapterIndex : FileIndex<Chapter, ChapterMetadata>
 	public void SaveChapter(Chapter chapter)
 	{
 		FileHelper.CreateDirectoryIfNotExist(FilesPath);
-		string path = Path.Combine(FilesPath, chapter.Name + ".chp");
-		string path2 = Path.Combine(FilesPath, chapter.Name + ".chpm");
+		string filePath = Path.Combine(FilesPath, chapter.Name + ".chp");
+		string metaFilePath = Path.Combine(FilesPath, chapter.Name + ".chpm");
 		ChapterMetadata chapterMetadata = new ChapterMetadata();
 		chapterMetadata.Id = chapter.Id;
 		chapterMetadata.Title = chapter.Title;
 		ChapterMetadata obj = chapterMetadata;
-		Serializer.SerializeObjectToFile(path, chapter, null, UseBinary, !UseBinary);
-		Serializer.SerializeObjectToFile(path2, obj, null, UseBinary, !UseBinary);
+		Serializer.SerializeObjectToFile(filePath, chapter, null, UseBinary, !UseBinary);
+		Serializer.SerializeObjectToFile(metaFilePath, obj, null, UseBinary, !UseBinary);
 		Refresh();
 	}
 
@@ -103,19 +103,19 @@ public class ChapterIndex : FileIndex<Chapter, ChapterMetadata>
 		{
 			return false;
 		}
-		string text = Path.Combine(FilesPath, newName + ".chp");
-		if (FileHelper.IsPathValid(text))
+		string newFilePath = Path.Combine(FilesPath, newName + ".chp");
+		if (FileHelper.IsPathValid(newFilePath))
 		{
-			string path = Path.Combine(FilesPath, newName + ".chpm");
-			string path2 = Path.Combine(FilesPath, newName + ".png");
-			string text2 = Path.Combine(FilesPath, chapter.Name + ".chp");
-			string path3 = Path.Combine(FilesPath, chapter.Name + ".chpm");
-			string path4 = Path.Combine(FilesPath, chapter.Name + ".png");
-			File.Move(text2, text);
-			File.Move(path3, path);
-			if (File.Exists(path4))
+			string newMetaFilePath = Path.Combine(FilesPath, newName + ".chpm");
+			string newImagePath = Path.Combine(FilesPath, newName + ".png");
+			string oldFilePath = Path.Combine(FilesPath, chapter.Name + ".chp");
+			string oldMetaFilePath = Path.Combine(FilesPath, chapter.Name + ".chpm");
+			string oldImagePath = Path.Combine(FilesPath, chapter.Name + ".png");
+			File.Move(oldFilePath, newFilePath);
+			File.Move(oldMetaFilePath, newMetaFilePath);
+			if (File.Exists(oldImagePath))
 			{
-				File.Move(path4, path2);
+				File.Move(oldImagePath, newImagePath);
 			}
 			chapter.Name = newName;
 			Refresh();
@@ -128,24 +128,24 @@ public class ChapterIndex : FileIndex<Chapter, ChapterMetadata>
 	{
 		Files.Remove(chapter);
 		FileHelper.CreateDirectoryIfNotExist(FilesPath);
-		string path = Path.Combine(FilesPath, chapter.Name + ".chp");
-		string path2 = Path.Combine(FilesPath, chapter.Name + ".chpm");
-		string path3 = Path.Combine(FilesPath, chapter.Name + ".png");
-		File.Delete(path);
-		File.Delete(path2);
-		if (File.Exists(path3))
+		string filePath = Path.Combine(FilesPath, chapter.Name + ".chp");
+		string metaFilePath = Path.Combine(FilesPath, chapter.Name + ".chpm");
+		string imagePath = Path.Combine(FilesPath, chapter.Name + ".png");
+		File.Delete(filePath);
+		File.Delete(metaFilePath);
+		if (File.Exists(imagePath))
 		{
-			File.Delete(path3);
+			File.Delete(imagePath);
 		}
 		Refresh();
 	}
 
 	public Chapter GetNextChapter(Chapter chapter)
 	{
-		int num = Files.IndexOf(chapter) + 1;
-		if (Files.IsIndexValid(num))
+		int nextIndex = Files.IndexOf(chapter) + 1;
+		if (Files.IsIndexValid(nextIndex))
 		{
-			return Files[num];
+			return Files[nextIndex];
 		}
 		return null;
 	}
