@@ -19,9 +19,8 @@ public class ChapterIndex : FileIndex<Chapter, ChapterMetadata>
 		chapterIndex.MetadataExtension = ".chpm";
 		chapterIndex.FilesPath = LevelManager.GetChaptersPath(mode);
 		chapterIndex.UseBinary = mode != LevelManager.SourceMode.EditorCustomLevels;
-		ChapterIndex chapterIndex2 = chapterIndex;
-		chapterIndex2.Refresh();
-		return chapterIndex2;
+		chapterIndex.Refresh();
+		return chapterIndex;
 	}
 
 	public Chapter GetChapterById(ulong chapterId, bool fromDisk)
@@ -67,19 +66,17 @@ public class ChapterIndex : FileIndex<Chapter, ChapterMetadata>
 		Chapter chapter = new Chapter();
 		chapter.Id = GetNewId();
 		chapter.Name = chapterName;
-		Chapter obj = chapter;
 		ChapterMetadata chapterMetadata = new ChapterMetadata();
-		chapterMetadata.Id = obj.Id;
+		chapterMetadata.Id = chapter.Id;
 		chapterMetadata.Title = new LocalizableString
 		{
 			Localize = false,
 			Content = chapterName
 		};
-		ChapterMetadata obj2 = chapterMetadata;
-		Serializer.SerializeObjectToFile(filePath, obj, null, UseBinary, !UseBinary);
-		Serializer.SerializeObjectToFile(metaFilePath, obj2, null, UseBinary, !UseBinary);
+		Serializer.SerializeObjectToFile(filePath, chapter, null, UseBinary, !UseBinary);
+		Serializer.SerializeObjectToFile(metaFilePath, chapterMetadata, null, UseBinary, !UseBinary);
 		Refresh();
-		return obj;
+		return chapter;
 	}
 
 	public void SaveChapter(Chapter chapter)
@@ -90,9 +87,8 @@ public class ChapterIndex : FileIndex<Chapter, ChapterMetadata>
 		ChapterMetadata chapterMetadata = new ChapterMetadata();
 		chapterMetadata.Id = chapter.Id;
 		chapterMetadata.Title = chapter.Title;
-		ChapterMetadata obj = chapterMetadata;
 		Serializer.SerializeObjectToFile(filePath, chapter, null, UseBinary, !UseBinary);
-		Serializer.SerializeObjectToFile(metaFilePath, obj, null, UseBinary, !UseBinary);
+		Serializer.SerializeObjectToFile(metaFilePath, chapterMetadata, null, UseBinary, !UseBinary);
 		Refresh();
 	}
 
