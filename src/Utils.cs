@@ -90,15 +90,15 @@ public static class Utils
 	
 	static void InitializeIEnumerableMembers<T>(object obj, HashSet<MemberInfo> members, Action<T> initCallback) where T : class
 	{
-		foreach (var item in members)
+		foreach (var member in members)
 		{
-			var value = ReflectionHelper.GetMemberValue(item, obj) as IEnumerable;
+			var value = ReflectionHelper.GetMemberValue(member, obj) as IEnumerable;
 			if (value == null) continue;
-			foreach (var item2 in value)
+			foreach (var element in value)
 			{
-				var item2Converted = item2 as T;
-				if (item2Converted != null)
-					initCallback(item2Converted);
+				var convertedElement = element as T;
+				if (convertedElement != null)
+					initCallback(convertedElement);
 			}
 		}
 	}
@@ -142,8 +142,8 @@ public static class Utils
 						if (item.IsGenericType &&
 							item.GetGenericTypeDefinition() == typeof(IEnumerable<>))
 						{
-							var results = item.GetGenericArguments();
-							if (typeof(T).IsAssignableFrom(results[0]))
+							var genericArguments = item.GetGenericArguments();
+							if (typeof(T).IsAssignableFrom(genericArguments[0]))
 							{
 								result.Add(member);
 							}
@@ -187,8 +187,8 @@ public static class Utils
 					break;
 				case MemberType.Properties:
 					{
-						var fields = type.GetProperties(flags);
-						FilterMemberInfos<T>(type, filterMode, fields, ref cache);
+						var properties = type.GetProperties(flags);
+						FilterMemberInfos<T>(type, filterMode, properties, ref cache);
 					}
 					break;
 			}
@@ -255,19 +255,19 @@ public static class Utils
 		}
 
 		var types = assembly.GetTypes().Where(t => t.IsClass && interf.IsAssignableFrom(t));
-		HashSet<Type> list = new HashSet<Type>(); // Removes possible duplicates.
+		HashSet<Type> result = new HashSet<Type>(); // Removes possible duplicates.
 		foreach (var item in types)
 		{
 			if (!ignoreGeneric && item.IsGenericType)
 			{
-				list.Add(item);
+				result.Add(item);
 			}
-			foreach (var item2 in GetSubclassOf(item, true, ignoreGeneric))
+			foreach (var subclass in GetSubclassOf(item, true, ignoreGeneric))
 			{
-				list.Add(item2);
+				result.Add(subclass);
 			}
 		}
-		return list;
+		return result;
 	}
 
 	public static IEnumerable<Type> GetSubclassOf<T>(bool inheritOnly = true, bool ignoreGeneric = true)
