@@ -171,9 +171,9 @@ public class Moveable : BaseComponent, ICollision2D
         return;
       if (this.CanExecute)
       {
-        bool flag = this.orientation != value;
+        bool changed = this.orientation != value;
         this.bodyTransform.forward = this.orientation = value;
-        if (!flag)
+        if (!changed)
           return;
         this.events.OnDirectionChange.Invoke();
       }
@@ -364,14 +364,14 @@ public class Moveable : BaseComponent, ICollision2D
     this.wasGrounded = this.IsGrounded;
     this.ignoreGroundTimer.Update();
     this.UpdateIsStuck();
-    bool flag = false;
+    bool moved = false;
     switch (this.moveState)
     {
       case MoveState.Moving:
         if (this.isGrounded)
         {
           this.body.MovePosition(this.body.position + this.direction * this.currentSpeedValue * Time.fixedDeltaTime);
-          flag = true;
+          moved = true;
           break;
         }
         break;
@@ -388,7 +388,7 @@ public class Moveable : BaseComponent, ICollision2D
         }
         break;
     }
-    if (flag)
+    if (moved)
       this.body.velocity = (this.Position - this.previousPosition) / Time.fixedDeltaTime;
     this.previousPosition = this.Position;
   }
@@ -412,9 +412,9 @@ public class Moveable : BaseComponent, ICollision2D
     if ((double) Math.Abs(this.Position.x - this.previousPosition.x) >= 0.007500000356692076)
     {
       Vector2 origin = (Vector2) this.bodyTransform.position + Vector2.up * this.SlopeDetectOffset;
-      Vector2 direction = this.direction * this.SlopeDetectOffset;
-      Vector2 vector2 = direction * 0.75f;
-      DetectionHelper.DetectSlopes(this.bodyTransform.forward, origin, this.currentSpeed, direction, vector2, this.GroundLayers, this.capsule, ref this.direction);
+      Vector2 frontOffset = this.direction * this.SlopeDetectOffset;
+      Vector2 backOffset = frontOffset * 0.75f;
+      DetectionHelper.DetectSlopes(this.bodyTransform.forward, origin, this.currentSpeed, frontOffset, backOffset, this.GroundLayers, this.capsule, ref this.direction);
       if (this.lastDirection != this.direction)
       {
         this.ResetVelocity();
@@ -462,13 +462,13 @@ public class Moveable : BaseComponent, ICollision2D
         }
         else if (isGrounded && !this.isGrounded && this.State == MoveableState.Jumping)
         {
-          Collider2D collider2D = Moveable.CheckGround[0];
-          if ((UnityEngine.Object) collider2D == (UnityEngine.Object) null)
+          Collider2D ground = Moveable.CheckGround[0];
+          if ((UnityEngine.Object) ground == (UnityEngine.Object) null)
           {
             this.isGrounded = false;
             return;
           }
-          this.groundBounds = collider2D.bounds;
+          this.groundBounds = ground.bounds;
           if ((double) this.Body.velocity.sqrMagnitude > 0.0 && (double) this.groundBounds.max.y + 0.100000001490116 > (double) this.bodyTransform.position.y)
             isGrounded = false;
         }
@@ -555,8 +555,8 @@ public class Moveable : BaseComponent, ICollision2D
   public void SetSpeed(MoveSpeed moveSpeed, bool forceSpeed = false)
   {
     this.enabled = true;
-    bool flag = this.IsGrounded && this.State != MoveableState.Climbing && this.State != MoveableState.StartClimbing || this.State == MoveableState.Stepping;
-    if (flag)
+    bool onGround = this.IsGrounded && this.State != MoveableState.Climbing && this.State != MoveableState.StartClimbing || this.State == MoveableState.Stepping;
+    if (onGround)
       this.State = moveSpeed == MoveSpeed.None ? MoveableState.Stand : (this.State == MoveableState.StartClimbing ? MoveableState.JumpLedge : MoveableState.Moving);
     if (this.State == MoveableState.Stand)
       this.moveState = MoveState.None;
@@ -564,7 +564,7 @@ public class Moveable : BaseComponent, ICollision2D
       return;
     this.currentSpeedValue = this.GetSpeed(moveSpeed);
     this.currentSpeed = moveSpeed;
-    if (!flag && this.State != MoveableState.Climbing)
+    if (!onGround && this.State != MoveableState.Climbing)
       return;
     this.events.OnSpeedChange.Invoke();
   }
