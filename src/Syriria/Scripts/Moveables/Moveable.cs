@@ -275,7 +275,7 @@ public class Moveable : BaseComponent, ICollision2D
   public void DisableJump()
   {
     this.pushStartTimer.Stop();
-    this.jumpEquation = (Projectile2DEquation) null;
+    this.jumpEquation = null;
     this.jumpTiming = 0.0f;
     this.SetGravity(1);
   }
@@ -347,7 +347,7 @@ public class Moveable : BaseComponent, ICollision2D
     }
     else if (this.State == MoveableState.Jumping)
     {
-      if ((!this.pushStartTimer.Started || this.pushStartTimer.IsComplete()) && (double) this.transform.position.y < (double) this.previousPosition.y - 0.100000001490116)
+      if ((!this.pushStartTimer.Started || this.pushStartTimer.IsComplete()) && this.transform.position.y < this.previousPosition.y - 0.100000001490116)
       {
         this.State = MoveableState.JumpFalling;
         this.events.OnJumpFall.Invoke();
@@ -409,7 +409,7 @@ public class Moveable : BaseComponent, ICollision2D
     this.moveState = MoveState.Moving;
     this.SetGravity(1);
     this.direction = (Vector2) this.bodyTransform.TransformDirection(Vector3.right);
-    if ((double) Math.Abs(this.Position.x - this.previousPosition.x) >= 0.007500000356692076)
+    if (Math.Abs(this.Position.x - this.previousPosition.x) >= 0.007500000356692076)
     {
       Vector2 origin = (Vector2) this.bodyTransform.position + Vector2.up * this.SlopeDetectOffset;
       Vector2 frontOffset = this.direction * this.SlopeDetectOffset;
@@ -445,7 +445,7 @@ public class Moveable : BaseComponent, ICollision2D
     }
     else
     {
-      float radius = (float) ((double) this.capsule.size.x * 0.5);
+      float radius = (float) (this.capsule.size.x * 0.5);
       bool isGrounded = Physics2D.OverlapCircleNonAlloc((Vector2) (this.bodyTransform.position + new Vector3(0.0f, radius - this.SkinWidth, 0.0f)), radius - 0.02f, Moveable.CheckGround, (int) this.GroundLayers) >= 1;
       if (!this.ignoreGroundTimer.Started)
       {
@@ -463,13 +463,13 @@ public class Moveable : BaseComponent, ICollision2D
         else if (isGrounded && !this.isGrounded && this.State == MoveableState.Jumping)
         {
           Collider2D ground = Moveable.CheckGround[0];
-          if ((UnityEngine.Object) ground == (UnityEngine.Object) null)
+          if (ground == null)
           {
             this.isGrounded = false;
             return;
           }
           this.groundBounds = ground.bounds;
-          if ((double) this.Body.velocity.sqrMagnitude > 0.0 && (double) this.groundBounds.max.y + 0.100000001490116 > (double) this.bodyTransform.position.y)
+          if (this.Body.velocity.sqrMagnitude > 0.0 && this.groundBounds.max.y + 0.100000001490116 > this.bodyTransform.position.y)
             isGrounded = false;
         }
       }
@@ -479,7 +479,7 @@ public class Moveable : BaseComponent, ICollision2D
 
   private void HitGround(float velocity)
   {
-    if ((UnityEngine.Object) this.water != (UnityEngine.Object) null)
+    if (this.water != null)
       velocity = 0.0f;
     else if (this.jumpEquation != null)
       velocity = Math.Abs(this.jumpVelocity.y);
@@ -508,7 +508,7 @@ public class Moveable : BaseComponent, ICollision2D
 
   public void ApplyForce(Vector2 force, ForceMode2D forceMode, DamageType damageType)
   {
-    if ((double) force.magnitude < 0.100000001490116 || TagsExtentions.HasAnyTags((Component) this.body, Tag.NoForce | Tag.StaticCharacter))
+    if (force.magnitude < 0.100000001490116 || TagsExtentions.HasAnyTags(this.body, Tag.NoForce | Tag.StaticCharacter))
       return;
     this.enabled = true;
     this.Stop();
@@ -605,7 +605,7 @@ public class Moveable : BaseComponent, ICollision2D
   {
     float speed = this.GetSpeed(targetSpeed);
     this.currentSpeedValue -= decelerationFactor * Time.fixedDeltaTime;
-    if ((double) this.currentSpeedValue > (double) speed)
+    if (this.currentSpeedValue > speed)
       return;
     this.currentSpeedValue = speed;
     if (onComplete == null)
@@ -648,9 +648,9 @@ public class Moveable : BaseComponent, ICollision2D
 
   public void ExitWater()
   {
-    if ((UnityEngine.Object) this.water != (UnityEngine.Object) null)
+    if (this.water != null)
       this.water.ExitWater(this.Capsule);
-    this.water = (Water2D_Simulation) null;
+    this.water = null;
   }
 
   public void ResumeFromMovingObject()
@@ -664,12 +664,12 @@ public class Moveable : BaseComponent, ICollision2D
 
   public void LookToward(Vector3 targetPosition)
   {
-    this.Orientation = (double) this.bodyTransform.position.x < (double) targetPosition.x ? Vector3.forward : Vector3.back;
+    this.Orientation = this.bodyTransform.position.x < targetPosition.x ? Vector3.forward : Vector3.back;
   }
 
   public void LookOpposite(Vector3 targetPosition)
   {
-    this.Orientation = (double) this.bodyTransform.position.x > (double) targetPosition.x ? Vector3.forward : Vector3.back;
+    this.Orientation = this.bodyTransform.position.x > targetPosition.x ? Vector3.forward : Vector3.back;
   }
 
   public void MoveToward(Vector3 targetPosition, MoveSpeed speed = MoveSpeed.None)
@@ -743,9 +743,9 @@ public class Moveable : BaseComponent, ICollision2D
     ContactPoint2D contact = Moveable.Contacts[0];
     if (!contact.enabled)
       return;
-    if ((double) Vector2.Dot(contact.normal, Vector2.up) > 0.5)
+    if (Vector2.Dot(contact.normal, Vector2.up) > 0.5)
     {
-      if (!this.pushStartTimer.IsCompleteOrStopped() || this.State != MoveableState.Falling && this.State != MoveableState.Jumping && (this.State != MoveableState.JumpFalling && this.State != MoveableState.Pushed) && this.State != MoveableState.Climbing || this.State == MoveableState.Climbing && (double) this.direction.y > 0.0)
+      if (!this.pushStartTimer.IsCompleteOrStopped() || this.State != MoveableState.Falling && this.State != MoveableState.Jumping && (this.State != MoveableState.JumpFalling && this.State != MoveableState.Pushed) && this.State != MoveableState.Climbing || this.State == MoveableState.Climbing && this.direction.y > 0.0)
         return;
       this.HitGround(Mathf.Abs(contact.relativeVelocity.y));
     }
@@ -763,7 +763,7 @@ public class Moveable : BaseComponent, ICollision2D
 
   public bool IsStuck()
   {
-    if ((this.State == MoveableState.Moving || this.State == MoveableState.Climbing || (this.State == MoveableState.Falling || this.State == MoveableState.JumpFalling) || (this.State == MoveableState.JumpLedge || this.State == MoveableState.Pushed)) && ((double) Math.Abs(this.Position.x - this.previousPosition.x) < 0.007500000356692076 && (double) Math.Abs(this.Position.y - this.previousPosition.y) < 0.007500000356692076))
+    if ((this.State == MoveableState.Moving || this.State == MoveableState.Climbing || (this.State == MoveableState.Falling || this.State == MoveableState.JumpFalling) || (this.State == MoveableState.JumpLedge || this.State == MoveableState.Pushed)) && (Math.Abs(this.Position.x - this.previousPosition.x) < 0.007500000356692076 && Math.Abs(this.Position.y - this.previousPosition.y) < 0.007500000356692076))
       return true;
     return false;
   }
@@ -777,7 +777,7 @@ public class Moveable : BaseComponent, ICollision2D
 
   private void UpdateIsStuck()
   {
-    if ((double) Time.timeScale <= 0.0 || this.OnMovingObject || !this.IsStuck())
+    if (Time.timeScale <= 0.0 || this.OnMovingObject || !this.IsStuck())
       return;
     if (!this.stuckTimer.Started)
     {
@@ -813,7 +813,7 @@ public class Moveable : BaseComponent, ICollision2D
   {
     Moveable.ResetMoveable resetMoveable = new Moveable.ResetMoveable();
     resetMoveable.Save(this);
-    return (BaseComponent.IResetComponent<BaseComponent>) resetMoveable;
+    return resetMoveable;
   }
 
   protected class ResetMoveable : BaseComponent.ResetBaseComponent, BaseComponent.IResetComponent<Moveable>
@@ -862,7 +862,7 @@ public class Moveable : BaseComponent, ICollision2D
       component.direction = (Vector2) Vector3.zero;
       component.body.gravityScale = 0.0f;
       component.body.isKinematic = true;
-      ((Collider2D) component.capsule).isTrigger = false;
+      component.capsule.isTrigger = false;
       component.tileInFront = false;
       component.OnMovingObject = false;
       component.ExitWater();
