@@ -36,25 +36,7 @@ public class EditorLinkTests : IDisposable
     [Fact]
     public void ASenderLinkedInTheEditorKeepsItsLinkThroughSaveAndLoad()
     {
-        GameObject counterPrefab = Prefab("Counter", typeof(Counter), typeof(SignalSenderLinker));
-        var counter = counterPrefab.GetComponent<Counter>();
-        counter.CountToReach = 1;
-        counter.OnCountReached = new SignalSender();
-        counter.OnCountReachZero = new SignalSender();
-        GameObject filterPrefab = Prefab("Filter", typeof(ActivationFilter), typeof(SignalReceiverLinker));
-        filterPrefab.GetComponent<ActivationFilter>().OnFiltered = new SignalSender();
-        LevelElement counterElement = Element("Counter", counterPrefab), filterElement = Element("Filter", filterPrefab);
-
-        LevelEditorManager editor = scene.OpenEditor("new_level", new LevelLoaderManager.NewLevelParams("Relay", 10, 10, Vector3.one));
-        CreateLinkCanvas(SceneManager.GetActiveScene(), LoadSceneMode.Single);
-        TileSystem tiles = editor.TileSystems[TileSystemLayer.LayerType.Gameplay];
-        editor.PaintTile(tiles, counterElement, new TileIndex(2, 2), Toolbox.PaintShape.Square, 1);
-        editor.PaintTile(tiles, filterElement, new TileIndex(2, 6), Toolbox.PaintShape.Square, 1);
-        EngineLoop.Frame();
-
-        GameObject sender = tiles.GetTileOrNull(2, 2).gameObject, receiver = tiles.GetTileOrNull(2, 6).gameObject;
-        sender.GetComponent<SignalSenderLinker>().Signals[sender.GetComponent<Counter>()].Single(s => s.Name == "OnCountReached").ShowLink();
-        receiver.GetComponent<SignalReceiverLinker>().GetReceiverLink(receiver.GetComponent<ActivationFilter>(), "ToggleActivation").SetLink();
+        LevelEditorManager editor = PaintLinkedCounterAndFilter("Relay", out TileSystem tiles);
         editor.SaveLevel();
         SceneLoader.Instance.LoadNextScene("EditorStartScene"); // quit the editor as its main menu does, then open the level again
         SceneLoader.Instance.ReadyToLoad();
@@ -65,8 +47,7 @@ public class EditorLinkTests : IDisposable
 
         LevelEditorManager reopened = scene.OpenEditor("level", LevelManager.GetLevelByName("Relay"));
         tiles = reopened.TileSystems[TileSystemLayer.LayerType.Gameplay];
-        sender = tiles.GetTileOrNull(2, 2).gameObject;
-        receiver = tiles.GetTileOrNull(2, 6).gameObject;
+        GameObject sender = tiles.GetTileOrNull(2, 2).gameObject, receiver = tiles.GetTileOrNull(2, 6).gameObject;
         SignalReceiver link = Assert.Single(sender.GetComponent<Counter>().OnCountReached.GetReceivers());
         Assert.Same(receiver, link.Target);
         Assert.Equal("ToggleActivation", link.MethodName);
@@ -78,6 +59,19 @@ public class EditorLinkTests : IDisposable
     [Fact]
     public void ErasingALinkedReceiverInTheEditorTakesAwayItsLinkPreview()
     {
+        LevelEditorManager editor = PaintLinkedCounterAndFilter("Erase", out TileSystem tiles);
+        SignalPreviewMenu preview = LinkCanvas.Instance.GetComponentInChildren<SignalPreviewMenu>();
+        Assert.NotNull(preview);
+
+        editor.EraseTile(tiles, new TileIndex(2, 6), Toolbox.PaintShape.Square, 1);
+        EngineLoop.Run(2);
+
+        Assert.False(preview.gameObject.activeSelf); // despawned to the editor pool, no longer drawn
+    }
+
+    /// <summary>Opens a new level in the editor, paints a counter and a filter on it, and links the counter's OnCountReached to the filter as the link menu does.</summary>
+    private LevelEditorManager PaintLinkedCounterAndFilter(string levelName, out TileSystem tiles)
+    {
         GameObject counterPrefab = Prefab("Counter", typeof(Counter), typeof(SignalSenderLinker));
         var counter = counterPrefab.GetComponent<Counter>();
         counter.CountToReach = 1;
@@ -87,22 +81,16 @@ public class EditorLinkTests : IDisposable
         filterPrefab.GetComponent<ActivationFilter>().OnFiltered = new SignalSender();
         LevelElement counterElement = Element("Counter", counterPrefab), filterElement = Element("Filter", filterPrefab);
 
-        LevelEditorManager editor = scene.OpenEditor("new_level", new LevelLoaderManager.NewLevelParams("Erase", 10, 10, Vector3.one));
+        LevelEditorManager editor = scene.OpenEditor("new_level", new LevelLoaderManager.NewLevelParams(levelName, 10, 10, Vector3.one));
         CreateLinkCanvas(SceneManager.GetActiveScene(), LoadSceneMode.Single);
-        TileSystem tiles = editor.TileSystems[TileSystemLayer.LayerType.Gameplay];
+        tiles = editor.TileSystems[TileSystemLayer.LayerType.Gameplay];
         editor.PaintTile(tiles, counterElement, new TileIndex(2, 2), Toolbox.PaintShape.Square, 1);
         editor.PaintTile(tiles, filterElement, new TileIndex(2, 6), Toolbox.PaintShape.Square, 1);
         EngineLoop.Frame();
         GameObject sender = tiles.GetTileOrNull(2, 2).gameObject, receiver = tiles.GetTileOrNull(2, 6).gameObject;
         sender.GetComponent<SignalSenderLinker>().Signals[sender.GetComponent<Counter>()].Single(s => s.Name == "OnCountReached").ShowLink();
         receiver.GetComponent<SignalReceiverLinker>().GetReceiverLink(receiver.GetComponent<ActivationFilter>(), "ToggleActivation").SetLink();
-        SignalPreviewMenu preview = LinkCanvas.Instance.GetComponentInChildren<SignalPreviewMenu>();
-        Assert.NotNull(preview);
-
-        editor.EraseTile(tiles, new TileIndex(2, 6), Toolbox.PaintShape.Square, 1);
-        EngineLoop.Run(2);
-
-        Assert.False(preview.gameObject.activeSelf); // despawned to the editor pool, no longer drawn
+        return editor;
     }
 
     internal static GameObject Prefab(string name, params Type[] components)
