@@ -383,13 +383,13 @@ public class ObjectSettings : BaseComponent
 		GameObject go;
 		if(Type == ElementType.Brush)
 		{
+			levelManager.PaintTile(tileSystem, element, ti, SOLVAZO.LevelEditor.Toolbox.PaintShape.Square, 1u);
 			var tileData = tileSystem.GetTileOrNull(ti);
 			if(tileData == null)
 			{
 				return;
 			}
 
-			levelManager.PaintTile(tileSystem, element, ti, SOLVAZO.LevelEditor.Toolbox.PaintShape.Square, 1u);
 			gameObject.CopyTo(tileData.gameObject);
 			go = tileData.gameObject;
 		}
