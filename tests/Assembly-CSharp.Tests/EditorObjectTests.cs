@@ -11,6 +11,13 @@ public class EditorObjectTests : IDisposable
 
     void IDisposable.Dispose() => ((IDisposable)scene).Dispose();
 
+    /// <summary>A component with one setting the reset restores and one it is told to leave.</summary>
+    public class Dial : BaseComponent
+    {
+        [SerializeInEditor] public int Turns;
+        [SerializeInEditor, IgnoreReset] public int Marks;
+    }
+
     [Fact]
     public void CopyingAPaintedObjectOntoAnEmptyCellPaintsItThereWithItsSettings()
     {
@@ -21,6 +28,18 @@ public class EditorObjectTests : IDisposable
             .Invoke(counter.GetComponent<ObjectSettings>(), new object[] { new TileIndex(5, 5) }); // the mouse release in copy mode
 
         Assert.Equal(3f, tiles.GetTileOrNull(5, 5)?.gameObject.GetComponent<Counter>().CountToReach);
+    }
+
+    [Fact]
+    public void ResettingAnObjectKeepsTheSettingsMarkedToBeIgnored()
+    {
+        var dial = Paint(typeof(Dial), out _).GetComponent<Dial>();
+        dial.Turns = 4;
+        dial.Marks = 7;
+
+        dial.GetComponent<ObjectSettings>().ResetComponents();
+
+        Assert.Equal((0, 7), (dial.Turns, dial.Marks));
     }
 
     private GameObject Paint(Type component, out TileSystem tiles)

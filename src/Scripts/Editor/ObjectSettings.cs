@@ -459,7 +459,7 @@ public class ObjectSettings : BaseComponent
 
 			foreach(var memberInfo in memberInfos)
 			{
-				if(memberInfo.HasAttribute<IgnoreResetAttribute>())
+				if(memberInfo.IsDefined(typeof(IgnoreResetAttribute), true))
 				{
 					continue;
 				}
