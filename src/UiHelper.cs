@@ -791,7 +791,7 @@ public static class UiHelper {
 
 		LevelListMenu(ref selectedLevel, title, id, emptyValueName);
 
-		selectedLevelId = selectedLevel.Id;
+		selectedLevelId = selectedLevel != null ? selectedLevel.Id : 0;
 	}
 
 

@@ -96,4 +96,15 @@ public class EditorLevelsTests : EngineTest, IDisposable
         EngineLoop.Run(2);
         Assert.Equal(new[] { "New Chapter" }, Get<ListView>(publish, "chapterList").DataSource);
     }
+
+    [Fact]
+    public void ALevelMenuByIdLeftOnItsEmptyEntryGivesNoLevel()
+    {
+        LevelManager.CreateLevel("Meadow");
+        ulong levelId = 0; // no level chosen: the menu shows its empty entry
+
+        UiHelper.LevelListMenu(ref levelId, "Level", "level", "None");
+
+        Assert.Equal(0ul, levelId);
+    }
 }
