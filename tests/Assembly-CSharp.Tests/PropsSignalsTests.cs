@@ -266,7 +266,7 @@ public class PropsSignalsTests : EngineTest, IDisposable
     }
 
     /// <summary>Links a sender to a method of a component on another object, as the signal editor stores it.</summary>
-    private static void Link(SignalSender sender, GameObject target, string component, string method)
+    internal static void Link(SignalSender sender, GameObject target, string component, string method)
     {
         var receiver = new SignalReceiver();
         Set(receiver, "targetObject", target);
