@@ -128,13 +128,13 @@ public class TutorialLoader : PropBehaviour, IActivable {
 
 	private void LoadTutorial() {
 		var transform = ComponentSingleton<GamePoolManager>.Instance.Spawn(tutorialScreenPrefab).GetComponent<TutorialScreen>();
-		transform.Show(settings);
 		transform.OnShow = () => {
 			OnShowTutorial.Send();
 		};
 		transform.OnHide = () => {
 			OnHideTutorial.Send();
 		};
+		transform.Show(settings);
 	}
 
 	public void OnDestroy() {
