@@ -213,11 +213,7 @@ static class CharacterPrefab
     {
         if (!ComponentSingleton<GamePoolManager>.HasInstance())
         {
-            var settings = Serialized(ScriptableObject.CreateInstance<PoolSettingsAsset>());
-            Resources.Register("Assets/GamePoolSettings", settings);
-            var pool = new GameObject("GamePool").AddComponent<PathologicalGames.SpawnPool>();
-            pool.poolName = "GamePool";
-            Resources.Register("Prefabs/GamePool", pool.gameObject);
+            GamePoolAssets();
             ComponentSingleton<GamePoolManager>.CreateInstance();
         }
         var instance = ComponentSingleton<GamePoolManager>.Instance.Spawn(asset.Prefab, null, position).gameObject;

@@ -8,11 +8,7 @@ public partial class LevelCompletionTests
     [Fact]
     public void ClickingAnActiveTutorialTvSendsOnShowTutorialTheFirstTime()
     {
-        Resources.Register("Assets/GamePoolSettings", Serialized(ScriptableObject.CreateInstance<PoolSettingsAsset>()));
-        var pool = new GameObject("GamePool").AddComponent<PathologicalGames.SpawnPool>();
-        pool.poolName = "GamePool";
-        Object.DontDestroyOnLoad(pool.gameObject); // an asset: the game scene's load leaves it
-        Resources.Register("Prefabs/GamePool", pool.gameObject);
+        GamePoolAssets();
         Chapter chapter = ChapterWithOneLevel(7);
         PlayLevel(LevelManager.GetLevelById(7), chapter, settings => settings.HideObjective = true);
         var camera = new GameObject("Camera");
