@@ -17,8 +17,7 @@ public partial class LevelCompletionTests
         Resources.Register("Assets/InputSettings", inputs);
         Chapter chapter = ChapterWithOneLevel(7);
         (GameManager game, _) = PlayLevel(LevelManager.GetLevelById(7), chapter, settings => settings.HideObjective = true);
-        Create<CameraManager>("CameraManager", null, ("bloom", new GameObject().AddComponent<UnityStandardAssets.ImageEffects.Bloom>()),
-            ("noise", new GameObject().AddComponent<UnityStandardAssets.ImageEffects.NoiseAndScratches>()), ("mainBlur", new GameObject().AddComponent<UnityStandardAssets.ImageEffects.Blur>()));
+        GameCamera();
         var menu = (PauseMenu)Menu(typeof(PauseMenu), null);
         GameHud hud = GameHud.Instance;
         Set(hud, "pauseMenu", menu);
@@ -35,5 +34,14 @@ public partial class LevelCompletionTests
 
         Assert.Equal((true, true, false, true), PressEscape());
         Assert.Equal((false, false, true, false), PressEscape());
+    }
+
+    /// <summary>The game scene's camera manager, with the effects and zoom that pausing and the tutorial screen switch.</summary>
+    private static void GameCamera()
+    {
+        var camera = new GameObject("Camera");
+        Create<CameraManager>("CameraManager", null, ("bloom", camera.AddComponent<UnityStandardAssets.ImageEffects.Bloom>()),
+            ("noise", camera.AddComponent<UnityStandardAssets.ImageEffects.NoiseAndScratches>()), ("mainBlur", camera.AddComponent<UnityStandardAssets.ImageEffects.Blur>()),
+            ("vhsEffect", camera.AddComponent<VhsEffect>()), ("zoom", camera.AddComponent<CameraZoom>()));
     }
 }

@@ -11,10 +11,7 @@ public partial class LevelCompletionTests
         GamePoolAssets();
         Chapter chapter = ChapterWithOneLevel(7);
         PlayLevel(LevelManager.GetLevelById(7), chapter, settings => settings.HideObjective = true);
-        var camera = new GameObject("Camera");
-        Create<CameraManager>("CameraManager", null, ("bloom", camera.AddComponent<UnityStandardAssets.ImageEffects.Bloom>()),
-            ("noise", camera.AddComponent<UnityStandardAssets.ImageEffects.NoiseAndScratches>()), ("mainBlur", camera.AddComponent<UnityStandardAssets.ImageEffects.Blur>()),
-            ("vhsEffect", camera.AddComponent<VhsEffect>()), ("zoom", camera.AddComponent<CameraZoom>()));
+        GameCamera();
         var holder = new GameObject("TutorialScreen prefab"); // an asset: the prefab under an inactive holder
         holder.SetActive(false);
         var screen = (TutorialScreen)Menu(typeof(TutorialScreen), holder.transform);
